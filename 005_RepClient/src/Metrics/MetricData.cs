@@ -1,0 +1,8 @@
+namespace RepClient.Metrics
+{
+    public class MetricData
+    {
+        public string Code;
+        public string Value;
+    }
+}

@@ -738,18 +738,19 @@ namespace update
                                 si.FileName = Params.ExeFullFile;
                                 if (Environment.OSVersion.Platform == System.PlatformID.Unix)
                                 {
-                                    // Mono needs the interpreter in front; relative executables
-                                    // are resolved against the working dir.
+                                    // Mono is started with the program as its first argument;
+                                    // relative executables are resolved against the working dir.
                                     if (si.FileName.StartsWith("/"))
-                                        si.FileName = "mono " + si.FileName;
+                                        si.Arguments = "\"" + si.FileName + "\" ";
                                     else
-                                        si.FileName = "mono " + Params.WorkingDir + si.FileName;
+                                        si.Arguments = "\"" + Params.WorkingDir + si.FileName + "\" ";
+                                    si.FileName = "mono";
                                 }
 
                                 if ((Params.ExeMode== UpdateParams.ExecutingMethod.FrontEnd) && (Params.Host!=""))
-                                  si.Arguments = string.Format("\"host={0}\" port={1} \"user={2}\" \"pass={3}\"", Params.Host, Params.Port, Params.User, Params.Password);
+                                  si.Arguments += string.Format("\"host={0}\" port={1} \"user={2}\" \"pass={3}\"", Params.Host, Params.Port, Params.User, Params.Password);
                                 if ((Params.ExeMode == UpdateParams.ExecutingMethod.Console)&&(Params.ConfFile!=""))
-                                    si.Arguments = string.Format("\"conf={0}\"", Params.ConfFile);
+                                    si.Arguments += string.Format("\"conf={0}\"", Params.ConfFile);
 
                                 Logs(string.Format("Lancement «{0}»...", si.FileName));
                                 Process.Start(si);
@@ -787,14 +788,17 @@ namespace update
 
                     ProcessStartInfo upsi = new ProcessStartInfo();
                     if (Environment.OSVersion.Platform == System.PlatformID.Unix)
-                        workupd = "mono " + workupd;
+                    {
+                        upsi.Arguments = "\"" + workupd + "\" ";
+                        workupd = "mono";
+                    }
                     upsi.FileName = workupd;
 
                     try
                     {
                         // Parameters go through a temp file; the next patch list is already
                         // without the folder just applied.
-                        upsi.Arguments = "argfile \"" + Params.SaveIntoArgsFile() + "\"";
+                        upsi.Arguments += "argfile \"" + Params.SaveIntoArgsFile() + "\"";
                     }
                     catch(Exception e)
                     {

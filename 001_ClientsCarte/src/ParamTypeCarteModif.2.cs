@@ -5,7 +5,7 @@ using VegaControl;
 using LienSGBDM.UIs;
 using System.Windows.Forms;
 using Filters;
-using piu_Clients;
+using ralrifen_Clients;
 using System.Collections.Generic;
 using System.Drawing;
 using AvControl;
@@ -48,7 +48,7 @@ namespace Clients.Carte
             // PluginFID is assigned at the top as well; this branch decides the final value, so
             // only a loyalty card type keeps the chosen plugin and every other type is saved with
             // PluginFID.Generic.
-            if(MOption.ActionCarte == TypeCarte.TypeCarteFidelite) 
+            if(MOption.ActionCarte == TypeCarte.Point) 
             {
                 MOption.PluginFID = (PluginFID)avPlugin.SelectedItem; ;
             } else {
@@ -116,7 +116,7 @@ namespace Clients.Carte
                 switch (MFid.Avantage)
                 {
                     case Avantage.Pourcentage:
-                    case Avantage.PourcentageV:
+                    case Avantage.PourcentageLigne:
                         MFid.Cheque = vEnChequeP100.Checked;
                         break;
                     case Avantage.Montant:

@@ -17,7 +17,7 @@ using TemplateRecord;
 using LoadResources;
 using RepCommon;
 using Listes;
-using piu_Clients;
+using ralrifen_Clients;
 
 namespace Clients.Carte
   {

@@ -3,8 +3,7 @@ using System;
 using System.Windows.Forms;
 using VegaControl;
 using TemplateRecord;
-using Browse;
-using piu_Clients;
+using ralrifen_Clients;
 namespace Clients.Carte
 {
 	public partial class ParamTypeCarteModif : TemplateRecord.RecordMetier

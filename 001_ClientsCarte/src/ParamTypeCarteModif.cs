@@ -23,7 +23,7 @@ using LoadResources;
 using AvForm;
 using Parametrage;
 using RepClient;
-using piu_Clients;
+using ralrifen_Clients;
 using TemplateRecord;
 
 namespace Clients.Carte
@@ -42,7 +42,7 @@ namespace Clients.Carte
     /// DataLoaded and CheckData all read it; _Affecte returns early while it is null, but
     /// DataLoaded and CheckData use it directly.
     /// </summary>
-    private piu_Clients.MetierTypeCarteClient _MetierTypeCarteClient;
+    private ralrifen_Clients.MetierTypeCarteClient _MetierTypeCarteClient;
 
     private System.ComponentModel.IContainer components;
     private LienSGBDM.UIs.SchemaTextBox vLibelle;
@@ -494,12 +494,12 @@ namespace Clients.Carte
         this._Controle_listeFidelite(this.ListFideliteMontant);
         this.vMessageTicket.Text = oFid.MessageTicket;
         // The single Cheque flag appears on the checkbox of the active reward tab. Percentage
-        // rewards (P100 or P10) use vEnChequeP100, amount rewards use vEnChequeMontant, and any
+        // rewards (Pourcentage or PourcentageLigne) use vEnChequeP100, amount rewards use vEnChequeMontant, and any
         // other reward clears both.
         switch(oFid.Avantage)
         {
-          case Avantage.P100:
-          case Avantage.P10:
+          case Avantage.Pourcentage:
+          case Avantage.PourcentageLigne:
             this.vEnChequeMontant.Checked = false;
             this.vEnChequeP100.Checked = oFid.Cheque;
             break;

@@ -1,0 +1,184 @@
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using LoadResources;
+
+namespace VegaControl
+{
+    public class VLabel : Label
+    {
+        /// <summary>Keeps the colours set here instead of the theme's.</summary>
+        public bool ColorFix { get; set; }
+    }
+
+    public class VCheckBox : CheckBox
+    {
+        /// <summary>Name of an IconPack image shown beside the text.</summary>
+        public string ImageFromIconPack
+        {
+            get { return _Image; }
+            set { _Image = value; Image = string.IsNullOrEmpty(value) ? null : LoadPack.GetImage(value); }
+        }
+        private string _Image;
+
+        public event EventHandler DataChanged;
+
+        protected override void OnCheckedChanged(EventArgs e)
+        {
+            base.OnCheckedChanged(e);
+            DataChanged?.Invoke(this, e);
+        }
+    }
+
+    public class VTextBox : TextBox
+    {
+        public bool ForceColor { get; set; }
+        public bool SupportTransparency { get; set; }
+        /// <summary>Grey hint written in the box while it is empty.</summary>
+        public string TextInterieur { get; set; } = "";
+
+        protected override void WndProc(ref Message m)
+        {
+            base.WndProc(ref m);
+            if (m.Msg == 0x000F && Text.Length == 0 && !string.IsNullOrEmpty(TextInterieur) && !Focused)
+                using (var g = CreateGraphics())
+                    TextRenderer.DrawText(g, TextInterieur, Font, ClientRectangle, SystemColors.GrayText, TextFormatFlags.Left);
+        }
+    }
+
+    public class VNumericUpDown : NumericUpDown
+    {
+        public int ValueInt
+        {
+            get { return (int)Value; }
+            set { Value = value; }
+        }
+
+        public event EventHandler DataChanged;
+
+        protected override void OnValueChanged(EventArgs e)
+        {
+            base.OnValueChanged(e);
+            DataChanged?.Invoke(this, e);
+        }
+    }
+
+    public class VTabControl : TabControl { }
+
+    public class VTabPage : TabPage
+    {
+        public VTabPage() { UseVisualStyleBackColor = false; }
+    }
+
+    public class VPanel : Panel { }
+
+    public class VSplitContainer : SplitContainer { }
+
+    /// <summary>A line between two groups of controls, drawn as a gradient from ColorStart to ColorEnd.</summary>
+    public class VSeparator : Control
+    {
+        public Color ColorStart { get; set; } = SystemColors.ControlDark;
+        public Color ColorEnd { get; set; } = SystemColors.ControlLightLight;
+        public bool VerticalSeparator { get; set; }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            var r = VerticalSeparator ? new Rectangle(Width / 2, 0, 2, Height) : new Rectangle(0, Height / 2, Width, 2);
+            if (r.Width <= 0 || r.Height <= 0) return;
+            using (var b = new System.Drawing.Drawing2D.LinearGradientBrush(r, ColorStart == ColorEnd ? SystemColors.ControlDark : ColorStart, ColorEnd, VerticalSeparator ? 90f : 0f))
+                e.Graphics.FillRectangle(b, r);
+        }
+    }
+
+    /// <summary>
+    /// Drop-down of the values of an enum named by Enumeration ("Namespace.Type, Assembly"), shown by
+    /// their translated description on alternate line colours. SelectedItem is the enum value; the
+    /// first value is selected once the enum is set.
+    /// </summary>
+    public class AvComboBoxEnum : ComboBox
+    {
+        private Type _Type;
+        private string _Enumeration;
+
+        public Color BackColor_ligne1 { get; set; } = SystemColors.Window;
+        public Color BackColor_ligne2 { get; set; } = SystemColors.Window;
+        public Color ForeColor_ligne1 { get; set; } = SystemColors.WindowText;
+        public Color ForeColor_ligne2 { get; set; } = SystemColors.WindowText;
+
+        public event EventHandler DataChanged;
+
+        public string Enumeration
+        {
+            get { return _Enumeration; }
+            set
+            {
+                _Enumeration = value;
+                _Type = Type.GetType(value, true);
+                Filter(Enum.GetValues(_Type));
+            }
+        }
+
+        /// <summary>Offers only the given values, keeping the selection when it is among them.</summary>
+        public void Filter(System.Collections.IEnumerable Valeurs)
+        {
+            object sel = SelectedItem;
+            Items.Clear();
+            foreach (object v in Valeurs) Items.Add(v);
+            SelectedItem = sel != null && Items.Contains(sel) ? sel : (Items.Count > 0 ? Items[0] : null);
+        }
+
+        public static string Libelle(object Valeur)
+        {
+            var f = Valeur.GetType().GetField(Valeur.ToString());
+            var d = f == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(f, typeof(DescriptionAttribute));
+            return LoadPack.Translate(d != null ? d.Description : Valeur.ToString());
+        }
+
+        protected override void OnFormat(ListControlConvertEventArgs e)
+        {
+            e.Value = Libelle(e.ListItem);
+        }
+
+        protected override void OnDrawItem(DrawItemEventArgs e)
+        {
+            if (e.Index < 0) return;
+            bool sel = (e.State & DrawItemState.Selected) != 0;
+            Color fond = sel ? SystemColors.Highlight : (e.Index % 2 == 0 ? BackColor_ligne1 : BackColor_ligne2);
+            Color texte = sel ? SystemColors.HighlightText : (e.Index % 2 == 0 ? ForeColor_ligne1 : ForeColor_ligne2);
+            using (var b = new SolidBrush(fond)) e.Graphics.FillRectangle(b, e.Bounds);
+            TextRenderer.DrawText(e.Graphics, Libelle(Items[e.Index]), Font, e.Bounds, texte, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
+        }
+
+        protected override void OnSelectedIndexChanged(EventArgs e)
+        {
+            base.OnSelectedIndexChanged(e);
+            DataChanged?.Invoke(this, e);
+        }
+    }
+}
+
+namespace VegaControl.Templates
+{
+    public enum VButtonTemplateType { Create, Edit, Delete, Add }
+
+    /// <summary>A button of one of the standard kinds (create, edit, delete, add): its text and size.</summary>
+    public class VButtonTemplate : Button
+    {
+        private VButtonTemplateType _Type;
+
+        public VButtonTemplate() { Size = new Size(75, 23); }
+
+        public VButtonTemplateType ButtonTemplate
+        {
+            get { return _Type; }
+            set
+            {
+                _Type = value;
+                Text = LoadPack.Translate(value == VButtonTemplateType.Create ? "Créer" : value == VButtonTemplateType.Edit ? "Modifier" : value == VButtonTemplateType.Delete ? "Supprimer" : "Ajouter");
+            }
+        }
+    }
+}

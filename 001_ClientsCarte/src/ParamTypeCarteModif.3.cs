@@ -345,14 +345,12 @@ namespace Clients.Carte
       _Controle_listeFidelite(ListFideliteMontant);
       }
     /// <summary>
-    /// Point version of the previous handler. It checks the threshold, amount and percentage lists
-    /// only, with no gift list.
+    /// Point version of the previous handler. It checks the threshold list only: the amount and
+    /// percentage rewards are rows of their own, not one a tier.
     /// </summary>
     void vPointPaliers_DataChanged(object sender, EventArgs e)
       {
       _Controle_listePoint(ListePointSeuil);
-      _Controle_listePoint(ListPointMontant);
-      _Controle_listePoint(ListPointPourcentage);
       }
     /// <summary>
     /// The context array holds the business object, a selector slot and the cell-edit mode.

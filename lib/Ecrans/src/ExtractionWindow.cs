@@ -42,47 +42,44 @@ namespace ExtractionWindow
         }
     }
 
-    /// <summary>Conditions of a filter, one a line: field, operator, value.</summary>
+    /// <summary>Conditions of a filter, one a line (field, operator, value): added from the boxes above, removed from the list.</summary>
     public class FiltreEdition : Form
     {
-        public DataGridView Grille { get; } = new DataGridView { Dock = DockStyle.Fill, AllowUserToAddRows = true };
+        public ComboBox Champ { get; } = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Bounds = new Rectangle(8, 8, 170, 21) };
+        public ComboBox Operateur { get; } = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Bounds = new Rectangle(183, 8, 110, 21) };
+        public TextBox Valeur { get; } = new TextBox { Bounds = new Rectangle(298, 8, 130, 21) };
+        public ListBox Conditions { get; } = new ListBox { Bounds = new Rectangle(8, 38, 505, 150), IntegralHeight = false };
 
         public FiltreEdition(FilterComponent Filtre)
         {
             Text = LoadPack.Translate("Filtre des articles");
-            ClientSize = new Size(520, 260);
-            var champ = new DataGridViewComboBoxColumn { HeaderText = LoadPack.Translate("Champ"), Width = 180 };
-            champ.Items.AddRange(Filtre.Champs.ToArray());
-            var op = new DataGridViewComboBoxColumn { HeaderText = LoadPack.Translate("Opérateur"), Width = 110 };
-            op.Items.AddRange(FilterComponent.Operateurs);
-            Grille.Columns.Add(champ);
-            Grille.Columns.Add(op);
-            Grille.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = LoadPack.Translate("Valeur"), Width = 170 });
-            foreach (var c in FilterComponent.Conditions(Filtre.XMLFilter))
-            {
-                if (!champ.Items.Contains(c[0])) champ.Items.Add(c[0]);
-                Grille.Rows.Add(c[0], c[1], c[2]);
-            }
-            var bas = new Panel { Dock = DockStyle.Bottom, Height = 34 };
-            var ok = new Button { Text = LoadPack.Translate("Valider"), DialogResult = DialogResult.OK, Bounds = new Rectangle(350, 5, 80, 24) };
-            var annuler = new Button { Text = LoadPack.Translate("Annuler"), DialogResult = DialogResult.Cancel, Bounds = new Rectangle(435, 5, 80, 24) };
-            bas.Controls.Add(ok);
-            bas.Controls.Add(annuler);
-            Controls.Add(Grille);
-            Controls.Add(bas);
-            AcceptButton = ok;
+            ClientSize = new Size(520, 230);
+            Champ.Items.AddRange(Filtre.Champs.ToArray());
+            Operateur.Items.AddRange(FilterComponent.Operateurs);
+            if (Champ.Items.Count > 0) Champ.SelectedIndex = 0;
+            Operateur.SelectedIndex = 0;
+            foreach (var c in FilterComponent.Conditions(Filtre.XMLFilter)) Conditions.Items.Add(new Condition(c));
+            var ajouter = new Button { Text = LoadPack.Translate("Ajouter"), Bounds = new Rectangle(433, 7, 80, 24) };
+            ajouter.Click += (s, e) => { if (Champ.SelectedItem != null) Conditions.Items.Add(new Condition(new[] { (string)Champ.SelectedItem, (string)Operateur.SelectedItem, Valeur.Text })); };
+            var supprimer = new Button { Text = LoadPack.Translate("Supprimer"), Bounds = new Rectangle(8, 198, 80, 24) };
+            supprimer.Click += (s, e) => { if (Conditions.SelectedIndex >= 0) Conditions.Items.RemoveAt(Conditions.SelectedIndex); };
+            var ok = new Button { Text = LoadPack.Translate("Valider"), DialogResult = DialogResult.OK, Bounds = new Rectangle(348, 198, 80, 24) };
+            var annuler = new Button { Text = LoadPack.Translate("Annuler"), DialogResult = DialogResult.Cancel, Bounds = new Rectangle(433, 198, 80, 24) };
+            Controls.AddRange(new Control[] { Champ, Operateur, Valeur, ajouter, Conditions, supprimer, ok, annuler });
             CancelButton = annuler;
         }
 
-        /// <summary>The complete lines, as the filter's XML.</summary>
+        private class Condition
+        {
+            public string[] Valeurs;
+            public Condition(string[] Valeurs) { this.Valeurs = Valeurs; }
+            public override string ToString() { return string.Join(" ", Valeurs); }
+        }
+
+        /// <summary>The conditions listed, as the filter's XML.</summary>
         public string XML
         {
-            get
-            {
-                Grille.EndEdit();
-                return FilterComponent.VersXML(Grille.Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow && r.Cells[0].Value != null && r.Cells[1].Value != null)
-                    .Select(r => new[] { (string)r.Cells[0].Value, (string)r.Cells[1].Value, Convert.ToString(r.Cells[2].Value) }));
-            }
+            get { return FilterComponent.VersXML(Conditions.Items.Cast<Condition>().Select(c => c.Valeurs)); }
         }
     }
 }

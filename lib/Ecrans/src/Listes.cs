@@ -285,6 +285,7 @@ namespace Listes
             _EditLigne = Ligne;
             _EditColonne = Colonne;
             _Editeur.Bounds = Case(Ligne, Colonne);
+            _Editeur.PreviewKeyDown += (s, e) => { if (e.KeyCode == Keys.Tab) e.IsInputKey = true; };
             _Editeur.KeyDown += (s, e) =>
             {
                 if (e.KeyCode == Keys.Escape) { AnnuleSaisie(); e.Handled = true; }

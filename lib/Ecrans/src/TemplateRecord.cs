@@ -10,8 +10,8 @@ namespace TemplateRecord
     /// <summary>
     /// Template of a record window backed by a business object. LoadData opens a record in
     /// creation (empty reference: CreationMetier, OnOpeningCreation) or in modification
-    /// (ModificationMetier on a reader of the record's table, DataLoaded). Valider runs CheckData,
-    /// then PrepareData, then saves the business object in one transaction.
+    /// (ModificationMetier on a reader of the record's table, DataLoaded). Valider copies the screen
+    /// into the business object (PrepareData), checks it (CheckData), then saves it in one transaction.
     /// </summary>
     public abstract class RecordMetier : UserControl
     {
@@ -66,11 +66,11 @@ namespace TemplateRecord
             }
         }
 
-        /// <summary>Checks, prepares and saves the record; false when the check refuses it.</summary>
+        /// <summary>Prepares, checks and saves the record; false when the check refuses it.</summary>
         public bool Valider()
         {
-            if (!CheckData()) return false;
             PrepareData();
+            if (!CheckData()) return false;
             using (var ctx = new ContexteFrontEnd(new TemplateObjet.ProgressTraitment(this)))
                 _Metier.Sauvegarde(ctx);
             _Reference = _Metier.GetReference();

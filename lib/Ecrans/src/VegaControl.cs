@@ -58,6 +58,13 @@ namespace VegaControl
 
         public event EventHandler DataChanged;
 
+        /// <summary>A number typed in is taken when the box is left.</summary>
+        protected override void OnLeave(EventArgs e)
+        {
+            ValidateEditText();
+            base.OnLeave(e);
+        }
+
         protected override void OnValueChanged(EventArgs e)
         {
             base.OnValueChanged(e);
@@ -109,6 +116,11 @@ namespace VegaControl
         public Color ForeColor_ligne2 { get; set; } = SystemColors.WindowText;
 
         public event EventHandler DataChanged;
+
+        public AvComboBoxEnum()
+        {
+            DrawMode = DrawMode.OwnerDrawFixed;
+        }
 
         public string Enumeration
         {

@@ -88,7 +88,7 @@ namespace ralrifen_Clients
 
         public static TOptionCarte Create(TypeCarte Type)
         {
-            TOptionCarte o = Type == TypeCarte.Remise ? new TRemise() : Type == TypeCarte.Fidelite ? (TOptionCarte)new TFidelite() : Type == TypeCarte.Point ? new TPoint() : new TOptionCarte();
+            TOptionCarte o = Type == TypeCarte.Remise ? new TRemise() : Type == TypeCarte.Fidelite ? (TOptionCarte)new TFidelite() : new TPoint();
             o.ActionCarte = Type;
             return o;
         }

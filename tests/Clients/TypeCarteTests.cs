@@ -201,5 +201,37 @@ namespace Tests.Clients
             Assert.True(o.Filtre);
             Assert.Equal("marque.libelle = 'Nike'", new Filters.Extractor.FilterComponent { XMLFilter = o.DonneeFiltre }.SQLFilter);
         }
+
+        [Fact]
+        public void StampCardRewardAndCheckCodes()
+        {
+            var f = Ouvre("");
+            C<VTextBox>(f, "vLibelle").Text = "Tampons";
+            C<AvComboBoxEnum>(f, "avTypeCarte").SelectedItem = TypeCarte.Fidelite;
+            C<VNumericUpDown>(f, "vFidelitePaliers").Value = 2;
+            foreach (var n in new[] { "ListeFideliteSeuil", "ListFidelitePourcentage" })
+                foreach (var l in C<BListView>(f, n).Items) l.data[1].donnee = 10m;
+            C<AvComboBoxEnum>(f, "avFideliteAvantage").SelectedItem = Avantage.Pourcentage;
+            Assert.Contains(C<VTabPage>(f, "vTArrondi"), C<VTabControl>(f, "vTabTypeCarte").TabPages.Cast<TabPage>());
+            C<VCheckBox>(f, "vEnChequeP100").Checked = true;
+            Assert.True(Valide(f));
+
+            // the cheque flag saved for a percentage reward comes back on the percentage tab
+            int no = Convert.ToInt32(BaseClients.Sql("SELECT no_typecarte FROM typecarte WHERE libelle = 'Tampons'"));
+            var g = Ouvre(no);
+            Assert.True(C<VCheckBox>(g, "vEnChequeP100").Checked);
+            Assert.Equal(2, C<BListView>(g, "ListFidelitePourcentage").Items.Count);
+
+            // a zero threshold and a zero amount reward of a points card are marked on their controls, nothing is saved
+            C<AvComboBoxEnum>(g, "avTypeCarte").SelectedItem = TypeCarte.Point;
+            C<VNumericUpDown>(g, "vPointPaliers").Value = 1;
+            C<VCheckBox>(g, "vPointMontant").Checked = true;
+            C<BListView>(g, "ListPointMontant").Items.Add(new BListViewItem(new object[] { 0m, 100m }));
+            Assert.False(Valide(g));
+            var marques = g.Controls.OfType<AvForm.VCtrlHotSpot>().Concat(C<VTabPage>(g, "vPointTabMontant").Controls.OfType<AvForm.VCtrlHotSpot>()).Select(h => h.Cible).ToList();
+            Assert.Contains(C<VTabControl>(g, "vTabTypeCarte"), marques);
+            Assert.Contains(C<BListView>(g, "ListPointMontant"), marques);
+            Assert.Equal(1, BaseClients.Sql($"SELECT action_carte FROM typecarte WHERE no_typecarte = {no}"));
+        }
     }
 }

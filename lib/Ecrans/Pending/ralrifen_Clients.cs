@@ -235,9 +235,9 @@ namespace ralrifen_Clients
                 else if (p.Paliers.Any(l => l[0] == 0)) e.Add((int)TypeCarteError.PalierNullOrNegatif2);
                 if (p.PointMin < 0) e.Add((int)TypeCarteError.PointMinNegative);
                 if (p.Montant && p.ListMontant.Any(l => l.Any(v => v < 0))) e.Add((int)TypeCarteError.MontantPointNegatif);
-                else if (p.Montant && p.ListMontant.Any(l => l[1] == 0)) e.Add((int)TypeCarteError.MontantPointNull);
+                else if (p.Montant && p.ListMontant.Any(l => l[0] == 0)) e.Add((int)TypeCarteError.MontantPointNull);
                 if (p.Pourcentage && p.ListPourcentage.Any(l => l.Any(v => v < 0))) e.Add((int)TypeCarteError.PourcentagePointNegatif);
-                else if (p.Pourcentage && p.ListPourcentage.Any(l => l[1] == 0)) e.Add((int)TypeCarteError.PourcentagePointNull);
+                else if (p.Pourcentage && p.ListPourcentage.Any(l => l[0] == 0)) e.Add((int)TypeCarteError.PourcentagePointNull);
                 if (p.Cadeau && _Selecteurs.Count == 0) e.Add((int)TypeCarteError.NbCadeauxPointErrue);
             }
             return e;
@@ -246,7 +246,8 @@ namespace ralrifen_Clients
         protected override void Ecrire(ContexteMetier ctx)
         {
             var xml = new StringWriter();
-            _Serializer.Serialize(xml, _Option);
+            using (var w = System.Xml.XmlWriter.Create(xml, new System.Xml.XmlWriterSettings { OmitXmlDeclaration = true, Indent = true }))
+                _Serializer.Serialize(w, _Option);
             if (_NoTypeCarte == 0)
                 _NoTypeCarte = (int)ctx.Commande("INSERT INTO typecarte (libelle, action_carte, formatdef_uid, options) VALUES (@p0, @p1, @p2, @p3) RETURNING no_typecarte",
                     _Libelle, (int)_Option.ActionCarte, _FormatDefUID, xml.ToString()).ExecuteScalar();

@@ -39,8 +39,8 @@ namespace Clients.Carte
         {
             Liste.Items.Clear();
             using (var ctx = new ContexteFrontEnd(null))
-            using (var r = ctx.Commande("SELECT no_typecarte, libelle, action_carte FROM typecarte ORDER BY no_typecarte").ExecuteReader())
-                while (r.Read()) Liste.Items.Add(new BListViewItem(new object[] { r.GetInt32(0), r.GetString(1), (TypeCarte)r.GetInt32(2) }) { Tag = r.GetInt32(0) });
+                foreach (var r in ctx.SqlQueryRows("SELECT no_typecarte, libelle, action_carte FROM typecarte ORDER BY no_typecarte"))
+                    Liste.Items.Add(new BListViewItem(new object[] { r["no_typecarte"], r["libelle"], (TypeCarte)(int)r["action_carte"] }) { Tag = r["no_typecarte"] });
         }
 
         private void Ouvrir()

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using ExtractionWindow;
 using Listes;
 using LoadResources;
+using RepCommon;
 using ralrifen_Clients;
 using VegaControl;
 

@@ -180,9 +180,9 @@ namespace Tests.Clients
             Pendant(() => C<VegaControl.Templates.VButtonTemplate>(f, "vBPCCreate").PerformClick(), w =>
             {
                 if (!(w is ParamFiltre p)) return false;
-                p.avType.SelectedItem = TypeSelecteur.Remise;
+                p.avType.SelectedItem = RepCommon.TypeSelecteur.Remise;
                 p.vValeur.Value = 150;
-                p.Filtre.XMLFilter = Filters.Extractor.FilterComponent.VersXML(new[] { new[] { "m.libelle", "contient", "bougie" } });
+                p.Filtre.XMLFilter = Filters.FilterComponent.VersXML(new[] { new[] { "m.libelle", "contient", "bougie" } });
                 p.BValider.PerformClick();
                 return true;
             });
@@ -190,16 +190,16 @@ namespace Tests.Clients
 
             C<VCheckBox>(f, "vCheckFiltre").Checked = true;
             Assert.True(C<ExtractionWindow.FiltreBouton>(f, "filtreBouton1").Enabled);
-            C<ExtractionWindow.FrontEndFilterComponent>(f, "extractComponent1").XMLFilter = Filters.Extractor.FilterComponent.VersXML(new[] { new[] { "marque.libelle", "=", "Nike" } });
+            C<ExtractionWindow.FrontEndFilterComponent>(f, "extractComponent1").XMLFilter = Filters.FilterComponent.VersXML(new[] { new[] { "marque.libelle", "=", "Nike" } });
             C<AvControl.AvMultiMag>(f, "avMultiMagasin").IncludeListMags(new System.Collections.Generic.List<int> { 2 });
             Assert.True(Valide(f));
 
             int no = Convert.ToInt32(BaseClients.Sql("SELECT no_typecarte FROM typecarte WHERE libelle = 'Points C4'"));
-            Assert.Equal("1|150.00|m.libelle ILIKE '%bougie%'", BaseClients.Sql($"SELECT type || '|' || donnee FROM typecarte_selecteur WHERE no_typecarte = {no}") + "|" + new Filters.Extractor.FilterComponent { XMLFilter = (string)BaseClients.Sql($"SELECT paramselecteur FROM typecarte_selecteur WHERE no_typecarte = {no}") }.SQLFilter);
+            Assert.Equal("1|150.00|m.libelle ILIKE '%bougie%'", BaseClients.Sql($"SELECT type || '|' || donnee FROM typecarte_selecteur WHERE no_typecarte = {no}") + "|" + new Filters.FilterComponent { XMLFilter = (string)BaseClients.Sql($"SELECT paramselecteur FROM typecarte_selecteur WHERE no_typecarte = {no}") }.SQLFilter);
             Assert.Equal(2, BaseClients.Sql($"SELECT no_magasin FROM typecarte_magasin WHERE no_typecarte = {no}"));
             var o = MetierTypeCarteClient.LoadFromTypeCarteClient(new ContexteFrontEnd(null), no.ToString(), null).GetOptionCarte();
             Assert.True(o.Filtre);
-            Assert.Equal("marque.libelle = 'Nike'", new Filters.Extractor.FilterComponent { XMLFilter = o.DonneeFiltre }.SQLFilter);
+            Assert.Equal("marque.libelle = 'Nike'", new Filters.FilterComponent { XMLFilter = o.DonneeFiltre }.SQLFilter);
         }
 
         [Fact]

@@ -11,6 +11,10 @@ namespace Filters.Extractor
     {
         public enum QuarantineState { None, Include, Only }
     }
+}
+
+namespace Filters
+{
 
     /// <summary>
     /// A filter held as XML (&lt;Filtre&gt;&lt;Condition Champ= Operateur= Valeur=/&gt;...&lt;/Filtre&gt;),
@@ -23,7 +27,7 @@ namespace Filters.Extractor
         private string _Query = "";
 
         public string XMLFilter { get; set; } = "";
-        public Filters.QuarantineState IncludeQuarantineDatas { get; set; }
+        public Extractor.Filters.QuarantineState IncludeQuarantineDatas { get; set; }
 
         public void FilterQuery(string Query)
         {

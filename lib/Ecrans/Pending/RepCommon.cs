@@ -5,6 +5,16 @@ using TemplateObjet.ParamsControl;
 
 namespace RepCommon
 {
+    /// <summary>Kind of a card type's gift selector (CelluleEditable: the entry mode its window is opened in).</summary>
+    public enum TypeSelecteur
+    {
+        [Description("Article offert")] Ok,
+        [Description("Bon de remise")] Remise,
+        [Description("Montant")] MontantMonnaie,
+        [Description("Pourcentage")] Pourcentage,
+        [Description("Cellule éditable")] CelluleEditable
+    }
+
     /// <summary>How a list column writes its values.</summary>
     public enum ColumnCasing { Normal, Humanized, LowerHumanized, Disable, Entier, Decimal, NumPositive, IntPositive }
 

@@ -1,47 +1,10 @@
 // TEMPORARY (until lib/Gestion lands on main): the business-object base the screens use.
 using System;
 using System.Collections.Generic;
-using Npgsql;
+using RepGestionBase;
 
 namespace RepMetier
 {
-    /// <summary>The database session of one piece of work: a connection and its transaction.</summary>
-    public class ContexteMetier : IDisposable
-    {
-        private readonly RepGestionSQL.ListeConnexions _Connexions;
-        private NpgsqlConnection _Connexion;
-        private NpgsqlTransaction _Transaction;
-
-        public ContexteMetier(RepGestionSQL.ListeConnexions Connexions)
-        {
-            _Connexions = Connexions;
-        }
-
-        public NpgsqlConnection Connexion
-        {
-            get { return _Connexion ?? (_Connexion = _Connexions.Ouvrir()); }
-        }
-
-        /// <summary>A command whose values are the parameters @p0, @p1...</summary>
-        public NpgsqlCommand Commande(string SQL, params object[] Valeurs)
-        {
-            var cmd = new NpgsqlCommand(SQL, Connexion, _Transaction);
-            for (int i = 0; i < Valeurs.Length; i++) cmd.Parameters.AddWithValue("p" + i, Valeurs[i] ?? DBNull.Value);
-            return cmd;
-        }
-
-        public void Transaction() { _Transaction = Connexion.BeginTransaction(); }
-        public void Commit() { _Transaction.Commit(); _Transaction = null; }
-        public void Rollback() { if (_Transaction != null) { _Transaction.Rollback(); _Transaction = null; } }
-
-        public void Dispose()
-        {
-            Rollback();
-            if (_Connexion != null) _Connexion.Dispose();
-            _Connexion = null;
-        }
-    }
-
     public class ErreurEventArgs : EventArgs
     {
         public int Erreur;
@@ -50,7 +13,7 @@ namespace RepMetier
 
     public abstract class CMetier
     {
-        public abstract List<int> ListCheckData(ContexteMetier ContexteMetier);
+        public virtual List<int> ListCheckData(ContexteMetier ContexteMetier) { return new List<int>(); }
 
         /// <summary>Runs the checks, hands each error code to Erreur; true when there is none.</summary>
         public bool CheckData(ContexteMetier ContexteMetier, EventHandler<ErreurEventArgs> Erreur)
@@ -61,25 +24,10 @@ namespace RepMetier
         }
 
         /// <summary>Writes the object in one transaction.</summary>
-        public void Sauvegarde(ContexteMetier ContexteMetier)
-        {
-            ContexteMetier.Transaction();
-            try
-            {
-                Ecrire(ContexteMetier);
-                ContexteMetier.Commit();
-            }
-            catch
-            {
-                ContexteMetier.Rollback();
-                throw;
-            }
-        }
-
-        protected abstract void Ecrire(ContexteMetier ContexteMetier);
+        public abstract void Sauvegarde(ContexteMetier ContexteMetier, bool Reload = false);
 
         /// <summary>The key of the record, once saved.</summary>
-        public abstract object GetReference();
+        public virtual object GetReference() { return null; }
     }
 
     public enum TypeArrondi { Aucun, Proche, Inferieur, Superieur }

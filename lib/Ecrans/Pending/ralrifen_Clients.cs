@@ -6,6 +6,8 @@ using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
 using RepClient;
+using RepCommon;
+using RepGestionBase;
 using RepMetier;
 
 namespace ralrifen_Clients
@@ -13,7 +15,7 @@ namespace ralrifen_Clients
     public enum TypeCarte
     {
         [Description("Carte de remise")] Remise,
-        [Description("Carte de fidélité (passages, articles, montant)")] Fidelite,
+        [Description("Carte de fidélité")] Fidelite,
         [Description("Carte à points")] Point,
         [Description("Carte QCODE")] QCODE
     }
@@ -52,15 +54,6 @@ namespace ralrifen_Clients
         [Description("Pourcentage")] Pourcentage,
         [Description("Pourcentage sur la ligne")] PourcentageLigne,
         [Description("Pourcentage sur l'article")] PourcentageArticle
-    }
-
-    public enum TypeSelecteur
-    {
-        [Description("Article offert")] Ok,
-        [Description("Bon de remise")] Remise,
-        [Description("Pourcentage")] Pourcentage,
-        [Description("Montant")] MontantMonnaie,
-        [Description("Cellule éditable")] CelluleEditable
     }
 
     /// <summary>Options of a card type, common to every kind; saved as XML in typecarte.options.</summary>
@@ -173,21 +166,25 @@ namespace ralrifen_Clients
         {
         }
 
+        static Dictionary<string, object> P(params object[] NomsValeurs)
+        {
+            var d = new Dictionary<string, object>();
+            for (int i = 0; i < NomsValeurs.Length; i += 2) d[(string)NomsValeurs[i]] = NomsValeurs[i + 1];
+            return d;
+        }
+
         public static MetierTypeCarteClient LoadFromTypeCarteClient(ContexteMetier ContexteMetier, string NoTypeCarte, TemplateObjet.Traitment Traitment)
         {
             var m = new MetierTypeCarteClient(ContexteMetier);
             m._NoTypeCarte = int.Parse(NoTypeCarte);
-            using (var r = ContexteMetier.Commande("SELECT libelle, formatdef_uid, options FROM typecarte WHERE no_typecarte = @p0", m._NoTypeCarte).ExecuteReader())
-            {
-                if (!r.Read()) throw new InvalidOperationException("typecarte " + NoTypeCarte + " introuvable");
-                m._Libelle = r.GetString(0);
-                m._FormatDefUID = r.GetString(1);
-                m._Option = (TOptionCarte)_Serializer.Deserialize(new StringReader(r.GetString(2)));
-            }
-            using (var r = ContexteMetier.Commande("SELECT no_magasin FROM typecarte_magasin WHERE no_typecarte = @p0 ORDER BY no_magasin", m._NoTypeCarte).ExecuteReader())
-                while (r.Read()) m._Magasins.Add(r.GetInt32(0));
-            using (var r = ContexteMetier.Commande("SELECT type, donnee, paramselecteur FROM typecarte_selecteur WHERE no_typecarte = @p0 ORDER BY rang", m._NoTypeCarte).ExecuteReader())
-                while (r.Read()) m._Selecteurs.Add(new Selecteur { Type = (TypeSelecteur)r.GetInt32(0), Donnee = r.GetDecimal(1), ParamSelecteur = r.GetString(2) });
+            var no = P("no", m._NoTypeCarte);
+            var r = ContexteMetier.SqlQueryRows("SELECT libelle, formatdef_uid, options FROM typecarte WHERE no_typecarte = @no", no).Single();
+            m._Libelle = (string)r["libelle"];
+            m._FormatDefUID = (string)r["formatdef_uid"];
+            m._Option = (TOptionCarte)_Serializer.Deserialize(new StringReader((string)r["options"]));
+            m._Magasins = ContexteMetier.SqlQueryRows("SELECT no_magasin FROM typecarte_magasin WHERE no_typecarte = @no ORDER BY no_magasin", no).Select(l => (int)l["no_magasin"]).ToList();
+            m._Selecteurs = ContexteMetier.SqlQueryRows("SELECT type, donnee, paramselecteur FROM typecarte_selecteur WHERE no_typecarte = @no ORDER BY rang", no)
+                .Select(l => new Selecteur { Type = (TypeSelecteur)(int)l["type"], Donnee = (decimal)l["donnee"], ParamSelecteur = (string)l["paramselecteur"] }).ToList();
             return m;
         }
 
@@ -243,24 +240,34 @@ namespace ralrifen_Clients
             return e;
         }
 
-        protected override void Ecrire(ContexteMetier ctx)
+        /// <summary>Writes the card type, then its stores and selectors anew, in one transaction.</summary>
+        public override void Sauvegarde(ContexteMetier ctx, bool Reload = false)
         {
             var xml = new StringWriter();
             using (var w = System.Xml.XmlWriter.Create(xml, new System.Xml.XmlWriterSettings { OmitXmlDeclaration = true, Indent = true }))
                 _Serializer.Serialize(w, _Option);
-            if (_NoTypeCarte == 0)
-                _NoTypeCarte = (int)ctx.Commande("INSERT INTO typecarte (libelle, action_carte, formatdef_uid, options) VALUES (@p0, @p1, @p2, @p3) RETURNING no_typecarte",
-                    _Libelle, (int)_Option.ActionCarte, _FormatDefUID, xml.ToString()).ExecuteScalar();
-            else
-                ctx.Commande("UPDATE typecarte SET libelle = @p1, action_carte = @p2, formatdef_uid = @p3, options = @p4 WHERE no_typecarte = @p0",
-                    _NoTypeCarte, _Libelle, (int)_Option.ActionCarte, _FormatDefUID, xml.ToString()).ExecuteNonQuery();
-            ctx.Commande("DELETE FROM typecarte_magasin WHERE no_typecarte = @p0", _NoTypeCarte).ExecuteNonQuery();
-            foreach (int mag in _Magasins)
-                ctx.Commande("INSERT INTO typecarte_magasin (no_typecarte, no_magasin) VALUES (@p0, @p1)", _NoTypeCarte, mag).ExecuteNonQuery();
-            ctx.Commande("DELETE FROM typecarte_selecteur WHERE no_typecarte = @p0", _NoTypeCarte).ExecuteNonQuery();
-            for (int i = 0; i < _Selecteurs.Count; i++)
-                ctx.Commande("INSERT INTO typecarte_selecteur (no_typecarte, rang, type, donnee, paramselecteur) VALUES (@p0, @p1, @p2, @p3, @p4)",
-                    _NoTypeCarte, i + 1, (int)_Selecteurs[i].Type, _Selecteurs[i].Donnee, _Selecteurs[i].ParamSelecteur ?? "").ExecuteNonQuery();
+            var v = P("no", _NoTypeCarte, "libelle", _Libelle, "action", (int)_Option.ActionCarte, "uid", _FormatDefUID, "options", xml.ToString());
+            ctx.Transaction(true);
+            try
+            {
+                if (_NoTypeCarte == 0)
+                    _NoTypeCarte = (int)ctx.Execute("INSERT INTO typecarte (libelle, action_carte, formatdef_uid, options) VALUES (@libelle, @action, @uid, @options) RETURNING no_typecarte", v);
+                else
+                    ctx.Execute("UPDATE typecarte SET libelle = @libelle, action_carte = @action, formatdef_uid = @uid, options = @options WHERE no_typecarte = @no", v);
+                ctx.Execute("DELETE FROM typecarte_magasin WHERE no_typecarte = @no", P("no", _NoTypeCarte));
+                foreach (int mag in _Magasins)
+                    ctx.Execute("INSERT INTO typecarte_magasin (no_typecarte, no_magasin) VALUES (@no, @mag)", P("no", _NoTypeCarte, "mag", mag));
+                ctx.Execute("DELETE FROM typecarte_selecteur WHERE no_typecarte = @no", P("no", _NoTypeCarte));
+                for (int i = 0; i < _Selecteurs.Count; i++)
+                    ctx.Execute("INSERT INTO typecarte_selecteur (no_typecarte, rang, type, donnee, paramselecteur) VALUES (@no, @rang, @type, @donnee, @param)",
+                        P("no", _NoTypeCarte, "rang", i + 1, "type", (int)_Selecteurs[i].Type, "donnee", _Selecteurs[i].Donnee, "param", _Selecteurs[i].ParamSelecteur ?? ""));
+                ctx.Commit();
+            }
+            catch
+            {
+                ctx.RollBack();
+                throw;
+            }
         }
     }
 }

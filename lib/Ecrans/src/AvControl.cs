@@ -49,8 +49,8 @@ namespace AvControl
             if (_Genere) return;
             _Genere = true;
             using (var ctx = new ContexteFrontEnd(null))
-            using (var r = ctx.Commande("SELECT no_magasin, libelle FROM magasin ORDER BY no_magasin").ExecuteReader())
-                while (r.Read()) _Liste.Items.Add(new Magasin { No = r.GetInt32(0), Libelle = r.GetString(1) });
+                foreach (var r in ctx.SqlQueryRows("SELECT no_magasin, libelle FROM magasin ORDER BY no_magasin"))
+                    _Liste.Items.Add(new Magasin { No = (int)r["no_magasin"], Libelle = (string)r["libelle"] });
             BrowseGenerated?.Invoke(this, EventArgs.Empty);
         }
 
@@ -112,8 +112,8 @@ namespace AvControl
             _Charge = true;
             _Choix.Items.Add(new Format { UID = "", Libelle = LoadPack.Translate("(format par défaut)") });
             using (var ctx = new ContexteFrontEnd(null))
-            using (var r = ctx.Commande("SELECT uid, libelle FROM customreport ORDER BY libelle").ExecuteReader())
-                while (r.Read()) _Choix.Items.Add(new Format { UID = r.GetString(0), Libelle = r.GetString(1) });
+                foreach (var r in ctx.SqlQueryRows("SELECT uid, libelle FROM customreport ORDER BY libelle"))
+                    _Choix.Items.Add(new Format { UID = (string)r["uid"], Libelle = (string)r["libelle"] });
             SelectedUID = _SelectedUID;
         }
 

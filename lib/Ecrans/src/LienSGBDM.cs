@@ -1,5 +1,5 @@
 using RepGestionSQL;
-using RepMetier;
+using RepGestionBase;
 using TemplateObjet;
 using VegaControl;
 
@@ -18,7 +18,7 @@ namespace LienSGBDM
         public Traitment Traitment { get; }
 
         public ContexteFrontEnd(Traitment Traitment)
-            : base(Traitment is SQLDirectReader r && r.Connexions != null ? r.Connexions : SGBDM.ListeConnexions)
+            : base((Traitment is SQLDirectReader r && r.Connexions != null ? r.Connexions : SGBDM.ListeConnexions).ConnectionString, Parametre.CurrentUser.Params)
         {
             this.Traitment = Traitment;
         }

@@ -4,6 +4,7 @@ using AvForm.VirtualForms;
 using LienSGBDM;
 using RepGestionSQL;
 using RepMetier;
+using RepGestionBase;
 
 namespace TemplateRecord
 {

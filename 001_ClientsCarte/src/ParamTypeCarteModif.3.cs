@@ -346,7 +346,7 @@ namespace Clients.Carte
       }
     /// <summary>
     /// Point version of the previous handler. It checks the threshold list only: the amount and
-    /// percentage rewards are rows of their own, not one a tier.
+    /// percentage rewards are rows of their own, not one per tier.
     /// </summary>
     void vPointPaliers_DataChanged(object sender, EventArgs e)
       {

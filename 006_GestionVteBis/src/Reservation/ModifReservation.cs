@@ -22,12 +22,13 @@ using RepGestionSQL;
 using TemplateObjet.API;
 using AvSaisie.Lieur;
 using AvTextBox;
-using piu_GestionStock;
-using piu_GestionStock.QueVeuxTu;
+using ralrifen_GestionStock;
+using ralrifen_GestionStock.QueVeuxTu;
 using TemplateRecord;
 using Parametre;
 using piu_iCatalog.GestionCdes;
 using logger;
+using Traitment = DesignProgress.Traitment;
 
 namespace GestionVteBis.Reservation
 {
@@ -136,7 +137,7 @@ namespace GestionVteBis.Reservation
         /// Reader[0] holds the price and Reader[1] the currency code. A missing currency or a zero
         /// price displays as an empty cell.
         /// </summary>
-        private string _AfficherPv(ParamsControl.IParamsValues UserParams, IDonneeTransform IDonneeTransform, object[] Reader)
+        private string _AfficherPv(TemplateObjet.ParamsControl.IParamsValues UserParams, IDonneeTransform IDonneeTransform, object[] Reader)
         {
             int nbDecimal = Parametre.CurrentUser.Params.LocalComportement.TailleDecimal;
             decimal Value = Convert.ToDecimal(Reader[0]);
@@ -390,7 +391,7 @@ namespace GestionVteBis.Reservation
 
         private void controlCode1_EvRechercheTerminee(object sender, EventArgsSelect e)
         {
-            RetourArticle ra = (QueVeuxTu.RetourArticle)e.Parametre;
+            RetourArticle ra = (RetourArticle)e.Parametre;
 
             try
             {
@@ -490,14 +491,14 @@ namespace GestionVteBis.Reservation
                             decimal pvu_affiche = pvu;
                             decimal pvub = SqlDataResult.DataReader.GetDecimal(SqlDataResult.DataReader.GetOrdinal("pvs"));
                             decimal pvup = SqlDataResult.DataReader.GetDecimal(SqlDataResult.DataReader.GetOrdinal("pvp"));
-                            StatutVte etat = StatutVte.Prix_Base;
+                            StatutVte etat = StatutVte.Normal;
                             // A value of 0 from returnsolde means no sale or promotion applies. A
                             // sale price takes priority over a promotion, and the base price pva
                             // stays as the normal price.
                             if (pvub != 0)
                             {
                                 pvu_affiche = pvub;
-                                etat = StatutVte.Soldé;
+                                etat = StatutVte.Solde;
                             }
                             else if (pvup != 0)
                             {
@@ -962,7 +963,7 @@ namespace GestionVteBis.Reservation
             this.bQte.MargeColumn = new System.Drawing.Rectangle(0, 0, 0, 0);
             this.bQte.SFont = new System.Drawing.Font("Microsoft Sans Serif", 8.25F);
             this.bQte.Text = "Quantité";
-            this.bQte.TypeSaisie = 2;
+            this.bQte.TypeSaisie = (Listes.BColumnHeader.TypeSaisieX)2;
             this.bQte.Width = 60;
             // 
             // bPv
@@ -977,7 +978,7 @@ namespace GestionVteBis.Reservation
             this.bPv.MargeColumn = new System.Drawing.Rectangle(0, 0, 0, 0);
             this.bPv.SFont = new System.Drawing.Font("Microsoft Sans Serif", 8.25F);
             this.bPv.Text = "Prix de ventes";
-            this.bPv.TypeSaisie = 1;
+            this.bPv.TypeSaisie = (Listes.BColumnHeader.TypeSaisieX)1;
             this.bPv.Width = 60;
             // 
             // bPvt
@@ -1007,7 +1008,7 @@ namespace GestionVteBis.Reservation
             this.bDate.MargeColumn = new System.Drawing.Rectangle(0, 0, 0, 0);
             this.bDate.SFont = new System.Drawing.Font("Microsoft Sans Serif", 8.25F);
             this.bDate.Text = "Date prévisionnelle";
-            this.bDate.TypeSaisie = 3;
+            this.bDate.TypeSaisie = (Listes.BColumnHeader.TypeSaisieX)3;
             this.bDate.Width = 60;
             // 
             // bRFS
@@ -1138,7 +1139,7 @@ namespace GestionVteBis.Reservation
             this.controlCode1.TextInterieur = "Rechercher par codes...";
             this.vToolTip.SetToolTip(this.controlCode1, "");
             this.controlCode1.TypeRecherche = LectureCodeBarres.TypeRecherche.AvecCodeLibre;
-            this.controlCode1.EvRechercheTerminee += new System.EventHandler<piu_GestionStock.EventArgsSelect>(this.controlCode1_EvRechercheTerminee);
+            this.controlCode1.EvRechercheTerminee += new System.EventHandler<ralrifen_GestionStock.EventArgsSelect>(this.controlCode1_EvRechercheTerminee);
             // 
             // fileCode
             // 
@@ -1249,7 +1250,7 @@ namespace GestionVteBis.Reservation
             this.avTypeCde.DrawMode = System.Windows.Forms.DrawMode.OwnerDrawFixed;
             this.avTypeCde.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.avTypeCde.DropDownWidth = 126;
-            this.avTypeCde.Enumeration = "RepCommon.TypeCdeClient, RepCommon";
+            this.avTypeCde.Enumeration = "RepCommon.TypeCdeClient, Ecrans";
             this.avTypeCde.ForeColor_ligne1 = System.Drawing.SystemColors.WindowText;
             this.avTypeCde.ForeColor_ligne2 = System.Drawing.SystemColors.WindowText;
             this.avTypeCde.FormattingEnabled = true;

@@ -15,11 +15,10 @@ using LoadResources;
 using InfosReaders;
 using RepMetier;
 using RepCommon;
-using piu_GestionStock.Metier.Mouvement;
+using ralrifen_GestionStock.Metier.Mouvement;
 using RepGestionBase;
 using DesignProgress;
 using TemplateObjet.API;
-using Parametre.Users;
 using LienSGBDM.Impressions;
 using ImpressionDirect.ParamIDirect;
 using Parametre;
@@ -28,6 +27,7 @@ using LienSGBDM;
 using RepGestionSQL;
 using CustomReports;
 using VegaControl.Templates;
+using Traitment = DesignProgress.Traitment;
 
 namespace GestionVteBis.Reservation
 {
@@ -185,9 +185,9 @@ namespace GestionVteBis.Reservation
 
                 me.SetAllLibelle(petitLibelle);
 
-                foreach (piu_GestionStock.Metier.Mouvement.MetierEntrer.Ligne ll in me.AddLigne(ContexteMetier, null, Convert.ToInt64(currentState.Detail.LigneCdeClient.Produit.NoCritmod), null, true))
+                foreach (ralrifen_GestionStock.Metier.Mouvement.MetierEntrer.Ligne ll in me.AddLigne(ContexteMetier, null, Convert.ToInt64(currentState.Detail.LigneCdeClient.Produit.NoCritmod), null, true))
                 {
-                    piu_GestionStock.Metier.Mouvement.MetierEntrer.Detail msd = ll.AddDetail(ContexteMetier, null, Convert.ToInt64(currentState.Detail.Taille.NoLibTaille), null, null, null, null);
+                    ralrifen_GestionStock.Metier.Mouvement.MetierEntrer.Detail msd = ll.AddDetail(ContexteMetier, null, Convert.ToInt64(currentState.Detail.Taille.NoLibTaille), null, null, null, null);
                     if (reason == ResaCheckListArtControl.Choix.PlusDeStockReel)
                     {
                         // For a real stock-out the whole computed quantity is removed, not only
@@ -364,8 +364,8 @@ namespace GestionVteBis.Reservation
         private void vButtonBonResa_Click(object sender, EventArgs e)
         {
             Dictionary<TypeCdeClient, List<String>> nosByType = new Dictionary<TypeCdeClient, List<string>>();
-            nosByType.Add(TypeCdeClient.TYPE_RESERVATION, new List<string>());
-            nosByType[TypeCdeClient.TYPE_RESERVATION].Add(this._Cde.NoCde);
+            nosByType.Add(TypeCdeClient.Reservation, new List<string>());
+            nosByType[TypeCdeClient.Reservation].Add(this._Cde.NoCde);
 
             CustomReportFormater liasse = null;
 

@@ -4,5 +4,7 @@ namespace RepClient
     public class RepStream
     {
         public IOLicence.IOLicence CurrentLicence { get; set; }
+        /// <summary>The service the program is connected to (its store).</summary>
+        public ServiceInfos CurrentService { get; set; } = new ServiceInfos();
     }
 }

@@ -16,7 +16,7 @@ namespace RepCommon
     }
 
     /// <summary>How a list column writes its values.</summary>
-    public enum ColumnCasing { Normal, Humanized, LowerHumanized, Disable, Entier, Decimal, NumPositive, IntPositive }
+    public enum ColumnCasing { Normal, Humanized, LowerHumanized, Disable, Entier, Decimal, NumPositive, IntPositive, Metrique, PvTtc, TypeDate }
 
     /// <summary>Turns stored values into shown ones (unused by the screens here: passed as null).</summary>
     public interface IDonneeTransform { }
@@ -34,6 +34,13 @@ namespace RepCommon
                 var d = f == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(f, typeof(DescriptionAttribute));
                 return LoadResources.LoadPack.Translate(d != null ? d.Description : nom);
             }
+        }
+
+        /// <summary>A quantity cell {quantity, quantity as shown}: the text shown.</summary>
+        public static string PSaisieMetrique(IParamsValues UserParams, IDonneeTransform IDonneeTransform, object[] Reader)
+        {
+            if (Reader.Length == 0 || Reader[0] == null) return "";
+            return Reader.Length > 1 && Reader[1] != null ? Convert.ToString(Reader[1]) : Convert.ToString(Reader[0]);
         }
     }
 }

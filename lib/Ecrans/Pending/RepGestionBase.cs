@@ -61,5 +61,20 @@ namespace RepGestionBase
         {
             _Connexion?.Dispose();
         }
+
+        /// <summary>The work this context serves, and the connections it was opened on.</summary>
+        public virtual TemplateObjet.Traitment ProgressTraitment { get { return null; } }
+        public virtual RepGestionSQL.ListeConnexions Pool { get { return null; } }
+
+        /// <summary>Runs the query and hands each row to Lecture.</summary>
+        public void SQLReader(string sql, Action<SQLReaderResult> Lecture)
+        {
+            using (var cmd = Commande(sql, null))
+            using (var rd = cmd.ExecuteReader())
+            {
+                var r = new SQLReaderResult(rd);
+                while (r.DataReader.Read()) Lecture(r);
+            }
+        }
     }
 }

@@ -50,6 +50,12 @@ namespace AvForm
             Parent?.Controls.Remove(this);
             Dispose();
         }
+
+        /// <summary>Marks the control with an error that carries its own message.</summary>
+        public VCtrlHotSpot(Control Cible, TemplateObjet.API.UEG_Error Erreur) : this(Cible, Erreur.Code)
+        {
+            Text = Erreur.Message;
+        }
     }
 
     /// <summary>A window holding a record, as its owner reads it back once closed.</summary>

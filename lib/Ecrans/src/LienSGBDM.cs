@@ -10,6 +10,21 @@ namespace LienSGBDM
     {
         public static ListeConnexions ListeConnexions;
         public static RepClient.RepStream Replicateur;
+
+        /// <summary>The stores of the database.</summary>
+        public static Magasins Magasins = new Magasins();
+
+        /// <summary>Runs Travail on the database (in one business context), then Fin when it went through.</summary>
+        public static void Action(System.Windows.Forms.Control Owner, System.Action<ContexteFrontEnd> Travail, System.Action<DesignProgress.Traitment> Fin)
+        {
+            new DesignProgress.Traitment().OnDo((t, s) =>
+            {
+                using (var ctx = new ContexteFrontEnd(t)) Travail(ctx);
+            }).OnEnd((DesignProgress.Traitment t, System.Exception e, ref bool traitee) =>
+            {
+                if (e == null) Fin?.Invoke(t);
+            }).BeginExecute(Owner);
+        }
     }
 
     /// <summary>Business context of a window's work: the program's database connections.</summary>
@@ -22,6 +37,9 @@ namespace LienSGBDM
         {
             this.Traitment = Traitment;
         }
+
+        public override TemplateObjet.Traitment ProgressTraitment { get { return Traitment; } }
+        public override ListeConnexions Pool { get { return Traitment is SQLDirectReader r && r.Connexions != null ? r.Connexions : SGBDM.ListeConnexions; } }
     }
 }
 
@@ -31,5 +49,6 @@ namespace LienSGBDM.UIs
     public class SchemaTextBox : VTextBox
     {
         public string Champs { get; set; }
+        public FileSchema FileSchema { get; set; }
     }
 }

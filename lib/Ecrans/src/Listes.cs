@@ -36,6 +36,9 @@ namespace Listes
     {
         public object donnee;
         public BListViewSubItem(object donnee) { this.donnee = donnee; }
+        /// <summary>Index of the cell's look in the list's StyleCase (0: plain).</summary>
+        public int Apparence;
+        public object Donnees { get { return donnee; } set { donnee = value; } }
     }
 
     public class BListViewItem
@@ -48,6 +51,8 @@ namespace Listes
         {
             data = Valeurs.Select(v => new BListViewSubItem(v)).ToArray();
         }
+
+        public BListViewItem(string Texte) : this(new object[] { Texte }) { }
     }
 
     public class BColumnHeader : Component
@@ -81,6 +86,7 @@ namespace Listes
             if (v == null) return "";
             switch (FormatChamp)
             {
+                case ColumnCasing.TypeDate: return v is DateTime dt ? dt.ToShortDateString() : Convert.ToString(v);
                 case ColumnCasing.Entier:
                 case ColumnCasing.IntPositive: return Convert.ToDecimal(v).ToString("N0");
                 case ColumnCasing.Decimal:
@@ -89,6 +95,12 @@ namespace Listes
                 default: return Convert.ToString(v);
             }
         }
+
+        /// <summary>The column is summed in the list's total row.</summary>
+        public bool AutoTotal { get; set; }
+        public int Index { get { return ListView == null ? -1 : ListView.Columns.IndexOf(this); } }
+        /// <summary>Tip of the column's title.</summary>
+        public string InfoToolTip { get; set; }
     }
 
     public class BColumnHeaderCollection : Collection<BColumnHeader>
@@ -160,7 +172,7 @@ namespace Listes
         public int Selected
         {
             get { return _Selected; }
-            set { _Selected = value; Invalidate(); }
+            set { _Selected = value; Invalidate(); SelectedIndexChanged?.Invoke(this, EventArgs.Empty); }
         }
 
         public bool SelectValide() { return _Selected >= 0 && _Selected < Items.Count; }
@@ -180,6 +192,7 @@ namespace Listes
         {
             var d = Items[Ligne].data;
             if (Colonne >= d.Length && Columns[Colonne].procStyle == null) return "";
+            if (Colonne < d.Length && d[Colonne].donnee is object[] valeurs) return Columns[Colonne].Formate(valeurs);
             return Columns[Colonne].Formate(d.Skip(Colonne).Select(s => s.donnee).ToArray());
         }
 
@@ -218,6 +231,7 @@ namespace Listes
                         var align = col.ColAlign == ContentAlignment.MiddleRight ? TextFormatFlags.Right : TextFormatFlags.Left;
                         Color texte = !Enabled ? ColorDisable : (l % 2 == 0 ? ForeColor_ligne1 : ForeColor_ligne2);
                         TextRenderer.DrawText(g, TexteCase(l, c), col.ColFont ?? Font, r, texte, TextFormatFlags.VerticalCenter | align);
+                        DessineStyle(g, l, c, r);
                     }
                     if (sel && Columns.Count > 0)
                         using (var p = new Pen(ColorSelectContour)) g.DrawRectangle(p, new Rectangle(0, Case(l, 0).Top, Columns.Sum(c => c.Width) - 1, Tailleligne - 1));
@@ -316,7 +330,11 @@ namespace Listes
                     for (int i = 0; i < d.Length; i++) if (d[i] == null) d[i] = new BListViewSubItem(null);
                     Items[_EditLigne].data = d;
                 }
+                object avant = d[_EditColonne].donnee;
                 d[_EditColonne].donnee = v;
+                var ev = new EventArgsEdit { Column = Columns[_EditColonne], ControlSaisie = saisie };
+                ValideChampSaisie?.Invoke(this, ev);
+                if (!ev.Valide) d[_EditColonne].donnee = avant;
             }
             AnnuleSaisie();
         }
@@ -334,6 +352,24 @@ namespace Listes
         }
 
         public bool EnSaisie { get { return _Editeur != null; } }
+
+        public delegate void PEdit(object sender, EventArgsEdit e);
+
+        public event EventHandler SelectedIndexChanged;
+        /// <summary>A cell was typed in (its new value is in place; Valide = false puts the old one back).</summary>
+        public event PEdit ValideChampSaisie;
+
+        public bool FenetrePop { get; set; }
+        public List<BStyle> StyleCase { get; } = new List<BStyle>();
+
+        /// <summary>Draws the IconPack image of the cell's style at the left of the cell.</summary>
+        private void DessineStyle(Graphics g, int Ligne, int Colonne, Rectangle r)
+        {
+            var d = Items[Ligne].data;
+            if (Colonne >= d.Length || d[Colonne].Apparence <= 0 || d[Colonne].Apparence >= StyleCase.Count) return;
+            var img = string.IsNullOrEmpty(StyleCase[d[Colonne].Apparence].IconPackImg) ? null : LoadPack.GetImage(StyleCase[d[Colonne].Apparence].IconPackImg);
+            if (img != null) g.DrawImage(img, new Rectangle(r.Right - r.Height, r.Top + 1, r.Height - 2, r.Height - 2));
+        }
     }
 
     /// <summary>

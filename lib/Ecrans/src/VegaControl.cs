@@ -11,6 +11,10 @@ namespace VegaControl
     {
         /// <summary>Keeps the colours set here instead of the theme's.</summary>
         public bool ColorFix { get; set; }
+
+        public VLabel() { }
+        /// <summary>A label whose text is not a translation key (Reference "NoRef").</summary>
+        public VLabel(string Reference) { }
     }
 
     public class VCheckBox : CheckBox
@@ -169,12 +173,17 @@ namespace VegaControl
             base.OnSelectedIndexChanged(e);
             DataChanged?.Invoke(this, e);
         }
+
+        public void Filter(params object[] Valeurs)
+        {
+            Filter((System.Collections.IEnumerable)Valeurs);
+        }
     }
 }
 
 namespace VegaControl.Templates
 {
-    public enum VButtonTemplateType { Create, Edit, Delete, Add }
+    public enum VButtonTemplateType { Create, Edit, Delete, Add, Annuler, Valider, Ok, Poubelle, Creer, Modifier }
 
     /// <summary>A button of one of the standard kinds (create, edit, delete, add): its text and size.</summary>
     public class VButtonTemplate : Button
@@ -189,8 +198,23 @@ namespace VegaControl.Templates
             set
             {
                 _Type = value;
-                Text = LoadPack.Translate(value == VButtonTemplateType.Create ? "Créer" : value == VButtonTemplateType.Edit ? "Modifier" : value == VButtonTemplateType.Delete ? "Supprimer" : "Ajouter");
+                Text = LoadPack.Translate(value == VButtonTemplateType.Create ? "Créer" : value == VButtonTemplateType.Edit ? "Modifier" : value == VButtonTemplateType.Delete ? "Supprimer" : value == VButtonTemplateType.Add ? "Ajouter" : Libelles[value]);
             }
         }
+
+        private static readonly System.Collections.Generic.Dictionary<VButtonTemplateType, string> Libelles = new System.Collections.Generic.Dictionary<VButtonTemplateType, string>
+        {
+            { VButtonTemplateType.Annuler, "Annuler" }, { VButtonTemplateType.Valider, "Valider" }, { VButtonTemplateType.Ok, "Ok" },
+            { VButtonTemplateType.Poubelle, "Supprimer" }, { VButtonTemplateType.Creer, "Créer" }, { VButtonTemplateType.Modifier, "Modifier" }
+        };
+
+        public int IconSize { get; set; } = 16;
+        public bool MultiLineLabel { get; set; }
+        public string ImageFromIconPack
+        {
+            get { return _Image; }
+            set { _Image = value; Image = string.IsNullOrEmpty(value) ? null : new Bitmap(LoadPack.GetImage(value) ?? new Bitmap(1, 1), 16, 16); }
+        }
+        private string _Image;
     }
 }

@@ -1,0 +1,15 @@
+// TEMPORARY (until lib/Socle lands on main): an error code with its own message (TemplateObjet.API).
+namespace TemplateObjet.API
+{
+    public class UEG_Error
+    {
+        public readonly int Code;
+        public readonly string Message;
+
+        public UEG_Error(int Code, string Message)
+        {
+            this.Code = Code;
+            this.Message = Message;
+        }
+    }
+}

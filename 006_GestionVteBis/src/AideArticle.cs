@@ -65,7 +65,7 @@ namespace GestionVteBis
             {
                 string monnaie = Convert.ToString(ctx.Execute("SELECT code FROM monnaies WHERE no_monnaies = @no", new Dictionary<string, object> { { "no", Convert.ToInt32(_NoMonnaie) } }) ?? "");
                 foreach (var r in ctx.SqlQueryRows("SELECT (SELECT min(co.code) FROM critcode AS cc JOIN code AS co ON (co.no_code = cc.no_code) WHERE cc.no_critmod = a.no_critmod AND cc.no_libtaille = a.no_libtaille) AS code, "
-                    + "m.code_modele, m.libelle, t.libelle AS taille, COALESCE(NULLIF(returnsolde(a.no_article, @date, true, false, false, true, ''), 0), a.pva) AS pv, a.stock - a.qrev AS stock, a.qrev, "
+                    + "m.code_modele, m.libelle, t.libelle AS taille, COALESCE(NULLIF(returnsolde(a.no_article, @date::date, true, false, false, true, ''), 0), a.pva) AS pv, a.stock - a.qrev AS stock, a.qrev, "
                     + "(SELECT SUM(b.stock) FROM article AS b WHERE b.no_critmod = a.no_critmod AND b.no_libtaille = a.no_libtaille)::integer AS tous "
                     + "FROM article AS a JOIN critmod AS c ON (c.no_critmod = a.no_critmod) JOIN modele AS m ON (m.no_modele = c.no_modele) LEFT JOIN libtaille AS t ON (t.no_libtaille = a.no_libtaille) "
                     + "WHERE a.no_magasin = @mag AND (m.code_modele ILIKE @texte OR m.libelle ILIKE @texte) ORDER BY m.code_modele, a.no_libtaille",

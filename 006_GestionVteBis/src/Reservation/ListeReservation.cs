@@ -81,13 +81,13 @@ namespace GestionVteBis.Reservation
             vListe.Selected = vListe.Items.Count > 0 ? 0 : -1;
         }
 
-        /// <summary>Opens an order (null: a new one) in its window; the list is read again once it is saved.</summary>
+        /// <summary>Opens an order (null: a new one) in its window over the list; the list is read again once it is saved.</summary>
         public ModifReservation Ouvre(string No)
         {
-            var f = new ModifReservation { Owner = this };
+            var f = new ModifReservation();
+            f.ApresParentReactive += (s, e) => { if (f.DialogResult == DialogResult.OK && !IsDisposed) Charge(); };
+            f.ShowOwned(this);
             f.Ouvrir(No);
-            f.FormClosed += (s, e) => { if (f.DialogResult == DialogResult.OK && !IsDisposed) Charge(); };
-            f.ShowDialog(this);
             return f;
         }
 

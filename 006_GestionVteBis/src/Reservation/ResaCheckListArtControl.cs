@@ -223,9 +223,9 @@ namespace GestionVteBis.Reservation
                          while (result.DataReader.Read())
                          {
                              string code = result.DataReader.GetString(0);
-                             // Codes are stored trimmed and upper-cased so they compare with the
+                             // Codes are stored trimmed, upper-cased and without leading zeros so they compare with the
                              // normalised scan text.
-                             if (code != null) _Codes.Add(code.ToUpper().Trim());
+                             if (code != null) _Codes.Add(code.ToUpper().Trim().TrimStart('0'));
                          }
                      }).Execute(prg);
 
@@ -333,8 +333,7 @@ namespace GestionVteBis.Reservation
         private void vTextBoxScanProduit_Validated(object sender, EventArgs e)
         {
             // Leading zeros are dropped, so "00123" becomes "123". A scan made only of zeros or
-            // blanks becomes empty and is ignored. Codes in _Codes are only trimmed and
-            // upper-cased, not stripped of zeros.
+            // blanks becomes empty and is ignored. Codes in _Codes are stripped the same way.
             string val = vTextBoxScanProduit.Text.Trim().TrimStart('0').ToUpper();
             if (val == "") return;
             // Writes back only when normalisation changed the text, to avoid resetting the caret

@@ -15,9 +15,10 @@ namespace DesignProgress
     public delegate void TraitmentCompleteHandler(Traitment Source, Exception Error, ref bool ExceptionHandled);
 
     /// <summary>
-    /// A piece of work of a window (reading, saving): TraitmentProc does the work, then
-    /// TraitmentComplete receives its error (null when it went through). BeginExecute runs both in
-    /// turn on the window's thread, under the wait cursor; an error no end handler took is shown.
+    /// A piece of work of a window (reading, saving): TraitmentProc does the work on a thread of
+    /// its own, then TraitmentComplete receives its error (null when it went through) on the
+    /// window's thread, once the caller of BeginExecute has gone on. The window shows the wait
+    /// cursor meanwhile; an error no end handler took is shown.
     /// </summary>
     public class Traitment : TemplateObjet.Traitment
     {
@@ -50,28 +51,35 @@ namespace DesignProgress
 
         public void BeginExecute(Control Owner)
         {
-            Exception erreur = null;
-            Cursor ancien = Cursor.Current;
-            Cursor.Current = Cursors.WaitCursor;
-            try
+            Form fenetre = Owner?.FindForm() ?? Owner as Form;
+            var retour = System.Threading.SynchronizationContext.Current;
+            if (fenetre != null) fenetre.UseWaitCursor = true;
+            Action<Exception> fin = erreur =>
             {
-                TraitmentProc?.Invoke(this, Stats);
-            }
-            catch (Exception ex)
+                if (fenetre != null) fenetre.UseWaitCursor = false;
+                bool traitee = erreur is OperationCanceledException;
+                TraitmentComplete?.Invoke(this, erreur, ref traitee);
+                if (erreur != null && !traitee)
+                {
+                    logger.ULog.AppLog.Error(erreur);
+                    MessageBox.Show(fenetre, erreur.Message, LoadPack.Translate("Erreur"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                }
+            };
+            Func<Exception> travail = () =>
             {
-                erreur = ex;
-            }
-            finally
+                try { TraitmentProc?.Invoke(this, Stats); return null; }
+                catch (Exception ex) { return ex; }
+            };
+            if (retour == null)
             {
-                Cursor.Current = ancien;
+                fin(travail());
+                return;
             }
-            bool traitee = erreur is OperationCanceledException;
-            TraitmentComplete?.Invoke(this, erreur, ref traitee);
-            if (erreur != null && !traitee)
+            new System.Threading.Thread(() =>
             {
-                logger.ULog.AppLog.Error(erreur);
-                MessageBox.Show(Owner?.FindForm(), erreur.Message, LoadPack.Translate("Erreur"), MessageBoxButtons.OK, MessageBoxIcon.Error);
-            }
+                Exception e = travail();
+                retour.Post(x => fin(e), null);
+            }) { IsBackground = true }.Start();
         }
     }
 }

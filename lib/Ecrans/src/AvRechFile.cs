@@ -48,15 +48,17 @@ namespace AvTextBox
             _Libelle.SetBounds(l + 28, 0, Math.Max(0, Width - l - 28), Height);
         }
 
-        /// <summary>The number of the record chosen, "" for none.</summary>
+        /// <summary>The number of the record chosen, "" for none; a new choice raises DataValidated.</summary>
         public string Choix
         {
             get { return _Choix; }
             set
             {
+                bool change = _Choix != (value ?? "");
                 _Choix = value ?? "";
                 _Saisie.Text = _Choix;
                 _Libelle.Text = _Choix == "" ? "" : (Cherche(_Choix, null).Select(r => r.Value).FirstOrDefault() ?? "");
+                if (change) DataValidated?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -92,13 +94,9 @@ namespace AvTextBox
         private void Valide(string Texte)
         {
             if (Texte == _Choix) return;
-            if (Texte == "") { Choix = ""; DataValidated?.Invoke(this, EventArgs.Empty); return; }
+            if (Texte == "") { Choix = ""; return; }
             var r = Texte.All(char.IsDigit) ? Cherche(Texte, null) : Cherche(null, Texte);
-            if (r.Count == 1)
-            {
-                Choix = r[0].Key;
-                DataValidated?.Invoke(this, EventArgs.Empty);
-            }
+            if (r.Count == 1) Choix = r[0].Key;
             else Choisir(Texte.All(char.IsDigit) ? "" : Texte);
         }
 
@@ -125,10 +123,7 @@ namespace AvTextBox
                 f.AcceptButton = ok;
                 remplir();
                 if (f.ShowDialog(FindForm()) == DialogResult.OK && liste.SelectedItem != null)
-                {
                     Choix = ((Element)liste.SelectedItem).No;
-                    DataValidated?.Invoke(this, EventArgs.Empty);
-                }
                 else _Saisie.Text = _Choix;
             }
         }

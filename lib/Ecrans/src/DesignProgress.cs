@@ -52,7 +52,7 @@ namespace DesignProgress
         public void BeginExecute(Control Owner)
         {
             Form fenetre = Owner?.FindForm() ?? Owner as Form;
-            var retour = System.Threading.SynchronizationContext.Current;
+            Control retour = Retour;
             if (fenetre != null) fenetre.UseWaitCursor = true;
             Action<Exception> fin = erreur =>
             {
@@ -70,16 +70,28 @@ namespace DesignProgress
                 try { TraitmentProc?.Invoke(this, Stats); return null; }
                 catch (Exception ex) { return ex; }
             };
-            if (retour == null)
-            {
-                fin(travail());
-                return;
-            }
             new System.Threading.Thread(() =>
             {
                 Exception e = travail();
-                retour.Post(x => fin(e), null);
+                retour.BeginInvoke(fin, e);
             }) { IsBackground = true }.Start();
+        }
+
+        [ThreadStatic] private static Control _Retour;
+
+        /// <summary>The control through which the end of the work comes back to the thread of the window that began it.</summary>
+        private static Control Retour
+        {
+            get
+            {
+                if (_Retour == null)
+                {
+                    _Retour = new Control();
+                    _Retour.CreateControl();
+                    IntPtr h = _Retour.Handle;
+                }
+                return _Retour;
+            }
         }
     }
 }

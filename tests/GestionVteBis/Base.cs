@@ -1,0 +1,150 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using LienSGBDM;
+using Npgsql;
+using Xunit;
+
+// The screens share static state (the database of SGBDM, the user's settings): the test classes run one after the other.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests.GestionVteBis
+{
+    /// <summary>A database of its own (gestvte_test, made once) with sql/*.sql and Donnees.sql; the user works at store 1.</summary>
+    public class BaseGestVte
+    {
+        public static readonly string Serveur = Environment.GetEnvironmentVariable("BACKOFFICE_PG") ?? "Host=127.0.0.1;Username=backoffice;Password=backoffice";
+        public static readonly string Impressions = Path.Combine(Path.GetTempPath(), "gestvte_test_impressions");
+
+        static bool _Prete;
+
+        public BaseGestVte()
+        {
+            Connecte();
+            if (_Prete) return;
+            _Prete = true;
+            NpgsqlConnection.ClearAllPools();
+            using (var c = new NpgsqlConnection(Serveur + ";Database=postgres"))
+            {
+                c.Open();
+                new NpgsqlCommand("DROP DATABASE IF EXISTS gestvte_test WITH (FORCE)", c).ExecuteNonQuery();
+                new NpgsqlCommand("CREATE DATABASE gestvte_test", c).ExecuteNonQuery();
+            }
+            string dir = new Uri(typeof(BaseGestVte).Assembly.CodeBase).LocalPath;
+            while (!File.Exists(Path.Combine(dir, "sql", "005_reservations.sql"))) dir = Path.GetDirectoryName(dir);
+            Connecte();
+            foreach (var f in Directory.GetFiles(Path.Combine(dir, "sql"), "*.sql").OrderBy(f => f)) Sql(File.ReadAllText(f));
+            Sql(File.ReadAllText(Path.Combine(dir, "tests", "GestionVteBis", "Donnees.sql")));
+            Environment.SetEnvironmentVariable("BACKOFFICE_IMPRESSIONS", Impressions);
+        }
+
+        public static void Connecte()
+        {
+            SGBDM.ListeConnexions = new RepGestionSQL.ListeConnexions(Serveur + ";Database=gestvte_test");
+            SGBDM.Replicateur = new RepClient.RepStream { CurrentLicence = new IOLicence.IOLicence() };
+            SGBDM.Replicateur.CurrentService.NoMagasin = "1";
+            var p = (TemplateObjet.ParamsControl.ParamsValues)Parametre.CurrentUser.Params;
+            p.No_Magasin = "1";
+            p.Username = "test";
+        }
+
+        public static object Sql(string SQL)
+        {
+            using (var c = SGBDM.ListeConnexions.Ouvrir())
+                return new NpgsqlCommand(SQL, c).ExecuteScalar();
+        }
+    }
+
+    /// <summary>Driving the windows: their private controls, waits while their work ends, answers to their messages.</summary>
+    public static class Ecran
+    {
+        public static T F<T>(object o, string nom)
+        {
+            for (var t = o.GetType(); t != null; t = t.BaseType)
+            {
+                var f = t.GetField(nom, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
+                if (f != null) return (T)f.GetValue(o);
+            }
+            throw new MissingFieldException(nom);
+        }
+
+        public static void Clic(object o, string nom) { F<Button>(o, nom).PerformClick(); }
+
+        /// <summary>Lets the windows run until Condition holds.</summary>
+        public static void Attendre(Func<bool> Condition)
+        {
+            var fin = DateTime.Now.AddSeconds(15);
+            while (!Condition())
+            {
+                if (DateTime.Now > fin) throw new TimeoutException();
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>Runs Ouvrir (a modal window) and Action on the first window shown that it takes (returns true for); a failing Action closes the modal windows and is rethrown.</summary>
+        public static void Pendant(Action Ouvrir, Func<Form, bool> Action)
+        {
+            bool fait = false;
+            Exception erreur = null;
+            using (var t = new Timer { Interval = 100 })
+            {
+                t.Tick += (s, e) =>
+                {
+                    if (fait) return;
+                    try
+                    {
+                        foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                            if (f.Visible && !Messages.Contains(f) && Action(f)) { fait = true; return; }
+                    }
+                    catch (Exception ex)
+                    {
+                        fait = true;
+                        erreur = ex;
+                        foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList()) f.Close();
+                    }
+                };
+                t.Start();
+                Ouvrir();
+            }
+            if (erreur != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(erreur).Throw();
+        }
+
+        static readonly HashSet<Form> Messages = new HashSet<Form>();
+
+        /// <summary>Answers the next messages shown, in turn, and gives back their titles.</summary>
+        public static List<string> Repondre(params DialogResult[] Reponses)
+        {
+            var textes = new List<string>();
+            var file = new Queue<DialogResult>(Reponses);
+            var t = new Timer { Interval = 100 };
+            t.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.GetType().FullName.Contains("MessageBox") && !Messages.Contains(f)).ToList())
+                {
+                    Messages.Add(f);
+                    textes.Add(f.Text);
+                    var r = file.Dequeue();
+                    var b = Tous(f).OfType<Button>().FirstOrDefault(x => x.DialogResult == r);
+                    if (b != null) b.PerformClick(); else { f.DialogResult = r; f.Close(); }
+                    if (file.Count == 0) t.Dispose();
+                }
+            };
+            t.Start();
+            return textes;
+        }
+
+        static IEnumerable<Control> Tous(Control c)
+        {
+            foreach (Control x in c.Controls) { yield return x; foreach (var y in Tous(x)) yield return y; }
+        }
+
+        public static List<AvForm.VCtrlHotSpot> Marques(Control c)
+        {
+            return Tous(c).OfType<AvForm.VCtrlHotSpot>().Where(h => !h.Closed).ToList();
+        }
+    }
+}

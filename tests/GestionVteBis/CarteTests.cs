@@ -1,0 +1,97 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using AvForm;
+using AvTextBox;
+using evroBex;
+using GestionVteBis.Cartepaiement;
+using ralrifen_Clients;
+using RepGestionBase;
+using Xunit;
+using static Tests.GestionVteBis.Ecran;
+
+namespace Tests.GestionVteBis
+{
+    /// <summary>The prepaid-card dialog as the sale of a card opens it (V1), and the rules it rests on.</summary>
+    public class CarteTests : IClassFixture<BaseGestVte>
+    {
+        public CarteTests() { BaseGestVte.Connecte(); }
+
+        [Fact]
+        public void V1_CardDetailsCheckedClientCreatedCodeAlreadyUsed()
+        {
+            var carte = new MetierCPCarte(new MetierCPParam());
+            var f = new AddInfoCarteNF525(carte, DateTime.Today);
+            DialogResult res = DialogResult.None;
+            Pendant(() => res = f.ShowDialog(), w =>
+            {
+                if (w != f) return false;
+                F<TextBox>(f, "schemaTextBox1").Text = "abc";
+                F<TextBox>(f, "schemaTextBox2").Text = "abd";
+                F<AvDate>(f, "avDate1").Date = DateTime.Today.AddDays(-1);
+                F<TextBox>(f, "vTextBox1").Text = "3760000000018";
+                Clic(f, "vOk");
+                var marques = Marques(f);
+                Assert.Equal(new[] { "avDate1", "schemaTextBox2", "vTextBox1", "vValeur" }, marques.Select(h => h.Cible.Name).OrderBy(n => n));
+                Assert.Equal("7", marques.Single(h => h.Cible.Name == "vTextBox1").Text);
+                marques.ForEach(h => h.Close());
+
+                F<TextBox>(f, "schemaTextBox2").Text = "abc";
+                F<AvDate>(f, "avDate1").Date = DateTime.Today;
+                F<NumericUpDown>(f, "vValeur").Value = 30;
+                F<TextBox>(f, "vTextBox1").Text = "3760000000017";
+                var refus = Repondre(DialogResult.OK);
+                Clic(f, "vOk");
+                Attendre(() => refus.Count == 1);
+                Assert.Equal("Attention", refus[0]);
+                Assert.True(f.Visible);
+
+                Clic(f, "vCreer");
+                var fen = Application.OpenForms.OfType<AvForm.VirtualForms.VirtualRecordForm>().Single();
+                F<TextBox>(fen.GetContain(), "vNom").Text = "Martin";
+                fen.BValider.PerformClick();
+                Assert.Equal("Martin", BaseGestVte.Sql("SELECT nom FROM membre WHERE no_membre = " + F<AvRechFile>(f, "avRechClient").Choix));
+                Assert.True(F<Button>(f, "vModifier").Enabled);
+
+                F<TextBox>(f, "vTextBox1").Text = "3760000000024";
+                Repondre(DialogResult.Yes);
+                Clic(f, "vOk");
+                return true;
+            });
+            Assert.Equal(DialogResult.OK, res);
+            Assert.Equal("3760000000024|abc|30|" + DateTime.Today.ToShortDateString(), string.Join("|", carte.GetCodeCode(), carte.GetCPCartePW(), carte.GetCPCarteValeur(), carte.GetCPCarteDateDepart().ToShortDateString()));
+            Assert.Equal(BaseGestVte.Sql("SELECT max(no_membre) FROM membre"), (int)carte.GetCPCarteNoMembre().Value);
+        }
+
+        [Theory]
+        [InlineData("3012345678902", true)]
+        [InlineData("3012345678903", false)]
+        [InlineData("12345678905", true)]
+        [InlineData("0012345678905", true)]
+        [InlineData("96385074", true)]
+        public void Ean13CheckDigitFromTheRight(string code, bool bon)
+        {
+            Assert.Equal(bon, Ean13.VerificationKey(code));
+            Assert.True(Ean13.Numeric(code));
+            Assert.False(Ean13.Numeric("30123A5678902"));
+        }
+
+        [Fact]
+        public void CodeAlreadyUsedOnAnotherCardActiveUntilItsEnd()
+        {
+            using (var ctx = new ContexteMetier(LienSGBDM.SGBDM.ListeConnexions.ConnectionString))
+            {
+                var active = MetierCPCarte.LoadFromCPCarte(ctx, "3760000000017");
+                var finie = MetierCPCarte.LoadFromCPCarte(ctx, "3760000000024");
+                Assert.True(active.IsActive(DateTime.Now));
+                Assert.False(active.IsActive(DateTime.Today.AddDays(-11)));
+                Assert.False(finie.IsActive(DateTime.Now));
+                Assert.False(active.IsCodeExsite(ctx));
+                var nouvelle = new MetierCPCarte(new MetierCPParam());
+                nouvelle.SetCodeCode("3760000000017");
+                Assert.True(nouvelle.IsCodeExsite(ctx));
+                Assert.Null(MetierCPCarte.LoadFromCPCarte(ctx, "0000000000000"));
+            }
+        }
+    }
+}

@@ -68,6 +68,11 @@ namespace RepClient
         private int _AnnouncePortBase = 1000;
         private int _AnnouncePortRange = 100;
 
+        /// <summary>
+        /// Réglage : adresses où partent demandes et annonces (127.0.0.1 et ::1 pour rester sur la boucle locale).
+        /// </summary>
+        public static IPAddress BroadcastIPv4 = IPAddress.Broadcast, BroadcastIPv6 = IPAddress.Parse("ff02::1");
+
 
         public NewAnnouncer(ULog Logs, string LookForAnnounce) {
             this.Logs = Logs;
@@ -163,6 +168,7 @@ namespace RepClient
                     try
                     {
                         Socket sock = new Socket (Family, SocketType.Dgram, ProtocolType.Udp);
+                        sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false); // Mono partage sinon le port entre annonceurs
 
                         switch (Family)
                         {
@@ -174,7 +180,7 @@ namespace RepClient
                                 sock.Bind(new IPEndPoint(IPAddress.IPv6Any, port));
                                 // Joins the link-local all-nodes group so IPv6 requests sent by
                                 // _Broadcast reach this socket.
-                                sock.SetSocketOption(SocketOptionLevel.IPv6, SocketOptionName.AddMembership, new IPv6MulticastOption(IPAddress.Parse("ff02::1")));
+                                if (BroadcastIPv6.IsIPv6Multicast) sock.SetSocketOption(SocketOptionLevel.IPv6, SocketOptionName.AddMembership, new IPv6MulticastOption(BroadcastIPv6));
                                 break;
 
                             default:
@@ -359,11 +365,11 @@ namespace RepClient
                 {
                     case AddressFamily.InterNetwork:
                         Soc.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
-                        Soc.SendTo(Msg, new IPEndPoint(IPAddress.Broadcast, Port));
+                        Soc.SendTo(Msg, new IPEndPoint(BroadcastIPv4, Port));
                         return;
 
                     case AddressFamily.InterNetworkV6:
-                        Soc.SendTo(Msg, new IPEndPoint(IPAddress.Parse("ff02::1"), Port));
+                        Soc.SendTo(Msg, new IPEndPoint(BroadcastIPv6, Port));
                         return;
 
                     default:

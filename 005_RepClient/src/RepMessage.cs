@@ -133,7 +133,7 @@ namespace RepClient
             }
         }
 
-        public RepMessage(VNWPacket[] Packets) {
+        public RepMessage(params VNWPacket[] Packets) {
             // An empty array is rejected because the response code is read from the last packet.
             if (Packets.Length < 1)
                 throw new ArgumentException();

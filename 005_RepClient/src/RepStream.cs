@@ -25,6 +25,7 @@ using RepCommon;
 using System.Collections.Concurrent;
 using System.Xml.Linq;
 using RepClient.Api;
+using RepClient.Exceptions;
 using Newtonsoft.Json.Linq;
 using NetworkLayer.Comm;
 using NetworkLayer.Utilitaires;
@@ -453,7 +454,7 @@ namespace RepClient
 		private IOLicence.Token _CurrentToken = null;
 		private LogsPipeline _LogsPipeline;
 		private WebAPI _WebAPI;
-		private ApiClientsManager _APIs = new ApiClientsManager(null);
+		private ApiClientsManager _APIs = new ApiClientsManager((Uri)null);
 		public RepStream()
 		{
 			// intercept server notices

@@ -88,7 +88,7 @@ namespace RepClient.Metrics
 
             try
             {
-                while (_Metrics.Count > 0)
+                while (_Metrics.Count > 0 || _CurrentMsgToSend != null)
                 {
                     if (_CurrentMsgToSend == null)
                     {

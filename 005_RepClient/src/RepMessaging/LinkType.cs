@@ -268,6 +268,8 @@ namespace RepClient.Constantes
 	[Flags]
 	public enum RepLinkStatus : int
 	{
+		// Le link est déconnecté
+		DisConnected = 0,
 		// Le link est en train de changer (se connecter, se déconnecter)
 		Changing = 1,
 		// Le link est connecté

@@ -23,7 +23,7 @@ namespace RepClient.Utilitaires
         /// <returns></returns>
         public static string DownloadLastPostgreSqlSetup(ProgressTraitment downloadTraitment, string OutPath)
         {
-            HttpClient.DownloadResult downloadResult = new HttpClient().Download(downloadTraitment, GetDownloadUrl(), OutPath, true, 10);
+            HttpClient.DownloadedFile downloadResult = new HttpClient().Download(downloadTraitment, GetDownloadUrl(), OutPath, true, 10);
             return downloadResult.Path;
         }
     }

@@ -1,0 +1,9 @@
+using System.Net;
+
+namespace TemplateObjet.API
+{
+	public class RestJsonApiResponseInfo
+	{
+		public WebHeaderCollection Headers;
+	}
+}

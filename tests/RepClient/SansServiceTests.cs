@@ -1,0 +1,113 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Threading;
+using IOLicence;
+using logger;
+using NetworkLayer.Utilitaires;
+using RepClient;
+using RepClient.Metrics;
+using RepClient.RepMessaging;
+using RepClient.Utilitaires;
+using Xunit;
+
+namespace Tests.RepClientTests
+{
+	/// <summary>Travaux de RepClient sans service : R6 découverte, R7 certificats, R8 prérequis, R9 métriques, XML.</summary>
+	public class SansServiceTests
+	{
+		// Certificat autosigné «CN=replicateur-test» fait pour ces tests (openssl req -x509).
+		const string CertificatTest = "-----BEGIN CERTIFICATE-----MIICFDCCAX2gAwIBAgIUUt80ytMpRtv9Wx4314FaGa3Ep9swDQYJKoZIhvcNAQELBQAwGzEZMBcGA1UEAwwQcmVwbGljYXRldXItdGVzdDAgFw0yNjEyMTgxMDM0MjhaGA8yMTI2MTEyNDEwMzQyOFowGzEZMBcGA1UEAwwQcmVwbGljYXRldXItdGVzdDCBnzANBgkqhkiG9w0BAQEFAAOBjQAwgYkCgYEA0zOeEJA3wpdaf62jMpIZJ1F8Qw/WUr5J/SecoVxufoAyEG+5wKyohm0SDnZw2b3ubT4j5pFp3pUBO9kG+57ZJlHIPpplqlH4XoWccsEuAanQ8xrYJVt9U7zk5XJco73OQcCfQ9+D5pdWWMvsHn0/0HI+XYXsR2FfSo8TxZbN+eECAwEAAaNTMFEwHQYDVR0OBBYEFGFHXh1ecTaf9DiQWVXu7C43ZpsNMB8GA1UdIwQYMBaAFGFHXh1ecTaf9DiQWVXu7C43ZpsNMA8GA1UdEwEB/wQFMAMBAf8wDQYJKoZIhvcNAQELBQADgYEAW2Ph0NK3FlEgsCeL4tDTSkTHKCiFR91+Lm5SJa65bicFdbHJY0nyHPYAsHzWluadavLYTwq54z9w+9heHnFkfAt+jbTF+i/71Z6wcPk/Yv8O7E9CZbzCvGEFNpSJFbp2LCPxIJDIewNU6sEEfLrkDWtWSRbNEF/pceW7ZK7R2Sg=-----END CERTIFICATE-----";
+
+		[Fact]
+		public void R6_UnAnnonceurRepondALAutreSurLaBoucleLocale()
+		{
+			NewAnnouncer.BroadcastIPv4 = IPAddress.Loopback;
+			NewAnnouncer.BroadcastIPv6 = IPAddress.IPv6Loopback;
+			var service = new NewAnnouncer(ULog.AppLog);
+			var config = new RepConfig { HostName = "mag-test", ListenAddress = "127.0.0.1", ListenPort = 3000, RemoteConfiguration = new RepRemoteConfig { RepAlias = "Magasin test" } };
+			service.AddService(IOLicence.IOLicence.CreateLicenceFromString("ID=L-42;Nom=Licence essai"), config);
+			service.Start();
+			var poste = new NewAnnouncer(ULog.AppLog);
+			var trouves = new BlockingCollection<Announce>();
+			poste.ServiceDiscovered += (s, a) => trouves.Add(a);
+			poste.Start();
+			try
+			{
+				poste.Call();
+				Announce annonce;
+				Assert.True(trouves.TryTake(out annonce, 5000));
+				Assert.Equal("Magasin test", annonce.ToString());
+				Assert.Equal("L-42", annonce.LicenceID);
+				Assert.Equal("127.0.0.1:3000", annonce.GetHostsList());
+			}
+			finally { poste.Stop(); service.Stop(); }
+		}
+
+		[Fact]
+		public void R7_UnCertificatValideEstRetrouveDansLeFichier()
+		{
+			string fichier = Path.GetTempFileName();
+			File.Delete(fichier);
+			RepStream.InstallCertificatesValidation(fichier);
+			var certificat = X509Utils.LoadFromPEM(CertificatTest);
+			Assert.False(RepStream.LookValidatedCertificate(certificat));
+			RepStream.ValidateCertificate(certificat);
+			RepStream.ValidateCertificate(certificat);
+			Assert.True(RepStream.LookValidatedCertificate(certificat));
+			Assert.Single(RepServerCerts.LoadFromXmlFile(fichier).Certificates);
+		}
+
+		[Fact]
+		public void R8_PrerequisEtVersionDuFramework()
+		{
+			RepStream.CheckPreRequisite(RepCommon.CSTProduct.LocalReplicator);
+			RepStream.CheckPreRequisite(RepCommon.CSTProduct.LocalDaemon);
+			// Sous Mono, le registre n'a pas la clé «NET Framework Setup\NDP».
+			Assert.Equal("ERROR#1", RepStream.GetFrameworkVersion());
+			Assert.False(RepStream.CheckNET4Framework());
+		}
+
+		[Fact]
+		public void R9_UnLotEnEchecEstRenvoyeSansNouvelleMetrique()
+		{
+			var lots = new BlockingCollection<string>();
+			int appels = 0;
+			var manager = new MetricsManager(null, (m, data, etag) =>
+			{
+				lots.Add(etag + ":" + string.Join(",", data.ConvertAll(d => d.Code + "=" + d.Value)));
+				if (Interlocked.Increment(ref appels) == 1) throw new IOException("collecteur injoignable");
+				return 60000;
+			}, 1);
+			manager.AddMandatory("ventes", 12);
+			manager.AddMandatory("caisses", 3);
+			manager.AddStats("optionnelle", 1);
+			string premier, second;
+			Assert.True(lots.TryTake(out premier, 5000));
+			Assert.True(lots.TryTake(out second, 5000));
+			Assert.Equal(premier, second);
+			Assert.EndsWith(":ventes=12,caisses=3", second);
+		}
+
+		[Fact]
+		public void LesEnregistrementsFontLAllerRetourEnXml()
+		{
+			var infos = RepServerInfos.LoadFromXML(new RepServerInfos { HostName = "srv", ListenPort = 3000, LicenceString = "ID=L-1", PEMCertificate = CertificatTest }.ToXml());
+			Assert.Equal(new object[] { "srv", 3000, "ID=L-1", CertificatTest }, new object[] { infos.HostName, infos.ListenPort, infos.LicenceString, infos.PEMCertificate });
+			var user = RepConnectedUser.LoadFromXML(new RepConnectedUser { Name = "caisse1", Rights = "1", BaseParams = "pgsql://u:p@127.0.0.1/bo", ProfilToken = TokenKind.Standard }.ToXml());
+			Assert.Equal(new object[] { "caisse1", "1", "pgsql://u:p@127.0.0.1/bo", TokenKind.Standard }, new object[] { user.Name, user.Rights, user.BaseParams, user.ProfilToken });
+			var etat = RepState.LoadFromXML(new RepState { IsPropagating = RepState.PropagateWay.Send, RepErrCount = 4, ServiceID = new RepState.IDReplicateur("h", 3000, 7) }.ToXml());
+			Assert.Equal(new object[] { RepState.PropagateWay.Send, 4, 7 }, new object[] { etat.IsPropagating, etat.RepErrCount, etat.ServiceID.NUR });
+			var annonce = Announce.LoadFromXML(new Announce { Hostname = "h", Port = 3000, Alias = "Mag", ServiceIPs = "127.0.0.1" }.ToXml());
+			Assert.Equal(new object[] { "h", 3000, "Mag", "127.0.0.1" }, new object[] { annonce.Hostname, annonce.Port, annonce.Alias, annonce.ServiceIPs });
+			var config = RepRemoteConfig.LoadFromXML(new RepRemoteConfig { RepAlias = "Mag", MaximumSlots = 9 }.ToXml());
+			Assert.Equal(new object[] { "Mag", 9 }, new object[] { config.RepAlias, config.MaximumSlots });
+			var certs = new RepServerCerts();
+			certs.Add("AAAA");
+			Assert.Equal(new[] { "AAAA" }, RepServerCerts.LoadFromXML(certs.ToXml()).Certificates);
+			Assert.Null(RepServerInfos.LoadFromXML("<Autre/>"));
+		}
+	}
+}

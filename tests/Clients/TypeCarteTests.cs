@@ -29,7 +29,9 @@ namespace Tests.Clients
             string dir = new Uri(typeof(BaseClients).Assembly.CodeBase).LocalPath;
             while (!File.Exists(Path.Combine(dir, "sql", "003_clients.sql"))) dir = Path.GetDirectoryName(dir);
             SGBDM.ListeConnexions = new RepGestionSQL.ListeConnexions(Serveur + ";Database=clients_test");
-            SGBDM.Replicateur = new RepClient.RepStream { CurrentLicence = new IOLicence.IOLicence() };
+            SGBDM.Replicateur = new RepClient.RepStream();
+            typeof(RepClient.RepStream).GetField("_CurrentLicence", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(SGBDM.Replicateur, IOLicence.IOLicence.CreateLicenceFromString("ID=L-0001;Nom=Magasin"));
             Sql(File.ReadAllText(Path.Combine(dir, "sql", "003_clients.sql")) + "INSERT INTO magasin VALUES (1, 'Paris'), (2, 'Lyon'), (3, 'Lille');");
         }
 

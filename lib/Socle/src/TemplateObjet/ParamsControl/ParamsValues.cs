@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+
+namespace TemplateObjet.ParamsControl
+{
+	/// <summary>Comportement local de l'utilisateur (nombre de décimales affichées...).</summary>
+	public class LocalComportement
+	{
+		public int TailleDecimal = 2;
+	}
+
+	/// <summary>Paramètres de l'utilisateur, valeurs texte par clé (« 1 » ou « true » pour vrai).</summary>
+	public class ParamsValues : IParamsValues
+	{
+		public readonly Dictionary<string, string> Valeurs = new Dictionary<string, string>();
+
+		public LocalComportement LocalComportement { get; } = new LocalComportement();
+
+		public bool GetBool(string Key)
+		{
+			string v;
+			return Valeurs.TryGetValue(Key, out v) && (v == "1" || v.ToLower() == "true");
+		}
+	}
+}

@@ -83,9 +83,9 @@ namespace RepClient
                         hc = _RepStream.WebAPI.GetHttpClient();
                         _HttpClient = hc;
                     }
-                    // If no client can be had, the loop keeps spinning while the queue is not
-                    // empty.
-                    if (hc != null)
+                    // If no client can be had, the lines stay queued for a later pass.
+                    if (hc == null)
+                        break;
                         try
                         {
                             HttpWebRequest postRequest = hc.GetWebRequest("/core/api/Logs.Propagate", null);

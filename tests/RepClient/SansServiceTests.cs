@@ -38,7 +38,8 @@ namespace Tests.RepClientTests
 			{
 				poste.Call();
 				Announce annonce;
-				Assert.True(trouves.TryTake(out annonce, 5000));
+				do Assert.True(trouves.TryTake(out annonce, 5000));
+				while (annonce.LicenceID != "L-42"); // un autre service peut répondre sur cette machine
 				Assert.Equal("Magasin test", annonce.ToString());
 				Assert.Equal("L-42", annonce.LicenceID);
 				Assert.Equal("127.0.0.1:3000", annonce.GetHostsList());
@@ -89,6 +90,17 @@ namespace Tests.RepClientTests
 			Assert.True(lots.TryTake(out second, 5000));
 			Assert.Equal(premier, second);
 			Assert.EndsWith(":ventes=12,caisses=3", second);
+		}
+
+		[Fact]
+		public void R5_SansServiceLesJournauxAttendentEtLaFermetureAboutit()
+		{
+			var rs = new RepStream();
+			rs.StartLogsPipeline();
+			rs.QueueLogs("ligne sans service");
+			var fermeture = new Thread(() => rs.Close()) { IsBackground = true };
+			fermeture.Start();
+			Assert.True(fermeture.Join(5000));
 		}
 
 		[Fact]

@@ -1,0 +1,51 @@
+// Stand-in for the replication service (the separate host program that RepStream talks to, not in the
+// checkout). It speaks RepStream's protocol over NetworkLayer, runs the SQL work it is sent on PostgreSQL,
+// serves the HTTP API the client calls and answers UDP discovery. It holds no licence key: the licence it
+// hands out holds no specific.
+using System;
+using System.IO;
+using System.Threading;
+using logger;
+
+namespace Replicateur
+{
+	public static class Program
+	{
+		/// <summary>
+		/// Replicateur.exe [réglages.xml] : démarre le service. Sur la console : «avis TETE message» envoie un avis
+		/// aux connectés (TBL_CHANGED, RIGHTS_CHANGED, MSG, FREEMSG, REPSTAT...), «expulse RAISON» les déconnecte,
+		/// «quitte» arrête.
+		/// </summary>
+		public static int Main(string[] args)
+		{
+			string fichier = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "replicateur.xml"));
+			var reglages = Reglages.LoadFromXmlFile(fichier);
+			if (reglages == null) { Console.Error.WriteLine("Réglages illisibles : " + fichier); return 1; }
+			string dossier = Path.GetDirectoryName(fichier);
+			ULog.AppLog = new ULog(new ULogSystem(Path.Combine(dossier, "journaux")), 0, "app");
+			using (var service = new Service(reglages, dossier))
+			{
+				service.Demarrer();
+				Console.WriteLine("Service de réplication (remplaçant) sur {0}:{1} ; journaux dans {2}", reglages.Adresse, reglages.Port, Path.Combine(dossier, "journaux"));
+				string ligne;
+				while ((ligne = Console.ReadLine()) != null)
+				{
+					string[] mots = ligne.Trim().Split(new[] { ' ' }, 3);
+					switch (mots[0])
+					{
+						case "avis":
+							if (mots.Length > 1) service.Avis(mots[1], mots.Length > 2 ? mots[2] : "");
+							break;
+						case "expulse":
+							service.Expulser(mots.Length > 1 ? mots[1] : "KickByAdmin");
+							break;
+						case "quitte":
+							return 0;
+					}
+				}
+				Thread.Sleep(Timeout.Infinite); // sans console (lancé en arrière-plan) : tourne jusqu'à être arrêté
+			}
+			return 0;
+		}
+	}
+}

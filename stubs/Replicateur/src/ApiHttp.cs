@@ -47,7 +47,7 @@ namespace Replicateur
 
 		private string Fichier(HttpListenerRequest Requete, string Nom)
 		{
-			string chemin = Path.GetFullPath(Path.Combine(_Service.DossierFichiers, Uri.UnescapeDataString(Requete.QueryString[Nom] ?? "")));
+			string chemin = Path.GetFullPath(Path.Combine(_Service.DossierFichiers, Requete.QueryString[Nom] ?? ""));
 			if (!chemin.StartsWith(_Service.DossierFichiers + Path.DirectorySeparatorChar)) throw new UnauthorizedAccessException("Fichier hors du dossier du service");
 			return chemin;
 		}

@@ -32,7 +32,7 @@ namespace TemplateObjet
 			this.Logs = Logs ?? ULog.ThreadLog;
 		}
 
-		public bool IsCanceled
+		private bool IsCanceled
 		{
 			get { return _Canceled.WaitOne(0); }
 		}

@@ -25,7 +25,7 @@ namespace Tests.RepClientTests
 		public ServicesFixture()
 		{
 			Courant = Demarrer("");
-			Recent = Demarrer("5.0.0.0");
+			Recent = Demarrer("6.0.0.0");
 		}
 
 		private static Service Demarrer(string Version)

@@ -16,6 +16,7 @@ using System.Windows.Forms;
 using LienSGBDM;
 using IOLicence;
 using Parametre;
+using AvControl;
 
 namespace FicheStock
 {
@@ -1012,10 +1013,10 @@ namespace FicheStock
         private void browse2_ApresConstructionListe(object sender, EventBrowseArgs e)
         {
             //CREER DES COLONNES BROUSE1 COMME BROWSE2
-            if (BTableColAdd == null)
+            if (BTableColAdd == null || BTableColAdd.Length != browse2.TableColAdd.Length)
             {
-                // The size columns of the summary grid are created on the first load only. This
-                // assumes later loads have as many size columns as the first one.
+                // The size columns of the summary grid are made again when the number of sizes changes.
+                if (BTableColAdd != null) foreach (var c in BTableColAdd) Browse1.Columns.Remove(c);
                 BTableColAdd = new BrowseColumnHeader[browse2.TableColAdd.Length];
                 for (int i = 0; i < BTableColAdd.Length; i++)
                 {

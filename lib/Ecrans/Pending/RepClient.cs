@@ -4,5 +4,6 @@ namespace RepClient
     public class RepStream
     {
         public IOLicence.IOLicence CurrentLicence { get; set; }
+        public IOLicence.Rights CurrentRights { get; set; }
     }
 }

@@ -16,7 +16,8 @@ namespace RepCommon
     }
 
     /// <summary>How a list column writes its values.</summary>
-    public enum ColumnCasing { Normal, Humanized, LowerHumanized, Disable, Entier, Decimal, NumPositive, IntPositive }
+    public enum ColumnCasing { Normal, Humanized, LowerHumanized, Disable, Entier, Decimal, NumPositive, IntPositive,
+        Prix, Date }
 
     /// <summary>Turns stored values into shown ones (unused by the screens here: passed as null).</summary>
     public interface IDonneeTransform { }

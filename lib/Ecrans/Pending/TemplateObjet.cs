@@ -22,6 +22,7 @@ namespace TemplateObjet.ParamsControl
     public class LocalComportement
     {
         public int TailleDecimal = 2;
+        public Theme Theme = new Theme();
     }
 
     public class ParamsValues : IParamsValues

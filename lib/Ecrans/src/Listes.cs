@@ -32,22 +32,36 @@ namespace Listes
         void Supprimer();
     }
 
-    public class BListViewSubItem
+    /// <summary>
+    /// A cell of a row: its value (several values of a formatted browse column as object[]); a browse
+    /// also gives it a text shown in place of the value, a look (Apparence: 0 the list's own, n the
+    /// n-th style of StyleCase) and a tag.
+    /// </summary>
+    public struct BListViewModule
     {
         public object donnee;
-        public BListViewSubItem(object donnee) { this.donnee = donnee; }
+        public BListViewModule(object donnee) : this() { this.donnee = donnee; }
+        public object Donnee { get { return donnee; } set { donnee = value; } }
+        public object Donnees { get { return donnee; } }
+        public decimal Decimal { get { return donnee == null ? 0 : Convert.ToDecimal(donnee); } set { donnee = value; } }
+        public long Int64 { get { return donnee == null ? 0 : Convert.ToInt64(donnee); } set { donnee = value; } }
+        public string Text;
+        public int Apparence;
+        public object Tag;
     }
 
     public class BListViewItem
     {
-        public BListViewSubItem[] data;
+        public BListViewModule[] data;
         /// <summary>The object the row shows.</summary>
         public object Tag;
 
         public BListViewItem(object[] Valeurs)
         {
-            data = Valeurs.Select(v => new BListViewSubItem(v)).ToArray();
+            data = Valeurs.Select(v => new BListViewModule(v)).ToArray();
         }
+
+        public BListViewItem() { data = new BListViewModule[0]; }
     }
 
     public class BColumnHeader : Component
@@ -313,7 +327,6 @@ namespace Listes
                 if (_EditColonne >= d.Length)
                 {
                     Array.Resize(ref d, _EditColonne + 1);
-                    for (int i = 0; i < d.Length; i++) if (d[i] == null) d[i] = new BListViewSubItem(null);
                     Items[_EditLigne].data = d;
                 }
                 d[_EditColonne].donnee = v;
@@ -334,6 +347,15 @@ namespace Listes
         }
 
         public bool EnSaisie { get { return _Editeur != null; } }
+
+        /// <summary>The first row shown (vertical scroll).</summary>
+        protected int PremiereLigne { get { return _Scroll.Value; } }
+
+        /// <summary>A whole number from a cell value (null or DBNull: 0).</summary>
+        public static int ConvertEntier(object Valeur)
+        {
+            return Valeur == null || Valeur is DBNull ? 0 : Convert.ToInt32(Valeur);
+        }
     }
 
     /// <summary>

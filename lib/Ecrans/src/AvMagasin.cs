@@ -1,0 +1,69 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using LienSGBDM;
+using LoadResources;
+using VegaControl;
+
+namespace AvControl
+{
+    /// <summary>
+    /// Choice of the store a card shows: every store (Checked) or the one chosen among the rows of
+    /// magasin (Choix, its number). DataChanged tells each change.
+    /// </summary>
+    public class AvMagasin : UserControl
+    {
+        private readonly VCheckBox _Tous = new VCheckBox { Dock = DockStyle.Left, Width = 130, Checked = true };
+        private readonly ComboBox _Liste = new ComboBox { Dock = DockStyle.Fill, DropDownStyle = ComboBoxStyle.DropDownList, Enabled = false };
+        private bool _Charge;
+
+        public event EventHandler DataChanged;
+
+        public AvMagasin()
+        {
+            Height = 24;
+            _Tous.Text = LoadPack.Translate("Tous les magasins");
+            _Tous.DataChanged += (s, e) => { _Liste.Enabled = !_Tous.Checked; Charge(); DataChanged?.Invoke(this, e); };
+            _Liste.SelectedIndexChanged += (s, e) => DataChanged?.Invoke(this, e);
+            Controls.Add(_Liste);
+            Controls.Add(_Tous);
+        }
+
+        private class Magasin
+        {
+            public string No, Libelle;
+            public override string ToString() { return No + " - " + Libelle; }
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            Charge();
+        }
+
+        private void Charge()
+        {
+            if (_Charge) return;
+            _Charge = true;
+            using (var ctx = new ContexteFrontEnd(null))
+                foreach (var r in ctx.SqlQueryRows("SELECT no_magasin, libelle FROM magasin ORDER BY no_magasin"))
+                    _Liste.Items.Add(new Magasin { No = Convert.ToString(r["no_magasin"]), Libelle = (string)r["libelle"] });
+            if (_Liste.Items.Count > 0) _Liste.SelectedIndex = 0;
+        }
+
+        /// <summary>Every store.</summary>
+        public bool Checked
+        {
+            get { return _Tous.Checked; }
+            set { _Tous.Checked = value; }
+        }
+
+        /// <summary>Number of the chosen store ("" if none).</summary>
+        public string Choix
+        {
+            get { Charge(); return (_Liste.SelectedItem as Magasin)?.No ?? ""; }
+            set { Charge(); _Liste.SelectedItem = _Liste.Items.Cast<Magasin>().FirstOrDefault(m => m.No == value); }
+        }
+    }
+}

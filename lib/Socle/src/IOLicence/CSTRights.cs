@@ -6,5 +6,7 @@ namespace IOLicence
 		None = 0,
 		/// <summary>Connecté au service de réplication</summary>
 		ConnectedRepRight = 1,
+		/// <summary>Voir les prix des articles</summary>
+		ViewPrix_Articles,
 	}
 }

@@ -1,4 +1,3 @@
-// TEMPORARY (until lib/Socle lands on main): the RepCommon types the screens use.
 using System;
 using System.ComponentModel;
 using TemplateObjet.ParamsControl;
@@ -18,12 +17,12 @@ namespace RepCommon
     /// <summary>How a list column writes its values.</summary>
     public enum ColumnCasing { Normal, Humanized, LowerHumanized, Disable, Entier, Decimal, NumPositive, IntPositive }
 
-    /// <summary>Turns stored values into shown ones (unused by the screens here: passed as null).</summary>
+    /// <summary>Turns stored values into shown ones (the screens here pass null).</summary>
     public interface IDonneeTransform { }
 
     public static class ProcedureFormatage
     {
-        /// <summary>Formatting of an enum column: the value's Description (translated), else its name.</summary>
+        /// <summary>Formatting of an enum column: the value's Description, else its name.</summary>
         public static class CEnum<T> where T : struct
         {
             public static string PEnum(IParamsValues UserParams, IDonneeTransform IDonneeTransform, object[] Reader)
@@ -32,7 +31,7 @@ namespace RepCommon
                 string nom = Enum.GetName(typeof(T), Reader[0]) ?? Reader[0].ToString();
                 var f = typeof(T).GetField(nom);
                 var d = f == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(f, typeof(DescriptionAttribute));
-                return LoadResources.LoadPack.Translate(d != null ? d.Description : nom);
+                return d != null ? d.Description : nom;
             }
         }
     }

@@ -14,19 +14,18 @@ CREATE TABLE IF NOT EXISTS niveau3 (no_niveau3 integer PRIMARY KEY, libelle varc
 CREATE TABLE IF NOT EXISTS niveau4 (no_niveau4 integer PRIMARY KEY, libelle varchar(100) NOT NULL);
 CREATE TABLE IF NOT EXISTS marque (no_marque integer PRIMARY KEY, nom varchar(100) NOT NULL);
 CREATE TABLE IF NOT EXISTS sous_famille (no_sous_famille integer PRIMARY KEY, code_rfs varchar(20) NOT NULL, libelle varchar(100) NOT NULL);
-CREATE TABLE IF NOT EXISTS collection (no_collection integer PRIMARY KEY, libelle varchar(100) NOT NULL);
-CREATE TABLE IF NOT EXISTS libtaille (no_libtaille integer PRIMARY KEY, libelle varchar(20) NOT NULL);
-CREATE TABLE IF NOT EXISTS modele (
-  no_modele integer PRIMARY KEY, code_modele varchar(30) NOT NULL, libelle varchar(100) NOT NULL,
-  no_categorie1 integer, no_categorie2 integer, no_categorie3 integer, no_categorie4 integer,
-  no_marque integer, no_sous_famille integer, no_groupe_taxe integer NOT NULL DEFAULT 1,
-  unite integer NOT NULL DEFAULT 0, tailleenvente integer NOT NULL DEFAULT 1, tailleenachat integer NOT NULL DEFAULT 1, coderef integer
-);
-CREATE TABLE IF NOT EXISTS critmod (
-  no_critmod integer PRIMARY KEY, no_modele integer NOT NULL, libelle varchar(100) NOT NULL DEFAULT '',
-  no_collection integer, no_niveau1 integer, no_niveau2 integer, no_niveau3 integer, no_niveau4 integer,
-  pm boolean NOT NULL DEFAULT false, coderef integer
-);
+-- Products (modele), their variants (critmod), sizes (libtaille) and collections are those of 004;
+-- reservations also read the product's classification, units and sizes of sale/purchase.
+ALTER TABLE modele ADD COLUMN IF NOT EXISTS code_modele varchar(30) NOT NULL DEFAULT '';
+ALTER TABLE modele ADD COLUMN IF NOT EXISTS no_categorie1 integer, ADD COLUMN IF NOT EXISTS no_categorie2 integer,
+  ADD COLUMN IF NOT EXISTS no_categorie3 integer, ADD COLUMN IF NOT EXISTS no_categorie4 integer,
+  ADD COLUMN IF NOT EXISTS no_marque integer, ADD COLUMN IF NOT EXISTS no_sous_famille integer,
+  ADD COLUMN IF NOT EXISTS no_groupe_taxe integer NOT NULL DEFAULT 1, ADD COLUMN IF NOT EXISTS unite integer NOT NULL DEFAULT 0,
+  ADD COLUMN IF NOT EXISTS tailleenvente integer NOT NULL DEFAULT 1, ADD COLUMN IF NOT EXISTS tailleenachat integer NOT NULL DEFAULT 1,
+  ADD COLUMN IF NOT EXISTS coderef integer;
+ALTER TABLE critmod ADD COLUMN IF NOT EXISTS no_niveau1 integer, ADD COLUMN IF NOT EXISTS no_niveau2 integer,
+  ADD COLUMN IF NOT EXISTS no_niveau3 integer, ADD COLUMN IF NOT EXISTS no_niveau4 integer,
+  ADD COLUMN IF NOT EXISTS pm boolean NOT NULL DEFAULT false, ADD COLUMN IF NOT EXISTS coderef integer;
 CREATE TABLE IF NOT EXISTS article (
   no_article serial PRIMARY KEY, no_critmod integer NOT NULL, no_libtaille integer NOT NULL, no_magasin integer NOT NULL,
   pva numeric(12,4) NOT NULL DEFAULT 0, stock integer NOT NULL DEFAULT 0, qrev integer NOT NULL DEFAULT 0,

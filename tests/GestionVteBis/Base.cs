@@ -8,9 +8,6 @@ using LienSGBDM;
 using Npgsql;
 using Xunit;
 
-// The screens share static state (the database of SGBDM, the user's settings): the test classes run one after the other.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Tests.GestionVteBis
 {
     /// <summary>A database of its own (gestvte_test, made once) with sql/*.sql and Donnees.sql; the user works at store 1.</summary>
@@ -44,8 +41,8 @@ namespace Tests.GestionVteBis
         public static void Connecte()
         {
             SGBDM.ListeConnexions = new RepGestionSQL.ListeConnexions(Serveur + ";Database=gestvte_test");
-            SGBDM.Replicateur = new RepClient.RepStream { CurrentLicence = new IOLicence.IOLicence() };
-            SGBDM.Replicateur.CurrentService.NoMagasin = "1";
+            SGBDM.Replicateur = new RepClient.RepStream();
+            typeof(RepClient.RepStream).GetField("_CurrentService", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(SGBDM.Replicateur, new RepClient.RepMessaging.RepServerInfos { NoMagasin = "1" });
             var p = (TemplateObjet.ParamsControl.ParamsValues)Parametre.CurrentUser.Params;
             p.No_Magasin = "1";
             p.Username = "test";
@@ -140,6 +137,15 @@ namespace Tests.GestionVteBis
         static IEnumerable<Control> Tous(Control c)
         {
             foreach (Control x in c.Controls) { yield return x; foreach (var y in Tous(x)) yield return y; }
+        }
+
+        /// <summary>Closes the windows of 006 still open (and the client windows they opened).</summary>
+        public static void Fermer()
+        {
+            foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Assembly.GetName().Name == "GestionVteBis"
+                || (f is AvForm.VirtualForms.VirtualRecordForm v && v.GetContain() is global::Clients.ClientsModif)).ToList())
+                f.Close();
+            Application.DoEvents();
         }
 
         public static List<AvForm.VCtrlHotSpot> Marques(Control c)

@@ -13,9 +13,11 @@ using static Tests.GestionVteBis.Ecran;
 namespace Tests.GestionVteBis
 {
     /// <summary>The prepaid-card dialog as the sale of a card opens it (V1), and the rules it rests on.</summary>
-    public class CarteTests : IClassFixture<BaseGestVte>
+    public class CarteTests : IClassFixture<BaseGestVte>, IDisposable
     {
         public CarteTests() { BaseGestVte.Connecte(); }
+
+        public void Dispose() { Fermer(); }
 
         [Fact]
         public void V1_CardDetailsCheckedClientCreatedCodeAlreadyUsed()
@@ -47,7 +49,7 @@ namespace Tests.GestionVteBis
                 Assert.True(f.Visible);
 
                 Clic(f, "vCreer");
-                var fen = Application.OpenForms.OfType<AvForm.VirtualForms.VirtualRecordForm>().Single();
+                var fen = Application.OpenForms.OfType<AvForm.VirtualForms.VirtualRecordForm>().Single(x => x.Visible && x.GetContain() is global::Clients.ClientsModif);
                 F<TextBox>(fen.GetContain(), "vNom").Text = "Martin";
                 fen.BValider.PerformClick();
                 Assert.Equal("Martin", BaseGestVte.Sql("SELECT nom FROM membre WHERE no_membre = " + F<AvRechFile>(f, "avRechClient").Choix));

@@ -17,9 +17,11 @@ using static Tests.GestionVteBis.Ecran;
 namespace Tests.GestionVteBis
 {
     /// <summary>Reservations, quotes and orders through the list that opens them (V2), their check-list (V3), and the order rules.</summary>
-    public class ReservationTests : IClassFixture<BaseGestVte>
+    public class ReservationTests : IClassFixture<BaseGestVte>, IDisposable
     {
         public ReservationTests() { BaseGestVte.Connecte(); }
+
+        public void Dispose() { Fermer(); }
 
         static string Derniere() { return Convert.ToString(BaseGestVte.Sql("SELECT max(no_si_entcdecli) FROM si_entcdecli")); }
 

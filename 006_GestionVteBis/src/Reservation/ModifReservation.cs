@@ -632,7 +632,7 @@ namespace GestionVteBis.Reservation
 
 
 
-        private void browseReservation1_ApresConstructionListe(object sender, EventBrowseArgs e)
+        private void browseReservation1_ApresConstructionListe(object sender, Browse.EventBrowseArgs e)
         {
             // Delete is only enabled for a new order, and only while it has lines.
             if (this._CommandeClient.NoCde == "")
@@ -922,7 +922,7 @@ namespace GestionVteBis.Reservation
             this.vToolTip.SetToolTip(this.browseReservation1, "");
             this.browseReservation1.TreeColumn = null;
             this.browseReservation1.TypeFormSaisie = "";
-            this.browseReservation1.ApresConstructionListe += new Listes.EventBrowse(this.browseReservation1_ApresConstructionListe);
+            this.browseReservation1.ApresConstructionListe += new Browse.EventBrowse(this.browseReservation1_ApresConstructionListe);
             this.browseReservation1.ValideChampSaisie += new Listes.BListView.PEdit(this.browseReservation1_ValideChampSaisie);
             // 
             // bCodeModele

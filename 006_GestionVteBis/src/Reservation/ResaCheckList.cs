@@ -28,6 +28,7 @@ using RepGestionSQL;
 using CustomReports;
 using VegaControl.Templates;
 using Traitment = DesignProgress.Traitment;
+using BStyle = Browse.BStyle;
 
 namespace GestionVteBis.Reservation
 {

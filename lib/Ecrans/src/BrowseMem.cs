@@ -7,31 +7,12 @@ using System.Windows.Forms;
 
 namespace Listes
 {
-    public delegate void EventBrowse(object sender, EventBrowseArgs e);
-
-    public class EventBrowseArgs : EventArgs { }
-
     /// <summary>A cell typed in: its column, the entry control holding the value read (Donnee); Valide = false refuses it.</summary>
     public class EventArgsEdit : EventArgs
     {
         public BColumnHeader Column;
         public AvTextBox.AvRControl ControlSaisie;
         public bool Valide = true;
-    }
-
-    /// <summary>Look of a cell (BListViewSubItem.Apparence is its index in StyleCase): an IconPack image before the text.</summary>
-    public class BStyle : Component
-    {
-        public Color BackColor { get; set; } = Color.White;
-        public Color CadreColor { get; set; } = Color.Black;
-        public bool FixFont { get; set; }
-        public Font Font { get; set; }
-        public Color ForeColor { get; set; } = SystemColors.ControlText;
-        public string IconPackImg { get; set; }
-        public int IconSize { get; set; } = 16;
-        public Color SelectBackColor { get; set; } = SystemColors.Highlight;
-        public Font SelectFont { get; set; }
-        public Color SelectForeColor { get; set; } = SystemColors.ControlText;
     }
 
     /// <summary>A list of records with its buttons, whose rows the owner builds.</summary>
@@ -52,7 +33,7 @@ namespace Listes
 
         public event PControleLigne ControleLigneParLigne;
         public event PAppelLigne AppelLigneParLigne;
-        public event EventBrowse ApresConstructionListe;
+        public event Browse.EventBrowse ApresConstructionListe;
 
         /// <summary>Row to select once the rows are built (set by AppelLigneParLigne), -1 for none.</summary>
         protected int _Selected = -1;
@@ -80,7 +61,7 @@ namespace Listes
             foreach (var l in lignes) Items.Add(l);
             Selected = _Selected >= 0 && _Selected < Items.Count ? _Selected : (Items.Count > 0 ? 0 : -1);
             Totaux();
-            ApresConstructionListe?.Invoke(this, new EventBrowseArgs());
+            ApresConstructionListe?.Invoke(this, new Browse.EventBrowseArgs { Items = Items });
             if (ActiveFocus) Focus();
         }
 

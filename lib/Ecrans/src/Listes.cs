@@ -32,27 +32,37 @@ namespace Listes
         void Supprimer();
     }
 
-    public class BListViewSubItem
+    /// <summary>
+    /// A cell of a row: its value (several values of a formatted browse column as object[]); a browse
+    /// also gives it a text shown in place of the value, a look (Apparence: 0 the list's own, n the
+    /// n-th style of StyleCase) and a tag.
+    /// </summary>
+    public struct BListViewModule
     {
         public object donnee;
-        public BListViewSubItem(object donnee) { this.donnee = donnee; }
-        /// <summary>Index of the cell's look in the list's StyleCase (0: plain).</summary>
+        public BListViewModule(object donnee) : this() { this.donnee = donnee; }
+        public object Donnee { get { return donnee; } set { donnee = value; } }
+        public object Donnees { get { return donnee; } }
+        public decimal Decimal { get { return donnee == null ? 0 : Convert.ToDecimal(donnee); } set { donnee = value; } }
+        public long Int64 { get { return donnee == null ? 0 : Convert.ToInt64(donnee); } set { donnee = value; } }
+        public string Text;
         public int Apparence;
-        public object Donnees { get { return donnee; } set { donnee = value; } }
+        public object Tag;
     }
 
     public class BListViewItem
     {
-        public BListViewSubItem[] data;
+        public BListViewModule[] data;
         /// <summary>The object the row shows.</summary>
         public object Tag;
 
         public BListViewItem(object[] Valeurs)
         {
-            data = Valeurs.Select(v => new BListViewSubItem(v)).ToArray();
+            data = Valeurs.Select(v => new BListViewModule(v)).ToArray();
         }
 
         public BListViewItem(string Texte) : this(new object[] { Texte }) { }
+        public BListViewItem() { data = new BListViewModule[0]; }
     }
 
     public class BColumnHeader : Component
@@ -327,7 +337,6 @@ namespace Listes
                 if (_EditColonne >= d.Length)
                 {
                     Array.Resize(ref d, _EditColonne + 1);
-                    for (int i = 0; i < d.Length; i++) if (d[i] == null) d[i] = new BListViewSubItem(null);
                     Items[_EditLigne].data = d;
                 }
                 object avant = d[_EditColonne].donnee;
@@ -353,6 +362,15 @@ namespace Listes
 
         public bool EnSaisie { get { return _Editeur != null; } }
 
+        /// <summary>The first row shown (vertical scroll).</summary>
+        protected int PremiereLigne { get { return _Scroll.Value; } }
+
+        /// <summary>A whole number from a cell value (null or DBNull: 0).</summary>
+        public static int ConvertEntier(object Valeur)
+        {
+            return Valeur == null || Valeur is DBNull ? 0 : Convert.ToInt32(Valeur);
+        }
+
         public delegate void PEdit(object sender, EventArgsEdit e);
 
         public event EventHandler SelectedIndexChanged;
@@ -360,7 +378,7 @@ namespace Listes
         public event PEdit ValideChampSaisie;
 
         public bool FenetrePop { get; set; }
-        public List<BStyle> StyleCase { get; } = new List<BStyle>();
+        public List<Browse.BStyle> StyleCase { get; } = new List<Browse.BStyle>();
 
         /// <summary>Draws the IconPack image of the cell's style at the left of the cell.</summary>
         private void DessineStyle(Graphics g, int Ligne, int Colonne, Rectangle r)

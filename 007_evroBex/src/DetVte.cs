@@ -9,6 +9,7 @@ using RepMetier.Controle;
 
 using ralrifen_Clients;
 using ralrifen_GestionStock;
+using QueVeuxTu = ralrifen_GestionStock.QueVeuxTu;
 using ralrifen_GestionStock.Metier.Vente;
 using ralrifen_Systeme;
 
@@ -366,7 +367,7 @@ namespace evroBex
 				{
 					// An automatic article discount always reports Promo, whatever status is
 					// stored.
-					if (RemiseAutoArticle != 0) return Promo;
+					if (RemiseAutoArticle != 0) return Promotion;
 					return (StatutVte)_DetVte["statutvte"];
 				}
 				set
@@ -409,7 +410,7 @@ namespace evroBex
 						{
 							PointCadeaux = _CalculPoint(PVUSaisie) * QT_Vte;
 							PVTSaisie = 0;
-							Statut = StatutVte.Gratuit;
+							Statut = StatutVte.enPoint;
 							InfoCadeaux = new MetierCarteClient.InfoCadeaux()
 							{
 								Point = PointCadeaux,
@@ -454,7 +455,7 @@ namespace evroBex
 						break;
 					case QueVeuxTu.TAction.ChangerPvsDetvtePromo:
 						if (facteur == 0) PVS = PVUSaisie;
-						else SetSolde(facteur / (decimal)100, Promo);
+						else SetSolde(facteur / (decimal)100, Promotion);
 						break;
 					case QueVeuxTu.TAction.ChangerPvsDefectueux:
 						if (facteur == 0)
@@ -463,7 +464,7 @@ namespace evroBex
 						}
 						else
 						{
-							SetSolde(facteur / (decimal)100, Promo);
+							SetSolde(facteur / (decimal)100, Promotion);
 							Defectueux = true;
 						}
 						break;
@@ -473,15 +474,15 @@ namespace evroBex
 						break;
 					case QueVeuxTu.TAction.ChangerPvsDetvteCadeau:
 						if (facteur == 0) PVS = PVUSaisie;
-						else SetSolde(facteur / (decimal)100, Gratuit);
+						else SetSolde(facteur / (decimal)100, enPoint);
 						break;
 					case QueVeuxTu.TAction.ChangerPvsDetvteSoldeAuto:
 						if (facteur == 0) PVS = PVUSaisie;
-						else SetSolde(facteur / (decimal)100, Promo);
+						else SetSolde(facteur / (decimal)100, Promotion);
 						break;
 					case QueVeuxTu.TAction.ChangerPvsDetvtePoint:
 						if (facteur == 0) PVS = PVUSaisie;
-						else SetSolde(facteur / (decimal)100, Gratuit);
+						else SetSolde(facteur / (decimal)100, enPoint);
 						break;
 				}
 			}
@@ -550,7 +551,7 @@ namespace evroBex
 							return Solde;
 						}
 					}
-					return Promo;
+					return Promotion;
 				}
 				else
 				{

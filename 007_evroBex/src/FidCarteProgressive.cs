@@ -1,23 +1,14 @@
 using System;
 using System.Collections.Generic;
 using TemplateObjet.API;
-using SystemeInfo;
-using SystemeInfo.SISectionKeyRemote;
-using SystemeInfo.Calcule;
 using RepGestionBase;
-using RepGestionBase.Conditions;
-using RepGestionBase.Conditions.Operateurs;
 using System.Data.OleDb;
 using RepCommon;
-using RepGestionBase.Conditions.ValeurKeyTable;
 using System.Data.Odbc;
 using Filters;
 using RepMetier;
-using evroBex.Synchro;
-using TemplateObjet.API.Table;
 using System.Data;
 using RepGestionSQL;
-using RepGestionSQL.Operateur;
 
 namespace evroBex
 {

@@ -19,18 +19,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using MySQL.Repartiteur.BdD;
 using TemplateObjet.API;
 using Filters;
 using ralrifen_Clients;
-using Images;
-using MouchardMail;
 using TemplateObjet.ParamsControl;
 using System.Security.Cryptography.X509Certificates;
-using BarCodeCommun.Reader;
 using Newtonsoft.Json;
-using ralrifen_Access;
-using ralrifen_Clients.WebService;
 
 
 

@@ -7,12 +7,10 @@ using ralrifen_GestionStock;
 using ralrifen_Systeme;
 using RepCommon;
 using RepGestionBase;
-using RepGestionBase.Optimisations;
 using RepGestionBase.Replication;
 using RepGestionSQL;
 using RepMetier;
 using TemplateObjet;
-using Tools;
 
 namespace evroBex
 {

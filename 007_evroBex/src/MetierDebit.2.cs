@@ -11,9 +11,8 @@
  */
 using ralrifen_Clients;
 using ralrifen_GestionStock;
+using QueVeuxTu = ralrifen_GestionStock.QueVeuxTu;
 using ralrifen_Systeme;
-using evroBex.IHM;
-using evroBex.ScriptAssembly;
 using RepCommon;
 using RepGestionBase;
 using RepGestionSQL;
@@ -22,7 +21,6 @@ using System;
 using System.Collections.Generic;
 using TemplateObjet;
 using logger;
-using evroBex.ScriptAssembly.Executeur;
 
 
 namespace evroBex

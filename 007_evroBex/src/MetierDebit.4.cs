@@ -8,24 +8,15 @@ using System.Data;
 using LoadResources;
 using TemplateObjet;
 using RepCommon;
+using Constantes = RepCommon.Constantes;
 using RepGestionBase;
 using ralrifen_GestionStock.QueVeuxTu;
-using ralrifen_GestionStock.Metier.Common;
-using ralrifen_GestionStock.Common.Security;
-using ralrifen_GestionStock.Metier.Article;
 using ralrifen_GestionStock.Metier.Vente;
-using ralrifen_GestionStock.Common.Object;
 using System.Xml.Serialization;
 using ralrifen_GestionStock.Common.Paiement;
-using ralrifen_GestionStock.Metier.Stock;
-using ralrifen_GestionStock.Metier.Document;
 using ralrifen_GestionStock.Common;
 using System.Text;
-using ralrifen_GestionStock.Metier.Parametre;
 using RepGestionBase.Replication;
-using ralrifen_GestionStock.Common.TVA;
-using ralrifen_GestionStock.Metier.Fidelite;
-using ralrifen_GestionStock.Metier.SAV;
 namespace evroBex
 {
 	public partial class MetierDebit : CMetier

@@ -20,8 +20,6 @@ using RepGestionBase;
 using logger;
 using ralrifen_Clients;
 using ralrifen_GestionStock;
-using ralrifen_GestionStock.Metier.Calcul;
-using ralrifen_GestionStock.Metier.Mouvement;
 using ralrifen_GestionStock.QueVeuxTu;
 
 namespace evroBex
@@ -168,7 +166,7 @@ namespace evroBex
 				MetierDebitAnnulation._LigVte["n_article"] = -(int)MetierDebitAnnulation._LigVte["n_article"];
 				MetierDebitAnnulation._LigVte["vente"] = -(decimal)MetierDebitAnnulation._LigVte["vente"];
 				MetierDebitAnnulation._LigVte["montant_cadeaux"] = -(decimal)MetierDebitAnnulation._LigVte["montant_cadeaux"];
-				MetierDebitAnnulation._LigVte["typevente"] = (int)Debit.Annulation;
+				MetierDebitAnnulation._LigVte["typevente"] = (int)TypeDebit.Annulation;
 			}
             return MetierDebitAnnulation;
 		}

@@ -15,12 +15,11 @@ using System.Text;
 
 using RepGestionSQL;
 using RepGestionBase;
+using Client = ralrifen_Clients.MetierClient.Client;
 using TemplateObjet;
 using RepCommon;
 using RepMetier;
-using RepGestionGeneral;
 using ralrifen_Systeme;
-using ralrifen_Clients.MetierClient;
 using ralrifen_GestionStock.Metier.Vente;
 using IOLicence;
 using logger;
@@ -28,7 +27,6 @@ using PlugIns;
 using System.Threading;
 using Filters;
 using System.ComponentModel;
-using ralrifen_GestionStock.Metier.Article;
 using TemplateObjet.ParamsControl;
 using static evroBex.MetierJourneeVente;
 

@@ -31,8 +31,7 @@ namespace evroBex
 {
     public partial class MetierDebit
     {
-        [Description("Ticket de vente")]
-        public class Ticket
+        public partial class Ticket
         {
             /// <summary>
             /// Maps a store code to its no_magasin and is shared by every import in the process.
@@ -40,33 +39,6 @@ namespace evroBex
             /// ticket.
             /// </summary>
             private static Dictionary<int, long> _DicMagasin = new Dictionary<int, long>();
-
-            [Description("Code de magasin de la vente")]
-            public int? CodeMagasin;
-
-            [Description("Date de valeur de la vente")]
-            public DateTime? DateValeur;
-
-            [Description("Numéro de caisse")]
-            public int? Caisse;
-
-            [Description("Tag du Méta-Central")]
-            public string TagMeta;
-
-            [Description("Heure de saisie")]
-            public DateTime? Heure;
-
-            [Description("Decription total du client")]
-            public MetierClient.Client Client;
-
-            [Description("Annulation")]
-            public bool Annulation;
-
-            [Description("Lien d'annulation entre les débits")]
-            public string TagMetaLienAnnulation;
-
-            [Description("Lien de modifications entre les débits")]
-            public string TagMetaLienModification;
 
             [Description("Détails de ventes")]
             public List<Detail> Details = new List<Detail>();

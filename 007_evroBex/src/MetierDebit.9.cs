@@ -1,6 +1,5 @@
 namespace evroBex
 {
-    using ParamComptoir;
 
     using ralrifen_Clients;
     using ralrifen_Systeme;
@@ -8,33 +7,20 @@ namespace evroBex
     using RepCommon;
 
 
-    using WsClarisTabCommon;
-    using WsClarisTabCommon.Complément;
-    using WsClarisTabCommon.Donnees.Serveur;
-    using WsClarisTabCommon.Donnees.Serveur.Caisse;
-    using WsClarisTabCommon.ExceptionsServeur;
-    using WsClarisTabCommon.Service;
 
-    using GestionArticle;
 
     using RepMetier;
 
     using RepGestionBase;
 
-    using GestionEncaLigne;
 
     using RepGestionSQL;
 
     using TemplateObjet;
 
-    using tEncaLignes = RepMetier.TEncaLignes;
 
     using System;
-    using RepMetier.Complément;
-    using EnumCodeMessageNonSolvable = WsClarisTabCommon.Donnees.Serveur.Caisse.TMessageErreur.EnumCodeMessageNonSolvable;
 
-    using RepGestionBase.EncaLigne;
-    using ArticleCoreClaris;
 
     #region Metier Debit
 

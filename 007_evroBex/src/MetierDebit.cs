@@ -138,7 +138,7 @@ namespace evroBex
             if (otca.TypeChAuto == ralrifen_Clients.TypeChAuto.Aucun)
                 return r;
             decimal Remise = RechercherRemise(null);
-            ModReg ModRemise = RechercherRemise(ComportementReglement.fidelite);
+            ModReg ModRemise = RechercherRemise(ComportementReglement.Type_FIDELITE);
             if (ModRemise != null && !ModRemise.TagValide)
                 ModRemise = null;
             // The voucher is withheld when the options exclude discounted tickets and a discount
@@ -839,7 +839,7 @@ namespace evroBex
                 }
                 // Loyalty payments are kept but emptied: no gifts, a zero amount, and not valid
                 // until recomputed.
-                if (ligbon.TypeReglement == ComportementReglement.fidelite)
+                if (ligbon.TypeReglement == ComportementReglement.Type_FIDELITE)
                     lock (ligbon)
                     {
                         ligbon.InfoCadeaux = null;

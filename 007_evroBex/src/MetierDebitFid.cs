@@ -16,7 +16,6 @@ using System.Collections.Generic;
 using logger;
 using TemplateObjet.API;
 using RepCommon;
-using Resources;
 using RepGestionBase.RepParamString;
 using ralrifen_GestionStock.QueVeuxTu;
 
@@ -274,7 +273,7 @@ namespace evroBex
             {
                 // A credit-note card settlement marks the ticket as a reload unless it is flagged
                 // exceptional. This changes typevente as a side effect of validation.
-                if ((int)_LigVte["typevente"] != (int)TypeVente.Exceptionnel) _LigVte["typevente"] = (int)TypeVente.Rechargement;
+                if ((int)_LigVte["typevente"] != (int)TypeDebit.Exceptionnel) _LigVte["typevente"] = (int)TypeDebit.Rechargement;
 
                 // A reload must have no detail line, no customer card, exactly two settlements,
                 // and one of them must be the card fee. Every failed rule raises the counter, but
@@ -292,7 +291,7 @@ namespace evroBex
             }
             else
             {
-                if ((int)_LigVte["typevente"] != (int)TypeVente.Exceptionnel) _LigVte["typevente"] = (int)TypeVente.Normal;
+                if ((int)_LigVte["typevente"] != (int)TypeDebit.Exceptionnel) _LigVte["typevente"] = (int)TypeDebit.Normal;
             }
 
             bool VenteEnPoint = false;

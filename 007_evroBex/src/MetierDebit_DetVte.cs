@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TemplateObjet.API;
-using TemplateObjet.API.Metier;
-using TemplateObjet.API.Metier.Core;
-using TemplateObjet.API.Metier.Core.GestionBase;
-using TemplateObjet.API.Metier.Core.GestionSQL;
 using RepMetier;
 using RepCommon;
 using LoadResources;
@@ -384,7 +380,7 @@ namespace evroBex
                 // Builds a standalone rev_vendeur table and attaches it as independent read data.
                 // GetVendeur then returns the new seller without reading it back from the
                 // database.
-                TClassTable rev_vendeur = new TClassTable(new Ref_Rev_User(TypeRW.WRITE, "rev_vendeur"), _MetierDebit._ContexteCMetier);
+                TClassTable rev_vendeur = new TClassTable(new Ref_Rev_User(TypeRW.Write, "rev_vendeur"), _MetierDebit._ContexteCMetier);
                 rev_vendeur["code_user"] = Donnees.Code_Vendeur;
                 rev_vendeur["nom"] = Donnees.Nom;
                 rev_vendeur["prenom"] = Donnees.Prenom;
@@ -599,7 +595,7 @@ namespace evroBex
                     if (value != 0)
                         this.Statut = GetAutoStatut();
                     else
-                        this.Statut = StatutVte.normal;
+                        this.Statut = StatutVte.Normal;
                 }
             }
 
@@ -706,7 +702,7 @@ namespace evroBex
                         // Keeps the total's sign matching the quantity's sign. For example, a
                         // value of 30 with qty −2 gives −30.
                         _DetVte["pvt"] = Math.Abs(value) * QT_Vte / Math.Abs(QT_Vte);
-                        SetSolde(this.PourcentageDeRemiseArticle, StatutVte.normal);
+                        SetSolde(this.PourcentageDeRemiseArticle, StatutVte.Normal);
                         // The entered total is written again after SetSolde when a percentage
                         // discount applies, so SetSolde cannot leave a different total in place.
                         if (this.PourcentageDeRemiseArticle != 0)
@@ -851,7 +847,7 @@ namespace evroBex
                 // Lines with no model are reported as having no quarantine.
                 if (critmod.IsPrimaryKey)
                     return (TypeQuarantaine)(Int32)critmod["quarantaine"];
-                return TypeQuarantaine.aucuneQuarantaine;
+                return TypeQuarantaine.Aucune;
             }
 
             public Decimal RemiseArtTTC

@@ -1,14 +1,11 @@
-using GestionStock.DbTableCtrl;
 using LoadResources;
 using logger;
 using ralrifen_Clients;
 using ralrifen_GestionStock;
 using ralrifen_Systeme;
-using ralrifen_Systeme.Libellés;
-using ralrifen_Systeme.Parametre;
-using ralrifen_Systeme.Tracabilité;
 using ralrifen_Systeme.Utilitaire.CronTache;
 using RepCommon;
+using Constantes = RepCommon.Constantes;
 using RepGestionBase;
 using RepGestionBase.Replication;
 using RepGestionSQL;

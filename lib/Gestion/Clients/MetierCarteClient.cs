@@ -1,0 +1,354 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using RepCommon;
+using RepGestionBase;
+using RepGestionBase.Replication;
+using RepMetier;
+using TemplateObjet;
+
+namespace ralrifen_Clients
+{
+    public enum TypeChAuto { Aucun, Pourcentage_Inf_Seuil, Pourcentage_Suivant_Achat, Pourcentage_sup_seuil }
+    public enum CalculChAuto { PVTsaisi_Promo_Fid, PVTsaisi_Promo_Fid_sans_Solde, PVTsaisi_sans_Promo_Fid }
+    public enum Validite { Duree, DateAnniv, DureeEtPointFlottant }
+    public enum Declancheur { Aucun, MontantEtTDC, MontantEtUnCdx, QuantiteEtTDC, TDC }
+    public enum TypeCarte { ActionCarteFID, Fidelite, Flottante, Permanente, Point }
+    public enum PluginFID { Standard, Progressif }
+
+    /// <summary>Options of a card type (typecarte.optioncarte, XML).</summary>
+    public class TOptionCarte : SerializableXml<TOptionCarte>
+    {
+        public TypeCarte ActionCarte = TypeCarte.Fidelite;
+        public bool ArtErr, AutoModifValidite, Filtre, SansRB, SansRemise, SansSolde, Cadeau;
+        public int NbJour;
+        public Validite Validite;
+        public string DonneeFiltre = "";
+        public string MessageFin = "";
+        public PluginFID PluginFID;
+        public Arrondi Arrondi = new Arrondi();
+    }
+
+    /// <summary>Points options of a card type (typecarte.optionpoint, XML): tiers of [threshold, points].</summary>
+    public class TPoint : SerializableXml<TPoint>
+    {
+        public bool AffectationAuto, Cadeau, Cheque, Montant, Pourcentage, PointFlottant, Repeat, VenteEnPoint, NoDebitEncours;
+        public int CptMin, PointMin, NMoisPointFlottant;
+        public Declancheur Declancheur;
+        public List<List<decimal>> Paliers = new List<List<decimal>>();
+        public List<List<decimal>> ListMontant = new List<List<decimal>>();
+        public List<List<decimal>> ListPourcentage = new List<List<decimal>>();
+        public int NbPalier => Paliers.Count;
+
+        /// <summary>Index of the highest tier whose threshold the value reaches, -1 below the first.</summary>
+        public int ReturnPalier(decimal Valeur)
+        {
+            int r = -1;
+            for (int i = 0; i < Paliers.Count; i++)
+                if (Paliers[i][0] <= Valeur) r = i;
+            return r;
+        }
+    }
+
+    /// <summary>Automatic end-of-ticket voucher options of a store (paramchauto.optionchauto, XML).</summary>
+    public class TOptionChAuto : SerializableXml<TOptionChAuto>
+    {
+        public class Palier { public decimal Seuil; public decimal Remise; }
+        public TypeChAuto TypeChAuto;
+        public CalculChAuto CalculChAuto;
+        public bool ArtErr, Filtre, Repeat, SansFidelite, SansRemise, DDEnJour, DFEnJour;
+        public int DDNJour, DFNJour;
+        public DateTime DDDateFixe, DFDateFixe;
+        public string DonneeFiltre = "";
+        public List<Palier> Paliers = new List<Palier>();
+        public int NbPalier => Paliers.Count;
+        public Arrondi Arrondi = new Arrondi();
+    }
+
+    /// <summary>Automatic voucher parameters of a store.</summary>
+    public class MetierParamCHAuto
+    {
+        public TOptionChAuto OptionChAuto { get; private set; }
+
+        /// <summary>Parameters of the store, null when it has none.</summary>
+        public static MetierParamCHAuto LoadFromMagasin(ContexteMetier ContexteMetier, long No_Magasin)
+        {
+            var xml = ContexteMetier.SQLReader("SELECT optionchauto FROM paramchauto WHERE no_magasin = " + No_Magasin) as string;
+            return xml == null ? null : new MetierParamCHAuto { OptionChAuto = TOptionChAuto.LoadFromXML(xml) };
+        }
+    }
+
+    /// <summary>Card type: its options and gift selectors.</summary>
+    public class MetierTypeCarteClient
+    {
+        public class Selecteur
+        {
+            public TypeQuarantaine Quarantaine;
+            public TypeSelecteur Type;
+            public string ParamSelecteur;
+            public decimal Donnee;
+        }
+
+        readonly TClassTable _TypeCarte;
+        readonly List<Selecteur> _Selecteurs = new List<Selecteur>();
+
+        internal MetierTypeCarteClient(ContexteMetier ContexteMetier, long? No_TypeCarte)
+        {
+            _TypeCarte = new TClassTable(new TRefTable("typecarte", TypeRW.Read));
+            if (No_TypeCarte == null) return;
+            _TypeCarte.Read(ContexteMetier, new ChampWhere("typecarte", "typecarte.no_typecarte = " + No_TypeCarte));
+            foreach (var r in ContexteMetier.SqlQueryRows("SELECT * FROM selecteur WHERE no_typecarte = " + No_TypeCarte))
+                _Selecteurs.Add(new Selecteur
+                {
+                    Quarantaine = (TypeQuarantaine)Convert.ToInt32(r["quarantaine"] ?? 0),
+                    Type = (TypeSelecteur)Convert.ToInt32(r["type"] ?? 0),
+                    ParamSelecteur = (string)r["paramselecteur"],
+                    Donnee = Convert.ToDecimal(r["donnee"] ?? 0m)
+                });
+        }
+
+        public TOptionCarte GetOptionCarte() => _TypeCarte["optioncarte"] is string s ? TOptionCarte.LoadFromXML(s) : new TOptionCarte();
+        public TPoint GetOptionPoint() => _TypeCarte["optionpoint"] is string s ? TPoint.LoadFromXML(s) : null;
+        /// <summary>Options that trigger gifts (the card options when the type has gifts).</summary>
+        public TOptionCarte GetOptionDeclancheur() => GetOptionCarte().Cadeau ? GetOptionCarte() : null;
+        public TOptionCarte GetOptionFidelite() => GetOptionCarte();
+        public List<Selecteur> GetSelecteurs() => _Selecteurs;
+    }
+}
+
+namespace ralrifen_Clients
+{
+    /// <summary>
+    /// Carte client (table carte, avec son membre) : ses cumuls de fidélité, ses cadeaux, son type.
+    /// </summary>
+    public partial class MetierCarteClient : CMetier
+    {
+        public class InfoCadeaux
+        {
+            public string Libelle;
+            public decimal? Montant;
+            public decimal? Pourcentage;
+            public int Point;
+            public bool cheque;
+            public string code_barre;
+            public long? No_CritMod;
+            public long? No_LibTaille;
+        }
+
+        public class CodeCarte
+        {
+            public string Code;
+        }
+
+        class Ref_Carte : TRefTable
+        {
+            public Ref_Carte(TypeRW TypeRW) : base("carte")
+            {
+                this.TypeRW = TypeRW;
+                EvConstruction += (sender, e) => new TClassTable(e.Parent, new TRefTable("membre", TypeRW.Read));
+            }
+        }
+
+        TClassTable _Carte;
+        MetierTypeCarteClient _MetierTypeCarteClient;
+
+        MetierCarteClient() { }
+
+        public MetierCarteClient(ContexteMetier ContexteMetier, TClassTable CarteClient)
+        {
+            _Carte = CarteClient;
+            _MetierTypeCarteClient = new MetierTypeCarteClient(ContexteMetier, (long?)_Carte["no_typecarte"]);
+        }
+
+        protected override TClassTable[] NewClass(TClassTable Parent, ContexteCMetier ContexteCMetier)
+        {
+            _Carte = new TClassTable(Parent, new Ref_Carte(TypeRW.Write), ContexteCMetier);
+            return new[] { _Carte };
+        }
+
+        public static TRefTable GetRefCarte(TypeRW TypeRW) => new Ref_Carte(TypeRW);
+
+        public List<InfoCadeaux> Cadeaux { get; set; } = new List<InfoCadeaux>();
+        public bool IsCadeaux => Cadeaux != null && Cadeaux.Count > 0;
+        /// <summary>The card's counters are to be reset (validity over).</summary>
+        public bool Reset { get; private set; }
+        public bool IsMail => !string.IsNullOrEmpty(GetMembreMail1());
+        public MetierTypeCarteClient MetierTypeCarteClient => _MetierTypeCarteClient;
+
+        TClassTable Membre => _Carte.GetTable("membre");
+        T Val<T>(TClassTable t, string c, T d = default(T)) => t[c] == null ? d : (T)Convert.ChangeType(t[c], typeof(T));
+
+        public long? GetCarteNoCarte() => (long?)_Carte["no_carte"];
+        public long? GetCarteClientNoCarte() => (long?)_Carte["no_carte"];
+        public long? GetCarteClientNoMembre() => (long?)_Carte["no_membre"];
+        public int GetCarteClientCptBonus() => Val(_Carte, "cptbonus", 0);
+        public int? GetCarteClientCptBonusReel() => _Carte["cptbonus"] == null ? (int?)null : Convert.ToInt32(_Carte["cptbonus"]);
+        public void SetCarteClientCptBonus(int CptBonus) => _Carte["cptbonus"] = CptBonus;
+        public decimal GetCarteClientPRemise() => Val(_Carte, "p_remise", 0m);
+        public decimal GetCarteMetaCarteMontantCadeaux() => Val(_Carte, "montant_cadeaux", 0m);
+        public List<CodeCarte> GetCodes() => new List<CodeCarte> { new CodeCarte { Code = (string)_Carte["code"] ?? "" } };
+
+        public bool IsMembre() => _Carte["no_membre"] != null;
+        public string GetMembreIdent() => Val(Membre, "ident", "");
+        public string GetMembreNom() => Val(Membre, "nom", "");
+        public string GetMembrePrenom() => Val(Membre, "prenom", "");
+        public string GetMembreAdresse1() => Val(Membre, "adresse1", "");
+        public string GetMembreAdresse2() => Val(Membre, "adresse2", "");
+        public string GetMembreAdresse3() => Val(Membre, "adresse3", "");
+        public string GetMembreCodePostal() => Val(Membre, "codepostal", "");
+        public string GetMembreVille() => Val(Membre, "ville", "");
+        public string GetMembreProvince() => Val(Membre, "province", "");
+        public string GetMembrePays() => Val(Membre, "pays", "");
+        public string GetMembreTel1() => Val(Membre, "tel1", "");
+        public string GetMembreTel2() => Val(Membre, "tel2", "");
+        public string GetMembreMail1() => Val(Membre, "mail1", "");
+        public bool GetMembreOkMail() => Val(Membre, "okmail", false);
+        public int GetMembreSexe() => Val(Membre, "sexe", 0);
+
+        public List<long> GetMetaCartNoMembres() => IsMembre() ? new List<long> { (long)_Carte["no_membre"] } : new List<long>();
+        public int GetMetaCarteNArticle() => Val(_Carte, "n_article", 0);
+        public int GetMetaCarteNPassage() => Val(_Carte, "n_passage", 0);
+        public int GetMetaCarteNPoint() => Val(_Carte, "n_point", 0);
+        public decimal GetMetaCarteVente() => Val(_Carte, "vente", 0m);
+        public DateTime? GetMetaCarteDateValidite() => (DateTime?)_Carte["date_validite"];
+
+        /// <summary>Floating points of the card still valid at the date.</summary>
+        public int GetMetaCartePointFlottantRestant(DateTime Date) => Val(_Carte, "pointflottant", 0);
+
+        /// <summary>Reads the card's counters again (they may have moved since the card was read).</summary>
+        public void LoadMetaCarte(ContexteMetier ContexteMetier, DateTime Date)
+        {
+            if (GetCarteNoCarte() != null)
+                foreach (var r in ContexteMetier.SqlQueryRows("SELECT n_article, n_passage, n_point, vente, montant_cadeaux, cptbonus, pointflottant, date_validite FROM carte WHERE no_carte = " + GetCarteNoCarte()))
+                    foreach (var c in r) _Carte[c.Key] = c.Value;
+            MiseAJourDate(0, Date);
+        }
+
+        /// <summary>
+        /// Whether the card's counters apply at that date: a card past its validity date has its
+        /// counters to reset (Reset) and still counts.
+        /// </summary>
+        public bool MiseAJourDate(long No_Magasin, DateTime Date)
+        {
+            Reset = GetMetaCarteDateValidite() != null && GetMetaCarteDateValidite().Value < Date;
+            return true;
+        }
+
+        /// <summary>A card is valid when not in quarantine and not past its end date.</summary>
+        public bool IsCarteValide(long No_Magasin, DateTime Date)
+        {
+            return Val(_Carte, "quarantaine", 0) == 0 && (_Carte["date_fin"] == null || (DateTime)_Carte["date_fin"] >= Date);
+        }
+
+        /// <summary>Cards matching the criteria given (the first one given is used).</summary>
+        public static List<MetierCarteClient> LoadFromCarteClient(ContexteMetier ContexteMetier, long? No_FamilleClient = null, long? No_Membre = null, long? No_Carte = null, string CodeCarte = null, string Email = null)
+        {
+            string where;
+            var p = new Dictionary<string, object>();
+            if (No_Carte != null) { where = "c.no_carte = @v"; p["v"] = No_Carte.Value; }
+            else if (CodeCarte != null) { where = "c.code = @v"; p["v"] = CodeCarte.Trim(); }
+            else if (No_Membre != null) { where = "c.no_membre = @v"; p["v"] = No_Membre.Value; }
+            else if (No_FamilleClient != null) { where = "m.no_familleclient = @v"; p["v"] = No_FamilleClient.Value; }
+            else if (Email != null) { where = "m.mail1 = @v"; p["v"] = Email; }
+            else return new List<MetierCarteClient>();
+            var l = new List<MetierCarteClient>();
+            foreach (var r in ContexteMetier.SqlQueryRows("SELECT c.no_carte FROM carte AS c LEFT JOIN membre AS m USING(no_membre) WHERE c.quarantaine = 0 AND " + where + " ORDER BY c.no_carte", p))
+            {
+                var m = new MetierCarteClient();
+                m.Load(ContexteMetier, new ChampWhere("carte", "carte.no_carte = " + r["no_carte"]));
+                m._MetierTypeCarteClient = new MetierTypeCarteClient(ContexteMetier, (long?)m._Carte["no_typecarte"]);
+                l.Add(m);
+            }
+            return l;
+        }
+
+        public static MetierCarteClient LoadFromCarteClient(ContexteMetier ContexteMetier, long No_Carte) => LoadFromCarteClient(ContexteMetier, null, null, No_Carte).FirstOrDefault();
+
+        /// <summary>Sorts cards into valid ones, cards of another store and the others.</summary>
+        public static void TriDesCartes(ContexteMetier ContexteMetier, List<MetierCarteClient> Cartes, out List<MetierCarteClient> CarteValide, out List<MetierCarteClient> CarteMagasin, out List<MetierCarteClient> AutreCarte, long No_Magasin, DateTime Date)
+        {
+            CarteValide = new List<MetierCarteClient>();
+            CarteMagasin = new List<MetierCarteClient>();
+            AutreCarte = new List<MetierCarteClient>();
+            foreach (var c in Cartes)
+            {
+                if (!c.IsCarteValide(No_Magasin, Date)) AutreCarte.Add(c);
+                else if (c._Carte["no_magasin"] != null && Convert.ToInt64(c._Carte["no_magasin"]) != No_Magasin) CarteMagasin.Add(c);
+                else CarteValide.Add(c);
+            }
+        }
+    }
+
+    /// <summary>Client (membre) of a sale.</summary>
+    public partial class MetierClient : CMetier
+    {
+        TClassTable _Membre;
+
+        protected override TClassTable[] NewClass(TClassTable Parent, ContexteCMetier ContexteCMetier)
+        {
+            _Membre = new TClassTable(Parent, new TRefTable("membre"), ContexteCMetier);
+            return new[] { _Membre };
+        }
+
+        public long? GetMembreNoMembre() => (long?)_Membre["no_membre"];
+
+        /// <summary>Client found by its external key, or created from the data given.</summary>
+        static MetierClient TrouveOuCree(ContexteMetier ContexteMetier, string Cle, string Nom, string Prenom, string Mail, bool Creer)
+        {
+            var c = new MetierClient();
+            if (!string.IsNullOrEmpty(Cle))
+                c.Load(ContexteMetier, new ChampWhere("membre", "membre.cleext = '" + Cle.Replace("'", "''") + "'"));
+            if (c.IsCreation() && !string.IsNullOrEmpty(Mail))
+                c.Load(ContexteMetier, new ChampWhere("membre", "membre.mail1 = '" + Mail.Replace("'", "''") + "'"));
+            if (c.IsCreation())
+            {
+                if (!Creer) return null;
+                c._Membre["cleext"] = Cle;
+                c._Membre["nom"] = Nom;
+                c._Membre["prenom"] = Prenom;
+                c._Membre["mail1"] = Mail;
+                c.Sauvegarde(ContexteMetier);
+            }
+            return c;
+        }
+
+        /// <summary>Client as sent with a ticket.</summary>
+        public class Client
+        {
+            public string Cle;
+            public string Nom;
+            public string Prenom;
+            public string Mail;
+
+            /// <summary>Client of a member, as sent with an exported ticket (its key is prefixed for the central site).</summary>
+            public static Client GetClient(ContexteMetier ContexteMetier, ralrifen_Systeme.MetaCentral.MetaComportement MetaComportement, string Cle, long? No_Membre)
+            {
+                if (No_Membre == null) return null;
+                var r = ContexteMetier.SqlQueryRows("SELECT nom, prenom, mail1, cleext FROM membre WHERE no_membre = " + No_Membre.Value);
+                if (r.Count == 0) return null;
+                return new Client { Cle = Cle ?? (string)r[0]["cleext"] ?? No_Membre.Value.ToString(), Nom = (string)r[0]["nom"], Prenom = (string)r[0]["prenom"], Mail = (string)r[0]["mail1"] };
+            }
+
+            /// <summary>Creates the client of an imported ticket when it is not known yet.</summary>
+            public static void Importation(ContexteMetier ContexteMetier, ralrifen_Systeme.MetaCentral.MetaComportement MetaComportement, Client Client)
+            {
+                if (Client != null && MetaComportement.GestionClient)
+                    TrouveOuCree(ContexteMetier, MetaComportement.PrefixClient + Client.Cle, Client.Nom, Client.Prenom, Client.Mail, true);
+            }
+        }
+
+        /// <summary>Client of a web sale.</summary>
+        public class WebConnectClientMinimal
+        {
+            public string RefExt;
+            public string Nom;
+            public string Prenom;
+            public string Mail;
+
+            public MetierClient GetOrCreateMetierClient(ContexteMetier ContexteMetier, RepGestionBase.Methodes.WebConnectConfig Config)
+            {
+                return TrouveOuCree(ContexteMetier, string.IsNullOrEmpty(RefExt) ? null : Config.Prefix + "-" + RefExt, Nom, Prenom, Mail, true);
+            }
+        }
+    }
+}

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using RepGestionBase;
+using TemplateObjet.ParamsControl;
+
+namespace RepMetier
+{
+    /// <summary>Type d'une vente (ligvte.typevente).</summary>
+    public enum TypeDebit { Normal = 0, Exceptionnel = 1, Rechargement = 2, Annulation = 3 }
+    public enum SystemeMetrique { INCONNU = 0, modele = 1 }
+    public enum TypeModeles { INCONNU = 0, article = 1, service = 2, MASK = 0xFF }
+    /// <summary>Bits de ligvte.flag.</summary>
+    public enum TFlagLigvte { InPause = 0x1 }
+    /// <summary>Bits de flag d'une ligne de vente.</summary>
+    public enum FlagValue { HorsMagasin = 0x4 }
+    /// <summary>Affichage des lignes de vente (OptionVente.TypeAffichageVte).</summary>
+    public enum TMAffichage { modeleMagasin = 0, marqueReferenceCategorieComplet = 1 }
+    /// <summary>Informations article affichées (bits de OptionVente.TypeAffichageVte).</summary>
+    public enum TypeInfoArtMag { REFERENCE = 2, LIBELLE, MARQUE, CATEGORIE1, HIERARCHIE, NIVEAU2, TAILLE, LIBELLETAILLE }
+
+    /// <summary>Noms des tables de la vente.</summary>
+    public static class TTable
+    {
+        public const string BON = "bon", BONLIE = "bonlie", CARTE = "carte", CARTEPOINTFLOTTANT = "cartepointflottant", CP_CARTE = "cp_carte",
+            DETVTE = "detvte", LIENMODREGDETVTE = "lienmodregdetvte", LIGVTE = "ligvte", MODREG = "modreg", SI_DETCDECLI = "si_detcdecli",
+            SI_ENTCDECLI = "si_entcdecli", SI_LIENVTE = "si_lienvte", TS_SUIVIS = "ts_suivis", TVAVTE = "tvavte";
+    }
+
+    /// <summary>Mises en forme de numéros et libellés.</summary>
+    public static class ProcedureFormatage
+    {
+        /// <summary>Colonnes d'un magasin lues pour PMagasin, et leur nombre.</summary>
+        public static string ChampSqlMagasin(string Alias) => Alias + ".code_magasin, " + Alias + ".libelle";
+        public const int NbSqlField_Magasin = 2;
+        /// <summary>"code libellé" d'un magasin lu par ChampSqlMagasin.</summary>
+        public static string PMagasin(IParamsValues Params, object Format, object[] Valeurs) => string.Join(" ", Valeurs.Where(v => v != null && v != DBNull.Value));
+        public static string PSousFamille(IParamsValues Params, object Format, string Code, string Libelle) => ((Code ?? "") + " " + (Libelle ?? "")).Trim();
+        /// <summary>Numéro d'un code de ticket mis en forme (ses chiffres).</summary>
+        public static long PCodeRevert(string Code) => Convert.ToInt64(new string(Code.Where(char.IsDigit).ToArray()));
+    }
+
+    /// <summary>Quantités et leur unité.</summary>
+    public static class ConvertionMetrique
+    {
+        /// <summary>Quantité affichée : en unités, ou en mesure (quantité / taille de vente, 3 décimales) avec l'unité du modèle.</summary>
+        public static string AfficheQte(SystemeMetrique Unite, int Qte, int Taille) => Unite == SystemeMetrique.INCONNU || Taille <= 0 ? Qte.ToString() : ((decimal)Qte / Taille).ToString("0.###", System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>Visite récente d'un membre.</summary>
+    public class Recent
+    {
+        public DateTime DateVte;
+        public long no_ligvte;
+        public string Magasin;
+    }
+
+    /// <summary>Bons valides des membres d'une carte à une date.</summary>
+    public class ListeBons : List<long>
+    {
+        public ListeBons(DateTime Date) { this.Date = Date; }
+        public DateTime Date { get; }
+        public static ListeBons LoadFromMembre(ContexteMetier ContexteMetier, List<long> No_Membres, DateTime Date, long No_Monnaies)
+        {
+            var l = new ListeBons(Date);
+            l.AddRange(ContexteMetier.SqlQueryListInt64(string.Format("SELECT no_bon FROM bon WHERE no_membre IN ({0}) AND quarantaine = 0 AND (date_validite IS NULL OR date_validite >= '{1}') AND (no_monnaies IS NULL OR no_monnaies = {2}) ORDER BY no_bon",
+                StringSQL.GenerationIN(No_Membres), StringSQL.FormatSQLDate(Date), No_Monnaies)));
+            return l;
+        }
+    }
+
+    /// <summary>Soldes des comptes clients des membres à une date.</summary>
+    public class EnComptes : Dictionary<long, decimal>
+    {
+        public EnComptes(DateTime Date) { this.Date = Date; }
+        public DateTime Date { get; }
+        public static EnComptes LoadFromMembre(ContexteMetier ContexteMetier, List<long> No_Membres, DateTime Date)
+        {
+            var c = new EnComptes(Date);
+            ContexteMetier.SQLReader(string.Format("SELECT no_membre, COALESCE(returnsolde(no_membre, '{1}'::date), 0) FROM membre WHERE no_membre IN ({0})", StringSQL.GenerationIN(No_Membres), StringSQL.FormatSQLDate(Date)),
+                d => c[d.DataReader.GetInt64(0)] = d.DataReader.GetDecimal(1));
+            return c;
+        }
+    }
+
+    /// <summary>Facture (facture) d'une vente.</summary>
+    public class MetierFacture : CMetier
+    {
+        TClassTable _Facture;
+        protected override TClassTable[] NewClass(TClassTable Parent, ContexteCMetier ContexteCMetier)
+        {
+            _Facture = new TClassTable(Parent, new TRefTable("facture"), ContexteCMetier);
+            return new[] { _Facture };
+        }
+        public static MetierFacture ModifyFromNoLigVte(ContexteMetier ContexteMetier, string No_LigVte)
+        {
+            var f = new MetierFacture();
+            f.Load(ContexteMetier, new ChampWhere("facture", "facture.no_ligvte = " + Convert.ToInt64(No_LigVte)));
+            return f;
+        }
+        public long? GetFactureNoLastFacture() => (long?)_Facture["no_lastfacture"];
+        /// <summary>Marque la facture annulée.</summary>
+        public void AnnulationFacture(ContexteMetier ContexteMetier, bool Reload)
+        {
+            _Facture["annulation"] = true;
+            Sauvegarde(ContexteMetier, Reload);
+        }
+    }
+}

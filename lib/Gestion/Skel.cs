@@ -1,0 +1,1 @@
+namespace RepCommon { public static class License {} }

@@ -135,6 +135,8 @@ namespace evroBex
             }
             _MetierParamCHAuto = MetierParamCHAuto.LoadFromMagasin(ContexteMetier, GetEntVteNoMagasin());
             _MetierTicketServiceGestionVente = new MetierTicketServiceGestionVente();
+            _Promo = new PromoNF525(this, "");
+            _Promo.Load(ContexteMetier);
         }
 
         #endregion
@@ -145,6 +147,7 @@ namespace evroBex
         public MetierDebit CreateDebit(ContexteMetier ContexteMetier, long No_Vendeur, bool Pause = false)
         {
             var dr = new MetierDebit(this);
+            _Promo.SetDebit(dr);
             if (GetEntVteNoEntVte() != null) dr.SetLigVteNoEntVte(GetEntVteNoEntVte().Value);
             dr.SetLigVteExterieur(VteExterieur);
             dr.SetCaissier(ContexteMetier, No_Vendeur);

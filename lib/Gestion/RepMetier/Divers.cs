@@ -77,7 +77,7 @@ namespace RepMetier
         public static EnComptes LoadFromMembre(ContexteMetier ContexteMetier, List<long> No_Membres, DateTime Date)
         {
             var c = new EnComptes(Date);
-            ContexteMetier.SQLReader(string.Format("SELECT no_membre, COALESCE(returnsolde(no_membre, '{1}'::date), 0) FROM membre WHERE no_membre IN ({0})", StringSQL.GenerationIN(No_Membres), StringSQL.FormatSQLDate(Date)),
+            ContexteMetier.SQLReader(string.Format("SELECT no_membre, sum(montant) FROM compteclient WHERE no_membre IN ({0}) AND date_mvt <= '{1}' GROUP BY no_membre", StringSQL.GenerationIN(No_Membres), StringSQL.FormatSQLDate(Date)),
                 d => c[d.DataReader.GetInt64(0)] = d.DataReader.GetDecimal(1));
             return c;
         }

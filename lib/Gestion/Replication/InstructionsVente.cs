@@ -36,7 +36,7 @@ namespace RepGestionBase.Replication
         public InsGrandTicket(MagicField Cle) { _Cle = Cle; }
         public override void Executer(ContexteMetier ContexteMetier)
         {
-            ContexteMetier.Execute("UPDATE ligvte SET grandtotal = (SELECT COALESCE(sum(vente), 0) FROM ligvte WHERE no_ligvte <= @k) WHERE no_ligvte = @k", new Dictionary<string, object> { { "k", Valeur(_Cle.Valeur) } });
+            ContexteMetier.Execute("UPDATE ligvte SET grandtotal = (SELECT COALESCE(sum(pvtttc), 0) FROM ligvte WHERE no_ligvte <= @k) WHERE no_ligvte = @k", new Dictionary<string, object> { { "k", Valeur(_Cle.Valeur) } });
         }
     }
 

@@ -15,7 +15,6 @@ using ralrifen_Systeme;
 
 using static RepCommon.TypeRW;
 using static RepCommon.StatutVte;
-using static RepCommon.License;
 
 using static RepMetier.TRefTable;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using logger;
 using RepCommon;
 using RepGestionBase;
 using RepMetier;
@@ -116,6 +117,8 @@ namespace evroBex
         void Preparer(ContexteMetier ContexteMetier)
         {
             _ParamsValues = ContexteMetier.UserParams;
+            // A day not found (a sale number that does not exist) stays in creation, with nothing to read.
+            if (_EntVte["no_magasin"] == null) return;
             _MetierMagasin = MetierMagasin.LoadFromMagasin(ContexteMetier, GetEntVteNoMagasin());
             foreach (var r in ContexteMetier.SqlQueryRows("SELECT * FROM monnaies"))
                 DicParite[Convert.ToInt64(r["no_monnaies"])] = new Parite(r);
@@ -200,7 +203,7 @@ namespace evroBex
 
         public long? GetEntVteNoEntVte() => (long?)_EntVte["no_entvte"];
         public long GetEntVteNoMagasin() => Convert.ToInt64(_EntVte["no_magasin"]);
-        public DateTime GetEntVteDateVte() => (DateTime)_EntVte["date_vte"];
+        public DateTime GetEntVteDateVte() => _EntVte["date_vte"] == null ? DateTime.Today : (DateTime)_EntVte["date_vte"];
         public int GetEntVteCaisse() => Convert.ToInt32(_EntVte["caisse"]);
         public int GetCodeMagasin() => _MetierMagasin.CodeMagasin;
         public long? GetNoMonnaies() => _MetierMagasin.NoMonnaies;

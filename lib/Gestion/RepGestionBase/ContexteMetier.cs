@@ -30,7 +30,7 @@ namespace RepGestionBase
             _Connexion = new NpgsqlConnection(ConnectionString);
             _Connexion.Open();
             this.UserParams = UserParams ?? new ralrifen_Systeme.MetierParametre();
-            Logs = new logger.ULog("Metier");
+            Logs = logger.ULog.ThreadLog;
             Parametre.CurrentUser.Params = this.UserParams;
         }
 
@@ -42,7 +42,7 @@ namespace RepGestionBase
         public IDisposable UseLog(string Nom, params bool[] Options)
         {
             var avant = Logs;
-            Logs = new logger.ULog(Nom);
+            Logs = avant.CreateLogOperation(Nom);
             return new Restaure(() => Logs = avant);
         }
 

@@ -10,16 +10,6 @@ namespace RepGestionBase
 {
     public enum UErreurGenerique { UEGJB_1001 = 0x01001001 }
     public enum RALRIFENContexutel { Saisi_Code_Vide = 0x01000001 }
-    public enum CodeExceptionUEG { EG_5083_annulation = 5083 }
-
-    /// <summary>Erreur métier portant son code (et les valeurs de son message).</summary>
-    public class UEG_Exception : Exception
-    {
-        public UEG_Exception(int Code, object[] Valeurs = null) : base("UEG " + Code) { this.Code = Code; this.Valeurs = Valeurs; }
-        public UEG_Exception(Enum Code) : base(Code.ToString()) { this.Code = Convert.ToInt32(Code); }
-        public int Code { get; }
-        public object[] Valeurs { get; }
-    }
 
     /// <summary>Erreur dont le message est traduit et mis en forme.</summary>
     public class LException : Exception
@@ -49,19 +39,6 @@ namespace RepGestionBase
         public decimal Remise { get; }
         public override bool Equals(object obj) => obj is QDroit q && q.Droit == Droit && q.DroitEdit == DroitEdit && q.Solde == Solde && q.Remise == Remise;
         public override int GetHashCode() => ((int)Droit * 397) ^ (int)DroitEdit ^ Solde.GetHashCode() ^ Remise.GetHashCode();
-    }
-
-    /// <summary>Objet lu et écrit en XML.</summary>
-    public class SerializableXml<T> where T : class
-    {
-        public static T LoadFromXML(string Xml)
-        {
-            using (var r = new StringReader(Xml)) return (T)new XmlSerializer(typeof(T)).Deserialize(r);
-        }
-        public string ToXml()
-        {
-            using (var w = new StringWriter()) { new XmlSerializer(typeof(T)).Serialize(w, this); return w.ToString(); }
-        }
     }
 
     /// <summary>Empreintes NF525 : mise en forme des valeurs dans les documents signés.</summary>

@@ -26,12 +26,6 @@ namespace RepMetier
         public void SetMagasin(long[] Magasins) { this.Magasins = Magasins; }
     }
 
-    /// <summary>Raised in a save to give it up: the transaction is rolled back.</summary>
-    public class CancelException : Exception
-    {
-        public CancelException(string Message = null) : base(Message) { }
-    }
-
     /// <summary>
     /// Business object made of rows (TClassTable) built by NewClass: it loads them with their
     /// joined rows, and saves them in one transaction, raising its events around the save.

@@ -1,3 +1,5 @@
+using logger;
+using TemplateObjet;
 using System;
 using System.Collections.Generic;
 using RepCommon;

@@ -1,4 +1,7 @@
+using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace RepCommon
@@ -7,11 +10,15 @@ namespace RepCommon
     /// from isFileAController on are orders to check, from isInterneFile on internal ones.</summary>
     public enum FlagTypeBonCde { isCdeFile = 1, isFileAController = 2, isInterneFile = 4 }
 
-    /// <summary>State of a record (maj column).</summary>
-    public enum OpMaj { MajTerminees = 1, CloturerAuto = 2, MajBrouillons = 3, MajIndisponibles = 4 }
-
     public static class StringSQL
     {
+        public static string FormatSQLDate(this DateTime Date) => Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+        public static string FormatSQLDate(this DateTime? Date) => Date?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+        public static string FormatSQLDateTime(DateTime Date) => Date.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
+        /// <summary>Liste pour IN (...) : "1, 2, 3", "NULL" quand elle est vide.</summary>
+        public static string GenerationIN(this IEnumerable<long> Valeurs) => Valeurs.Any() ? string.Join(", ", Valeurs) : "NULL";
+        public static string GenerationINCote(IEnumerable<string> Valeurs) => Valeurs.Any() ? string.Join(", ", Valeurs.Select(v => "'" + v.Replace("'", "''") + "'")) : "NULL";
+
         /// <summary>The values as the list of an SQL IN (...): numbers as they are, others quoted.</summary>
         public static string GenerationIN(IEnumerable Valeurs)
         {

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using TemplateObjet.ParamsControl;
 
 namespace RepCommon
@@ -23,6 +24,15 @@ namespace RepCommon
 
     public static class ProcedureFormatage
     {
+        /// <summary>Colonnes d'un magasin lues pour PMagasin, et leur nombre.</summary>
+        public static string ChampSqlMagasin(string Alias) => Alias + ".code_magasin, " + Alias + ".libelle";
+        public const int NbSqlField_Magasin = 2;
+        /// <summary>"code libellé" d'un magasin lu par ChampSqlMagasin.</summary>
+        public static string PMagasin(IParamsValues Params, object Format, object[] Valeurs) => string.Join(" ", Valeurs.Where(v => v != null && v != DBNull.Value));
+        public static string PSousFamille(IParamsValues Params, object Format, string Code, string Libelle) => ((Code ?? "") + " " + (Libelle ?? "")).Trim();
+        /// <summary>Numéro d'un code de ticket mis en forme (ses chiffres).</summary>
+        public static long PCodeRevert(string Code) => Convert.ToInt64(new string(Code.Where(char.IsDigit).ToArray()));
+
         /// <summary>Formatting of an enum column: the value's Description, else its name.</summary>
         public static class CEnum<T> where T : struct
         {

@@ -10,6 +10,9 @@ namespace logger
 		[Description("{0}")]
 		Libre = 0,
 
+		[Description("Ce ticket est déjà annulé")]
+		EG_5083_annulation = 5083,
+
 		[Description("Le service de réplication n'est pas installé !")]
 		ServiceNonInstalle = 0x200003B,
 		[Description("Le service de réplication a répondu {0} : {1}")]

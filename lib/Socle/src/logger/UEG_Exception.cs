@@ -13,6 +13,8 @@ namespace logger
 		public readonly object[] Args;
 
 		public UEG_Exception(int Code, params object[] Args) : this(null, Code, Args) { }
+		/// <summary>Code d'une autre énumération de codes d'erreur.</summary>
+		public UEG_Exception(Enum Code, params object[] Args) : this(null, Convert.ToInt32(Code), Args) { }
 		public UEG_Exception(CodeExceptionUEG Code, params object[] Args) : this(null, (int)Code, Args) { }
 		public UEG_Exception(Exception Inner, CodeExceptionUEG Code, params object[] Args) : this(Inner, (int)Code, Args) { }
 

@@ -5,5 +5,7 @@ namespace RepCommon.Constantes
 	{
 		Magasin = 0,
 		Siege = 1,
+		/// <summary>Travaux envoyés au service : SQL, immédiat, réplication, après vente, lignes de vente.</summary>
+		SQL, Immediat, Replication, ApresVenteTotale, JOB_LIGVTE,
 	}
 }

@@ -5,5 +5,9 @@ namespace TemplateObjet.ParamsControl
 	{
 		bool GetBool(string Key);
 		LocalComportement LocalComportement { get; }
+		long No_Profil { get; }
+		/// <summary>Aucune vente ne peut être saisie avant cette date.</summary>
+		System.DateTime LimitDate { get; }
+		System.DateTime GetDateTime(string Key);
 	}
 }

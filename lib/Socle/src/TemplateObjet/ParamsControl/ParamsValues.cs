@@ -7,6 +7,9 @@ namespace TemplateObjet.ParamsControl
 	{
 		public int TailleDecimal = 2;
 		public Theme Theme = new Theme();
+		/// <summary>Groupe de taxe des ventes sans modèle.</summary>
+		public string TaxeDefault = "16384";
+		public OptionVente OptionVente = new OptionVente();
 	}
 
 	/// <summary>Paramètres de l'utilisateur, valeurs texte par clé (« 1 » ou « true » pour vrai).</summary>
@@ -20,6 +23,15 @@ namespace TemplateObjet.ParamsControl
 		{
 			string v;
 			return Valeurs.TryGetValue(Key, out v) && (v == "1" || v.ToLower() == "true");
+		}
+
+		public long No_Profil { get; set; } = 1;
+		public System.DateTime LimitDate { get; set; }
+
+		public System.DateTime GetDateTime(string Key)
+		{
+			string v;
+			return Valeurs.TryGetValue(Key, out v) ? System.DateTime.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : System.DateTime.MinValue;
 		}
 	}
 }

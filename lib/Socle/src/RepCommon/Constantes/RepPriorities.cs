@@ -1,0 +1,5 @@
+namespace RepCommon.Constantes
+{
+	/// <summary>Priorité d'un travail envoyé au service de réplication.</summary>
+	public enum RepPriorities { Low, Normal, PriorityHigh, Always, Last }
+}

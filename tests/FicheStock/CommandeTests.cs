@@ -50,25 +50,35 @@ INSERT INTO detcde (no_ligcde, no_libtaille, qt_cde, qt_liv, qt_ann, pa) VALUES
             SGBDM.ListeConnexions = new RepGestionSQL.ListeConnexions(Serveur + ";Database=fichestock_test");
             var droits = new IOLicence.Rights(false);
             droits[IOLicence.CSTRights.ViewPrix_Articles] = Prix;
-            SGBDM.Replicateur = new RepClient.RepStream { CurrentRights = droits };
+            SGBDM.Replicateur = new RepClient.RepStream();
+            typeof(RepClient.RepStream).GetField("_CurrentRights", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(SGBDM.Replicateur, droits);
         }
     }
 
     /// <summary>The "Commandes" tab as the stock card opens it (S1).</summary>
-    public class CommandeTests : IClassFixture<BaseFicheStock>
+    public class CommandeTests : IClassFixture<BaseFicheStock>, IDisposable
     {
+        /// <summary>The windows of the test, closed after it (other tests look at the open windows).</summary>
+        readonly System.Collections.Generic.List<Form> _Fenetres = new System.Collections.Generic.List<Form>();
+
+        public void Dispose()
+        {
+            foreach (var f in _Fenetres) f.Dispose();
+        }
+
         static T C<T>(object o, string nom)
         {
             return (T)o.GetType().GetField(nom, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
         /// <summary>The stock card, shown in a window, on a product; its Commandes tab.</summary>
-        static Commande Fiche(string Code, out TabFicheStock Fiche, bool Prix = true)
+        Commande Fiche(string Code, out TabFicheStock Fiche, bool Prix = true)
         {
             BaseFicheStock.Base(Prix);
             Fiche = new TabFicheStock { Dock = DockStyle.Fill };
             var f = new Form { Size = new System.Drawing.Size(900, 550) };
             f.Controls.Add(Fiche);
+            _Fenetres.Add(f);
             f.Show();
             Assert.True(Fiche.ChargeProduit(Code));
             return Fiche.Controls.OfType<TabControl>().Single().TabPages[0].Controls.OfType<Commande>().Single();

@@ -252,6 +252,7 @@ namespace Browse
             TableColAdd = cols.ToArray();
             _PosGT = pos.ToArray();
             Columns.AddRange(TableColAdd);
+            RestaureColonnes();
         }
 
         private void GenereLignes(Npgsql.NpgsqlConnection cn)
@@ -342,8 +343,71 @@ namespace Browse
         /// <summary>Height of the band above the column headers (title; with a size grid only).</summary>
         private int Bandeau { get { return CreeGT ? TailleSupHeader : 0; } }
 
+        /// <summary>The file keeping the column widths the user set (by column title), under NomDeSauveGarde.</summary>
+        private string FichierColonnes
+        {
+            get
+            {
+                string nom = string.Concat((NomDeSauveGarde ?? "").Select(ch => char.IsLetterOrDigit(ch) ? ch : '_'));
+                return nom == "" ? null : System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "BackOffice", "Colonnes", nom + ".txt");
+            }
+        }
+
+        /// <summary>Gives the columns the widths saved for them, then raises ApresRestaureColonnes.</summary>
+        public void RestaureColonnes()
+        {
+            string f = FichierColonnes;
+            if (f == null || !System.IO.File.Exists(f)) return;
+            var largeurs = System.IO.File.ReadAllLines(f).Select(l => l.Split('\t')).Where(l => l.Length == 2).GroupBy(l => l[0]).ToDictionary(g => g.Key, g => int.Parse(g.First()[1]));
+            foreach (var c in Columns)
+                if (largeurs.TryGetValue(c.Text, out int w)) c.Width = w;
+            Invalidate();
+            ApresRestaureColonnes?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void SauveColonnes()
+        {
+            string f = FichierColonnes;
+            if (f == null) return;
+            var largeurs = System.IO.File.Exists(f) ? System.IO.File.ReadAllLines(f).Where(l => l.Contains('\t')).ToDictionary(l => l.Split('\t')[0], l => l) : new Dictionary<string, string>();
+            foreach (var c in Columns) largeurs[c.Text] = c.Text + "\t" + c.Width;
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(f));
+            System.IO.File.WriteAllLines(f, largeurs.Values);
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            RestaureColonnes();
+        }
+
+        private int _Redim = -1, _RedimX, _RedimLargeur;
+
+        /// <summary>The column whose right edge of title is at X (-1 if none).</summary>
+        private int BordColonne(int X, int Y)
+        {
+            if (Y < Bandeau || Y >= Bandeau + TailleHeader) return -1;
+            for (int i = 0, x = _HScroll.Visible ? -_HScroll.Value : 0; i < Columns.Count; i++)
+            {
+                if (!Montree(Columns[i])) continue;
+                x += Columns[i].Width;
+                if (Math.Abs(X - x) <= 3) return i;
+            }
+            return -1;
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            if (_Redim < 0) return;
+            _Redim = -1;
+            SauveColonnes();
+        }
+
         protected override void OnMouseDown(MouseEventArgs e)
         {
+            _Redim = BordColonne(e.X, e.Y);
+            if (_Redim >= 0) { _RedimX = e.X; _RedimLargeur = Columns[_Redim].Width; return; }
             base.OnMouseDown(e);
             int l = e.Y < Bandeau + TailleHeader ? -1 : (e.Y - Bandeau - TailleHeader) / Tailleligne + PremiereLigne;
             if (l >= 0 && l < Items.Count) Selected = l;
@@ -367,12 +431,19 @@ namespace Browse
         protected override void OnMouseMove(MouseEventArgs e)
         {
             base.OnMouseMove(e);
+            if (_Redim >= 0)
+            {
+                Columns[_Redim].Width = Math.Max(8, _RedimLargeur + e.X - _RedimX);
+                Invalidate();
+                return;
+            }
+            Cursor = BordColonne(e.X, e.Y) >= 0 ? Cursors.VSplit : Cursors.Default;
             string texte = "";
             if (e.Y >= Bandeau && e.Y < Bandeau + TailleHeader)
                 for (int i = 0, x = -_HScroll.Value; i < Columns.Count; i++)
                 {
                     if (!Montree(Columns[i])) continue;
-                    if (e.X >= x && e.X < x + Columns[i].Width && Columns[i] is BrowseColumnHeader b) texte = LoadPack.Translate(b.InfoToolTip ?? "");
+                    if (e.X >= x && e.X < x + Columns[i].Width && Columns[i] is BrowseColumnHeader b) texte = System.Text.RegularExpressions.Regex.Replace(LoadPack.Translate(b.InfoToolTip ?? ""), @"\?IMG<[^>]*>\s*", "• ");
                     x += Columns[i].Width;
                 }
             if (_ToolTip.GetToolTip(this) != texte) _ToolTip.SetToolTip(this, texte);

@@ -51,7 +51,7 @@ INSERT INTO detcde (no_ligcde, no_libtaille, qt_cde, qt_liv, qt_ann, pa) VALUES
             var droits = new IOLicence.Rights(false);
             droits[IOLicence.CSTRights.ViewPrix_Articles] = Prix;
             SGBDM.Replicateur = new RepClient.RepStream();
-            typeof(RepClient.RepStream).GetField("_CurrentRights", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(SGBDM.Replicateur, droits);
+            typeof(RepClient.RepStream).GetField("_CurrentRights", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(SGBDM.Replicateur, droits);
         }
     }
 

@@ -27,6 +27,11 @@ namespace IOLicence
 			}
 		}
 
+		public bool ContainsAll(params CSTRights[] Rights)
+		{
+			return Array.TrueForAll(Rights, r => this[r]);
+		}
+
 		public static Rights FromString(string Text)
 		{
 			var r = new Rights(false);
@@ -37,14 +42,6 @@ namespace IOLicence
 				else if (Enum.TryParse(t, true, out right)) r[right] = true;
 			}
 			return r;
-		}
-
-		/// <summary>Vrai si tous ces droits sont accordés.</summary>
-		public bool ContainsAll(params CSTRights[] Droits)
-		{
-			foreach (CSTRights r in Droits)
-				if (!this[r]) return false;
-			return true;
 		}
 	}
 }

@@ -1,4 +1,3 @@
-// TEMPORARY (until lib/Socle lands on main): the RepCommon types the stock card uses.
 using System.Collections;
 using System.Linq;
 

@@ -351,6 +351,13 @@ namespace Listes
         /// <summary>The first row shown (vertical scroll).</summary>
         protected int PremiereLigne { get { return _Scroll.Value; } }
 
+        /// <summary>The scroll bar follows the height the list is given.</summary>
+        protected override void OnResize(EventArgs e)
+        {
+            base.OnResize(e);
+            Rafraichir();
+        }
+
         /// <summary>A whole number from a cell value (null or DBNull: 0).</summary>
         public static int ConvertEntier(object Valeur)
         {

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading;
+using System.Windows.Forms;
+using LienSGBDM;
+using LoadResources;
+using NetworkLayer.Utilitaires;
+using Npgsql;
+using RepClient;
+using RepGestionSQL;
+using TemplateObjet;
+
+namespace FrontEnd
+{
+	/// <summary>
+	/// FrontEnd.exe "host=H" port=P "user=U" "pass=W" [--lang xx-XX] (the command line update.exe restarts the
+	/// program with): logs in to the replication service, opens the database it names, shows the main window.
+	/// </summary>
+	public static class Program
+	{
+		[STAThread]
+		public static int Main(string[] args)
+		{
+			Application.EnableVisualStyles();
+			RepStream Replicateur;
+			try
+			{
+				Replicateur = Connexion(Arguments(args));
+			}
+			catch (Exception e)
+			{
+				Console.Error.WriteLine(e.Message);
+				MessageBox.Show(e.Message, LoadPack.Translate("Connexion impossible"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return 1;
+			}
+			Application.Run(new FenetrePrincipale(Replicateur));
+			Replicateur.Close();
+			return 0;
+		}
+
+		/// <summary>The key=value arguments (host, port, user, pass); --lang is read by LoadPack itself.</summary>
+		public static Dictionary<string, string> Arguments(string[] args)
+		{
+			var a = new Dictionary<string, string> { { "host", "localhost" }, { "port", RepStream.DefaultPort.ToString() }, { "user", "" }, { "pass", "" } };
+			foreach (string s in args)
+			{
+				int i = s.IndexOf('=');
+				if (i > 0) a[s.Substring(0, i).ToLower()] = s.Substring(i + 1);
+			}
+			return a;
+		}
+
+		/// <summary>
+		/// Logs in to the service, opens the PostgreSQL database of the user's BaseParams and sets the session the
+		/// screens read (LienSGBDM.SGBDM). A refusal of the service comes out as its exception.
+		/// </summary>
+		public static RepStream Connexion(Dictionary<string, string> a)
+		{
+			Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = LoadPack.CurrentCulture;
+			RepStream.InstallCertificatesValidation();
+			var Replicateur = new RepStream();
+			Replicateur.CertificateApprove += ApprouverCertificat;
+			Replicateur.Open(new ProgressTraitment((object)null), a["host"], a["user"], a["pass"], new OpenConfig(), Convert.ToInt32(a["port"]));
+			try
+			{
+				var url = VNWURL.FromString(Replicateur.CurrentUser.BaseParams);
+				var Connexions = new ListeConnexions(new NpgsqlConnectionStringBuilder
+				{
+					Host = url.Host, Port = url.Port > 0 ? url.Port : 5432, Username = url.User, Password = url.Password, Database = url.Path.TrimStart('/')
+				}.ToString());
+				Connexions.Ouvrir().Dispose();
+				SGBDM.ListeConnexions = Connexions;
+				SGBDM.Replicateur = Replicateur;
+				return Replicateur;
+			}
+			catch
+			{
+				Replicateur.Close();
+				throw;
+			}
+		}
+
+		/// <summary>A service away from this machine: its certificate is approved once it is in the trusted file, or when the user accepts it (it is then added).</summary>
+		static void ApprouverCertificat(RepStream Source, X509Certificate2 Certificate, OpenConfig Config, ref bool Approved)
+		{
+			Approved = RepStream.LookValidatedCertificate(Certificate);
+			if (!Approved && MessageBox.Show(LoadPack.StringFormat("Le service {0} présente un certificat inconnu :\n{1}\n\nLui faire confiance ?", Source.Host, Certificate.Subject),
+				LoadPack.Translate("Certificat du service"), MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
+			{
+				RepStream.ValidateCertificate(Certificate);
+				Approved = true;
+			}
+		}
+	}
+}

@@ -10,6 +10,7 @@ using Npgsql;
 using RepClient;
 using RepGestionSQL;
 using TemplateObjet;
+using TemplateObjet.ParamsControl;
 
 namespace FrontEnd
 {
@@ -53,7 +54,7 @@ namespace FrontEnd
 
 		/// <summary>
 		/// Logs in to the service, opens the PostgreSQL database of the user's BaseParams and sets the session the
-		/// screens read (LienSGBDM.SGBDM). A refusal of the service comes out as its exception.
+		/// screens read (LienSGBDM.SGBDM, Parametre.CurrentUser). A refusal of the service comes out as its exception.
 		/// </summary>
 		public static RepStream Connexion(Dictionary<string, string> a)
 		{
@@ -72,6 +73,7 @@ namespace FrontEnd
 				Connexions.Ouvrir().Dispose();
 				SGBDM.ListeConnexions = Connexions;
 				SGBDM.Replicateur = Replicateur;
+				Parametre.CurrentUser.Params = new ParamsValues { Username = Replicateur.CurrentUser.Name, No_Magasin = Replicateur.CurrentService.NoMagasin };
 				return Replicateur;
 			}
 			catch

@@ -29,6 +29,7 @@ namespace Tests.FrontEndTests
 			try
 			{
 				Assert.Same(rs, SGBDM.Replicateur);
+				Assert.Equal("caisse", ((TemplateObjet.ParamsControl.ParamsValues)Parametre.CurrentUser.Params).Username);
 				using (var ctx = new ContexteFrontEnd(null))
 					Assert.Equal("backoffice", ctx.SqlQueryRows("SELECT current_database() AS base")[0]["base"]);
 			}

@@ -15,6 +15,11 @@ namespace TemplateObjet.ParamsControl
 
 		public LocalComportement LocalComportement { get; } = new LocalComportement();
 
+		/// <summary>Utilisateur connecté au service</summary>
+		public string Username { get; set; } = "";
+		/// <summary>Magasin du service auquel l'utilisateur est connecté</summary>
+		public string No_Magasin { get; set; } = "";
+
 		public bool GetBool(string Key)
 		{
 			string v;

@@ -2,7 +2,8 @@
 # Starts the database (scripts/db.sh), the stand-in replication service and FrontEnd.exe logged in to it:
 #   scripts/start.sh [USER [PASS [--lang xx-XX]]]       (default admin admin: a user of the stand-in's settings)
 # The stand-in's settings file is $REPLICATEUR_REGLAGES (default bin/Replicateur/replicateur.xml, port 3000);
-# the stand-in stops when FrontEnd.exe ends. Needs an X display (e.g. xvfb-run -a scripts/start.sh).
+# the stand-in reads this script's input (avis TETE message | expulse RAISON, e.g. «avis FREEMSG Bonjour») and
+# stops when FrontEnd.exe ends. Needs an X display (e.g. xvfb-run -a scripts/start.sh).
 set -euo pipefail
 cd "$(dirname "$0")/.."
 bash scripts/db.sh
@@ -10,7 +11,7 @@ dotnet build stubs/Replicateur/Replicateur.csproj -v q -nologo >/dev/null
 dotnet build FrontEnd/FrontEnd.csproj -v q -nologo >/dev/null
 reglages=${REPLICATEUR_REGLAGES:-bin/Replicateur/replicateur.xml}
 port=$(sed -n 's#.*<Port>\(.*\)</Port>.*#\1#p' "$reglages")
-mono bin/Replicateur/Replicateur.exe "$reglages" </dev/null &
+mono bin/Replicateur/Replicateur.exe "$reglages" <&0 &
 service=$!
 trap 'kill $service 2>/dev/null' EXIT
 for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/"$port") 2>/dev/null && break; sleep 0.2; done

@@ -24,6 +24,7 @@ namespace FrontEnd
 		public static int Main(string[] args)
 		{
 			Application.EnableVisualStyles();
+			Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = LoadPack.CurrentCulture;
 			RepStream Replicateur;
 			try
 			{
@@ -58,7 +59,6 @@ namespace FrontEnd
 		/// </summary>
 		public static RepStream Connexion(Dictionary<string, string> a)
 		{
-			Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = LoadPack.CurrentCulture;
 			RepStream.InstallCertificatesValidation();
 			var Replicateur = new RepStream();
 			Replicateur.CertificateApprove += ApprouverCertificat;

@@ -27,6 +27,11 @@ namespace IOLicence
 			}
 		}
 
+		public bool ContainsAll(params CSTRights[] Rights)
+		{
+			return Array.TrueForAll(Rights, r => this[r]);
+		}
+
 		public static Rights FromString(string Text)
 		{
 			var r = new Rights(false);

@@ -6,6 +6,7 @@ namespace TemplateObjet.ParamsControl
 	public class LocalComportement
 	{
 		public int TailleDecimal = 2;
+		public Theme Theme = new Theme();
 	}
 
 	/// <summary>Paramètres de l'utilisateur, valeurs texte par clé (« 1 » ou « true » pour vrai).</summary>

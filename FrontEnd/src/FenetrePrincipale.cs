@@ -15,8 +15,18 @@ namespace FrontEnd
 		static readonly (string Titre, Func<Form> Ouvre)[] Ecrans =
 		{
 			("Types de carte", () => new Clients.Carte.ListeTypeCarte()),
-			// 002 fiche stock, 006 réservations : ajoutez ici vos lignes.
+			("Fiche stock", () => Fenetre("Fiche stock", new FicheStock.TabFicheStock())),
+			// 006 réservations : ajoutez ici vos lignes.
 		};
+
+		/// <summary>A window holding a screen that is a control (the stock card).</summary>
+		static Form Fenetre(string Titre, Control Ecran)
+		{
+			var f = new Form { Text = LoadPack.Translate(Titre), ClientSize = new Size(900, 560) };
+			Ecran.Dock = DockStyle.Fill;
+			f.Controls.Add(Ecran);
+			return f;
+		}
 
 		private readonly RepStream _Replicateur;
 		private readonly ListBox _Avis = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };

@@ -80,7 +80,6 @@ CREATE TABLE IF NOT EXISTS cp_carte (
   date_emit date, no_membre bigint, vendue boolean NOT NULL DEFAULT false, verrou boolean NOT NULL DEFAULT false, quarantaine integer NOT NULL DEFAULT 0
 );
 CREATE TABLE IF NOT EXISTS paramchauto (no_magasin bigint PRIMARY KEY, optionchauto text);
-CREATE TABLE IF NOT EXISTS selecteur (no_selecteur bigserial PRIMARY KEY, no_typecarte bigint, quarantaine integer, type integer, paramselecteur text, donnee numeric(12,2));
 
 -- A sale day: one till of one store at one date.
 CREATE TABLE IF NOT EXISTS entvte (

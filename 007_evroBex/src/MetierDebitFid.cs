@@ -873,7 +873,7 @@ namespace evroBex
 
         /// <summary>
         /// The progressive engine is used only with a card whose trigger option asks for
-        /// PluginFID.Progressif; a missing option or a ticket without a card gets the standard
+        /// PluginFID.CarteProgressive; a missing option or a ticket without a card gets the standard
         /// engine.
         /// </summary>
         private IFid ChoixIFid()
@@ -881,7 +881,7 @@ namespace evroBex
             if (IsCarte())
             {
                 if (MetierCarteClient.MetierTypeCarteClient.GetOptionDeclancheur() == null) return new StandardIFid();
-                if (((TOptionCarte)MetierCarteClient.MetierTypeCarteClient.GetOptionDeclancheur()).PluginFID == PluginFID.Progressif)
+                if (((TOptionCarte)MetierCarteClient.MetierTypeCarteClient.GetOptionDeclancheur()).PluginFID == PluginFID.CarteProgressive)
                 {
                     return new FidCarteProgressive();
                 }

@@ -1,4 +1,7 @@
 using logger;
+using System.ComponentModel;
+using System.IO;
+using System.Xml.Serialization;
 using TemplateObjet;
 using System;
 using System.Collections.Generic;
@@ -13,34 +16,133 @@ namespace ralrifen_Clients
 {
     public enum TypeChAuto { Aucun, Pourcentage_Inf_Seuil, Pourcentage_Suivant_Achat, Pourcentage_sup_seuil }
     public enum CalculChAuto { PVTsaisi_Promo_Fid, PVTsaisi_Promo_Fid_sans_Solde, PVTsaisi_sans_Promo_Fid }
-    public enum Validite { Duree, DateAnniv, DureeEtPointFlottant }
-    public enum Declancheur { Aucun, MontantEtTDC, MontantEtUnCdx, QuantiteEtTDC, TDC }
-    public enum TypeCarte { ActionCarteFID, Fidelite, Flottante, Permanente, Point }
-    public enum PluginFID { Standard, Progressif }
 
-    /// <summary>Options of a card type (typecarte.optioncarte, XML).</summary>
-    public class TOptionCarte : SerializableXml<TOptionCarte>
+    // The card-type options below are those of the card-type editor (001, typecarte.options as
+    // XML), with the values and members the sales (007) also read.
+    public enum TypeCarte
     {
-        public TypeCarte ActionCarte = TypeCarte.Fidelite;
-        public bool ArtErr, AutoModifValidite, Filtre, SansRB, SansRemise, SansSolde, Cadeau;
-        public int NbJour;
-        public Validite Validite;
-        public string DonneeFiltre = "";
-        public string MessageFin = "";
-        public PluginFID PluginFID;
-        public Arrondi Arrondi = new Arrondi();
+        [Description("Carte de remise")] Remise,
+        [Description("Carte de fidélité")] Fidelite,
+        [Description("Carte à points")] Point,
+        [Description("Carte QCODE")] QCODE,
+        ActionCarteFID, Flottante, Permanente
     }
 
-    /// <summary>Points options of a card type (typecarte.optionpoint, XML): tiers of [threshold, points].</summary>
-    public class TPoint : SerializableXml<TPoint>
+    public enum PluginFID
     {
-        public bool AffectationAuto, Cadeau, Cheque, Montant, Pourcentage, PointFlottant, Repeat, VenteEnPoint, NoDebitEncours;
-        public int CptMin, PointMin, NMoisPointFlottant;
-        public Declancheur Declancheur;
+        [Description("Standard")] Generic,
+        [Description("Carte progressive")] CarteProgressive,
+        [Description("MyQLOOP")] MyQLOOP
+    }
+
+    public enum Validite
+    {
+        [Description("Illimitée")] Illimite,
+        [Description("Date fixe")] Fixe,
+        [Description("Nombre de jours depuis la création")] DepuisCreation,
+        Duree, DateAnniv, DureeEtPointFlottant
+    }
+
+    public enum Declancheur
+    {
+        [Description("Nombre d'articles")] Article,
+        [Description("Nombre d'articles hors taxes")] HT,
+        [Description("Nombre de passages")] Passage,
+        [Description("Montant réel")] Reel,
+        [Description("Montant HT remisé")] HTRemise,
+        [Description("Code d'affranchissement")] CodeAffranchissement,
+        [Description("Retour de vente")] RetourVente,
+        [Description("Sur montant")] SurMontant,
+        [Description("Facture")] Facture,
+        Aucun, MontantEtTDC, MontantEtUnCdx, QuantiteEtTDC, TDC
+    }
+
+    public enum Avantage
+    {
+        [Description("Message")] Message,
+        [Description("Montant fixe")] Montant,
+        [Description("Pourcentage")] Pourcentage,
+        [Description("Pourcentage sur la ligne")] PourcentageLigne,
+        [Description("Pourcentage sur l'article")] PourcentageArticle
+    }
+
+    /// <summary>Options of a card type, common to every kind; saved as XML in typecarte.options.</summary>
+    [XmlInclude(typeof(TRemise)), XmlInclude(typeof(TFidelite)), XmlInclude(typeof(TPoint))]
+    public class TOptionCarte
+    {
+        public PluginFID PluginFID;
+        public TypeCarte ActionCarte;
+        public bool EncodageDefaut = true;
+        public string FormatCode = "";
+        public bool AutoEditeEtiq;
+        public Validite Validite;
+        public int NbJour;
+        public string ScriptDate = "";
+        public string MessageFin = "";
+        public bool Filtre;
+        public string DonneeFiltre = "";
+        public bool SansSolde;
+        public bool SansRemise = true;
+        public bool SansRB;
+        public bool GenerationBon = true;
+        public bool ArtErr;
+        public bool AutoModifValidite = true;
+        public Arrondi Arrondi = new Arrondi();
+
+        static readonly XmlSerializer _Serializer = new XmlSerializer(typeof(TOptionCarte));
+        public static TOptionCarte LoadFromXML(string Xml) => string.IsNullOrEmpty(Xml) ? null : (TOptionCarte)_Serializer.Deserialize(new StringReader(Xml));
+    }
+
+    public class TRemise : TOptionCarte
+    {
+        public decimal PourcentageDefaut;
+        public bool ForcerPourcentageDefaut;
+    }
+
+    public class TFidelite : TOptionCarte
+    {
+        public Declancheur Declancheur = Declancheur.Passage;
+        public bool Repeat;
+        public int NbPalier;
+        public bool CompteurStrict;
+        public bool Reset;
+        public bool NoDebitEncours;
+        public List<decimal> Paliers = new List<decimal>();
+        public bool Cadeau;
+        public Avantage Avantage = Avantage.Montant;
+        public List<decimal> PointCadeaux = new List<decimal>();
+        public List<decimal> ListPourcentage = new List<decimal>();
+        public List<decimal> ListMontant = new List<decimal>();
+        public string MessageTicket = "";
+        public bool Cheque;
+    }
+
+    public class TPoint : TOptionCarte
+    {
+        public Declancheur Declancheur = Declancheur.Reel;
+        public bool Repeat;
+        public int NbPalier;
+        public int PointDefaut;
+        public bool Reset;
+        public bool ResetPoint;
+        public bool NoDebitEncours;
+        public bool PointFlottant;
+        public int NMoisPointFlottant;
+        public bool VenteEnPoint;
+        public bool AffectationAuto;
+        public decimal APoint;
+        public int PointMin;
+        public int CptMin;
+        public bool VenteUniquePoint;
+        /// <summary>Tiers as (threshold, points).</summary>
         public List<List<decimal>> Paliers = new List<List<decimal>>();
+        public bool Cadeau;
+        public bool Montant;
+        public bool Pourcentage;
+        public bool Cheque;
+        /// <summary>Rewards as (points, amount) and (points, percentage).</summary>
         public List<List<decimal>> ListMontant = new List<List<decimal>>();
         public List<List<decimal>> ListPourcentage = new List<List<decimal>>();
-        public int NbPalier => Paliers.Count;
 
         /// <summary>Index of the highest tier whose threshold the value reaches, -1 below the first.</summary>
         public int ReturnPalier(decimal Valeur)
@@ -91,29 +193,25 @@ namespace ralrifen_Clients
             public decimal Donnee;
         }
 
-        readonly TClassTable _TypeCarte;
+        TOptionCarte _Option;
         readonly List<Selecteur> _Selecteurs = new List<Selecteur>();
 
         internal MetierTypeCarteClient(ContexteMetier ContexteMetier, long? No_TypeCarte)
         {
-            _TypeCarte = new TClassTable(new TRefTable("typecarte", TypeRW.Read));
             if (No_TypeCarte == null) return;
-            _TypeCarte.Read(ContexteMetier, new ChampWhere("typecarte", "typecarte.no_typecarte = " + No_TypeCarte));
-            foreach (var r in ContexteMetier.SqlQueryRows("SELECT * FROM selecteur WHERE no_typecarte = " + No_TypeCarte))
-                _Selecteurs.Add(new Selecteur
-                {
-                    Quarantaine = (TypeQuarantaine)Convert.ToInt32(r["quarantaine"] ?? 0),
-                    Type = (TypeSelecteur)Convert.ToInt32(r["type"] ?? 0),
-                    ParamSelecteur = (string)r["paramselecteur"],
-                    Donnee = Convert.ToDecimal(r["donnee"] ?? 0m)
-                });
+            var p = new Dictionary<string, object> { { "no", (int)No_TypeCarte.Value } };
+            foreach (var r in ContexteMetier.SqlQueryRows("SELECT options FROM typecarte WHERE no_typecarte = @no", p))
+                _Option = TOptionCarte.LoadFromXML((string)r["options"]);
+            // The selectors listed for a card type are the active ones.
+            foreach (var r in ContexteMetier.SqlQueryRows("SELECT type, donnee, paramselecteur FROM typecarte_selecteur WHERE no_typecarte = @no ORDER BY rang", p))
+                _Selecteurs.Add(new Selecteur { Quarantaine = TypeQuarantaine.Activer, Type = (TypeSelecteur)Convert.ToInt32(r["type"]), Donnee = Convert.ToDecimal(r["donnee"]), ParamSelecteur = (string)r["paramselecteur"] });
         }
 
-        public TOptionCarte GetOptionCarte() => _TypeCarte["optioncarte"] is string s ? TOptionCarte.LoadFromXML(s) : new TOptionCarte();
-        public TPoint GetOptionPoint() => _TypeCarte["optionpoint"] is string s ? TPoint.LoadFromXML(s) : null;
-        /// <summary>Options that trigger gifts (the card options when the type has gifts).</summary>
-        public TOptionCarte GetOptionDeclancheur() => GetOptionCarte().Cadeau ? GetOptionCarte() : null;
-        public TOptionCarte GetOptionFidelite() => GetOptionCarte();
+        public TOptionCarte GetOptionCarte() => _Option ?? new TOptionCarte();
+        public TPoint GetOptionPoint() => _Option as TPoint;
+        /// <summary>Options that trigger gifts: those of a fidelity card.</summary>
+        public TFidelite GetOptionDeclancheur() => _Option as TFidelite;
+        public TFidelite GetOptionFidelite() => _Option as TFidelite;
         public List<Selecteur> GetSelecteurs() => _Selecteurs;
     }
 }

@@ -1,1 +1,0 @@
-namespace RepCommon { public static class License {} }

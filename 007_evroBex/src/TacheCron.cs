@@ -1,4 +1,5 @@
 using System;
+using RepCommon;
 using RepGestionBase;
 using ralrifen_Systeme.Utilitaire.CronTache;
 

@@ -17,17 +17,6 @@ namespace RepGestionBase
         public LException(string Message, params object[] Valeurs) : base(LoadResources.LoadPack.StringFormat(Message, Valeurs)) { }
     }
 
-    /// <summary>Mise en forme de valeurs dans un texte SQL.</summary>
-    public static class StringSQL
-    {
-        public static string FormatSQLDate(this DateTime Date) => Date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-        public static string FormatSQLDate(this DateTime? Date) => Date?.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
-        public static string FormatSQLDateTime(DateTime Date) => Date.ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
-        /// <summary>Liste pour IN (...) : "1, 2, 3", "NULL" quand elle est vide.</summary>
-        public static string GenerationIN(this IEnumerable<long> Valeurs) => Valeurs.Any() ? string.Join(", ", Valeurs) : "NULL";
-        public static string GenerationINCote(IEnumerable<string> Valeurs) => Valeurs.Any() ? string.Join(", ", Valeurs.Select(v => "'" + v.Replace("'", "''") + "'")) : "NULL";
-    }
-
     /// <summary>Droit demandé (lecture, écriture), ou seuils de remise (solde, remise) à autoriser.</summary>
     public class QDroit
     {

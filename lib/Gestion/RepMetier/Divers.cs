@@ -1,4 +1,5 @@
 using System;
+using RepCommon;
 using System.Collections.Generic;
 using System.Linq;
 using RepGestionBase;
@@ -25,19 +26,6 @@ namespace RepMetier
         public const string BON = "bon", BONLIE = "bonlie", CARTE = "carte", CARTEPOINTFLOTTANT = "cartepointflottant", CP_CARTE = "cp_carte",
             DETVTE = "detvte", LIENMODREGDETVTE = "lienmodregdetvte", LIGVTE = "ligvte", MODREG = "modreg", SI_DETCDECLI = "si_detcdecli",
             SI_ENTCDECLI = "si_entcdecli", SI_LIENVTE = "si_lienvte", TS_SUIVIS = "ts_suivis", TVAVTE = "tvavte";
-    }
-
-    /// <summary>Mises en forme de numéros et libellés.</summary>
-    public static class ProcedureFormatage
-    {
-        /// <summary>Colonnes d'un magasin lues pour PMagasin, et leur nombre.</summary>
-        public static string ChampSqlMagasin(string Alias) => Alias + ".code_magasin, " + Alias + ".libelle";
-        public const int NbSqlField_Magasin = 2;
-        /// <summary>"code libellé" d'un magasin lu par ChampSqlMagasin.</summary>
-        public static string PMagasin(IParamsValues Params, object Format, object[] Valeurs) => string.Join(" ", Valeurs.Where(v => v != null && v != DBNull.Value));
-        public static string PSousFamille(IParamsValues Params, object Format, string Code, string Libelle) => ((Code ?? "") + " " + (Libelle ?? "")).Trim();
-        /// <summary>Numéro d'un code de ticket mis en forme (ses chiffres).</summary>
-        public static long PCodeRevert(string Code) => Convert.ToInt64(new string(Code.Where(char.IsDigit).ToArray()));
     }
 
     /// <summary>Quantités et leur unité.</summary>

@@ -1,4 +1,5 @@
 using System;
+using RepCommon;
 using System.Collections.Generic;
 using RepGestionBase;
 

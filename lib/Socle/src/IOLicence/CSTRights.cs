@@ -6,6 +6,8 @@ namespace IOLicence
 		None = 0,
 		/// <summary>Connecté au service de réplication</summary>
 		ConnectedRepRight = 1,
+		/// <summary>Voir les prix des articles</summary>
+		ViewPrix_Articles,
 		/// <summary>Droits des ventes (evroBex) : saisies, règlements, tâches planifiées.</summary>
 		VENTE_RFS, VENTE_RFS_EDIT, PRESTATION, PRESTATION_EDIT, VENTE_QUARANTAINE, VENTE_QUARANTAINE_EDIT,
 		NEGATIF_AUTORISE, NEGATIF_AUTORISE_EDIT, PVU_MODIF, PVU_MODIF_EDIT, RECLAME, RECLAME_EDIT, REGLEMENT_BYON, REGLEMENT_BYON_EDIT,

@@ -6,6 +6,7 @@ namespace TemplateObjet.ParamsControl
 	public class LocalComportement
 	{
 		public int TailleDecimal = 2;
+		public Theme Theme = new Theme();
 		/// <summary>Groupe de taxe des ventes sans modèle.</summary>
 		public string TaxeDefault = "16384";
 		public OptionVente OptionVente = new OptionVente();

@@ -1,5 +1,6 @@
 using RepCommon;
 using System;
+using RepCommon;
 using RepGestionBase;
 using ralrifen_Systeme.Utilitaire.CronTache;
 

@@ -1,5 +1,6 @@
 using RepCommon;
 using System;
+using RepCommon;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

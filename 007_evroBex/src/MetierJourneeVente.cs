@@ -174,8 +174,8 @@ namespace evroBex
             return dr;
         }
 
-        /// <summary>Puts a debit on hold.</summary>
-        public void DebitPause(MetierDebit Debit) => Debit.SetMemAttente(true);
+        /// <summary>Puts a debit on hold (InPause flag of the sale).</summary>
+        public void DebitPause(MetierDebit Debit) { Debit.SetMemAttente(true); Debit.SetLigVteDebitEnAttente(); }
 
         /// <summary>0 when sales may be entered in this day, negative when the day is closed.</summary>
         public int IsAutoriseSaisie(ContexteMetier ContexteMetier) => IsFinDeJournee ? -1 : 0;

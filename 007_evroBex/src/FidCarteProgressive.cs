@@ -961,7 +961,7 @@ namespace evroBex
                 FilterComponent = ContexteMetier.CreateFilter();
                 //on prepare le filtre
 
-                FilterComponent.FilterQuery(String.Format("SELECT distinct m.code_modele, m.libelle, c.libelle, n1.libelle, n2.libelle, n3.libelle, n3.libelle, lt.libelle, 0, {0}, c.no_critmod, lt.no_libtaille FROM critmod AS c LEFT JOIN critcode USING(no_critmod) LEFT JOIN libtaille AS lt USING(no_libtaille) LEFT JOIN modele AS m USING(no_modele) LEFT JOIN niveau1 AS n1 USING (no_niveau1) LEFT JOIN niveau2 AS n2 USING (no_niveau2) LEFT JOIN niveau3 AS n3 USING(no_niveau3) LEFT JOIN niveau4 AS n4 USING (no_niveau4)",0));
+                FilterComponent.FilterQuery(String.Format("SELECT distinct m.code_modele, m.libelle, c.libelle, n1.libelle, n2.libelle, n3.libelle, n4.libelle, lt.libelle, 0, {0}, c.no_critmod, lt.no_libtaille FROM critmod AS c LEFT JOIN critcode USING(no_critmod) LEFT JOIN libtaille AS lt USING(no_libtaille) LEFT JOIN modele AS m USING(no_modele) LEFT JOIN niveau1 AS n1 USING (no_niveau1) LEFT JOIN niveau2 AS n2 USING (no_niveau2) LEFT JOIN niveau3 AS n3 USING(no_niveau3) LEFT JOIN niveau4 AS n4 USING (no_niveau4)",0));
 
                 //pour tous les bons de remise de la carte
                 foreach (ralrifen_Clients.MetierTypeCarteClient.Selecteur row in MetierDebit.MetierCarteClient.MetierTypeCarteClient.GetSelecteurs())
@@ -986,11 +986,11 @@ namespace evroBex
                                 // The selector's Donnee fills the fixed tenth column, so every
                                 // product row carries the selector's point cost. The filter is
                                 // appended as a WHERE clause.
-                                SQL2 = String.Format("{0} WHERE {1}", String.Format("SELECT distinct m.code_modele, m.libelle, c.libelle, n1.libelle, n2.libelle, n3.libelle, n3.libelle, lt.libelle, 0, {0}, c.no_critmod, lt.no_libtaille FROM critmod AS c LEFT JOIN critcode USING(no_critmod) LEFT JOIN libtaille AS lt USING(no_libtaille) LEFT JOIN modele AS m USING(no_modele) LEFT JOIN niveau1 AS n1 USING (no_niveau1) LEFT JOIN niveau2 AS n2 USING (no_niveau2) LEFT JOIN niveau3 AS n3 USING(no_niveau3) LEFT JOIN niveau4 AS n4 USING (no_niveau4)", Convert.ToInt32(row.Donnee)), SQLFilter);
+                                SQL2 = String.Format("{0} WHERE {1}", String.Format("SELECT distinct m.code_modele, m.libelle, c.libelle, n1.libelle, n2.libelle, n3.libelle, n4.libelle, lt.libelle, 0, {0}, c.no_critmod, lt.no_libtaille FROM critmod AS c LEFT JOIN critcode USING(no_critmod) LEFT JOIN libtaille AS lt USING(no_libtaille) LEFT JOIN modele AS m USING(no_modele) LEFT JOIN niveau1 AS n1 USING (no_niveau1) LEFT JOIN niveau2 AS n2 USING (no_niveau2) LEFT JOIN niveau3 AS n3 USING(no_niveau3) LEFT JOIN niveau4 AS n4 USING (no_niveau4)", Convert.ToInt32(row.Donnee)), SQLFilter);
                             }
                             else
                             {
-                                SQL2 = String.Format("SELECT distinct m.code_modele, m.libelle, c.libelle, n1.libelle, n2.libelle, n3.libelle, n3.libelle, lt.libelle, 0, {0}, c.no_critmod, lt.no_libtaille FROM critmod AS c LEFT JOIN critcode USING(no_critmod) LEFT JOIN libtaille AS lt USING(no_libtaille) LEFT JOIN modele AS m USING(no_modele) LEFT JOIN niveau1 AS n1 USING (no_niveau1) LEFT JOIN niveau2 AS n2 USING (no_niveau2) LEFT JOIN niveau3 AS n3 USING(no_niveau3) LEFT JOIN niveau4 AS n4 USING (no_niveau4)", Convert.ToInt32(row.Donnee));
+                                SQL2 = String.Format("SELECT distinct m.code_modele, m.libelle, c.libelle, n1.libelle, n2.libelle, n3.libelle, n4.libelle, lt.libelle, 0, {0}, c.no_critmod, lt.no_libtaille FROM critmod AS c LEFT JOIN critcode USING(no_critmod) LEFT JOIN libtaille AS lt USING(no_libtaille) LEFT JOIN modele AS m USING(no_modele) LEFT JOIN niveau1 AS n1 USING (no_niveau1) LEFT JOIN niveau2 AS n2 USING (no_niveau2) LEFT JOIN niveau3 AS n3 USING(no_niveau3) LEFT JOIN niveau4 AS n4 USING (no_niveau4)", Convert.ToInt32(row.Donnee));
                             }
 
                             // Queries from several selectors are combined with UNION. This also
@@ -1028,7 +1028,7 @@ namespace evroBex
                         // The point cost comes back as text from the formatted constant column and
                         // is converted here. A product appearing under two selectors with
                         // different costs lands in two groups.
-                        i.Point = Convert.ToInt32(data.DataReader.GetString(9));
+                        i.Point = Convert.ToInt32(data.DataReader.GetValue(9)); // an integer column (the selector's points)
                         i.No_CritMod = data.DataReader.GetInt64(10);
                         i.No_LibTaille = data.DataReader.GetInt64(11);
 

@@ -79,7 +79,7 @@ namespace evroBex
                     UserFilterComponent UserFilterComponent = ContexteMetier.CreateFilter();
                     // Gives the filter component the base query, which has the same tables and
                     // aliases as the selector queries below, with 0 in the points column.
-                    UserFilterComponent.FilterQuery("SELECT distinct m.code_modele, m.libelle, c.libelle, n1.libelle, n2.libelle, n3.libelle, n3.libelle, lt.libelle, 0, "
+                    UserFilterComponent.FilterQuery("SELECT distinct m.code_modele, m.libelle, c.libelle, n1.libelle, n2.libelle, n3.libelle, n4.libelle, lt.libelle, 0, "
                              + "0, "
                              + @"c.no_critmod, lt.no_libtaille FROM "
                              + "critmod AS c "
@@ -109,7 +109,7 @@ namespace evroBex
                                 // column, which becomes the reward's point cost. Convert.ToInt32
                                 // throws if Donnee is not numeric.
                                 SQLSelecteur = string.Format("{0} WHERE {1}",
-                                                  "SELECT distinct m.code_modele, m.libelle, c.libelle, n1.libelle, n2.libelle, n3.libelle, n3.libelle, lt.libelle, 0, " +
+                                                  "SELECT distinct m.code_modele, m.libelle, c.libelle, n1.libelle, n2.libelle, n3.libelle, n4.libelle, lt.libelle, 0, " +
                                                   Convert.ToInt32(SelecteurCarte.Donnee) + ", "
                                                   + @"c.no_critmod, lt.no_libtaille FROM "
                                                   + "critmod AS c "
@@ -124,7 +124,7 @@ namespace evroBex
                             }
                             else
                             {
-                                SQLSelecteur = "SELECT distinct m.code_modele, m.libelle, c.libelle, n1.libelle, n2.libelle, n3.libelle, n3.libelle, lt.libelle, 0, " +
+                                SQLSelecteur = "SELECT distinct m.code_modele, m.libelle, c.libelle, n1.libelle, n2.libelle, n3.libelle, n4.libelle, lt.libelle, 0, " +
                                                     Convert.ToInt32(SelecteurCarte.Donnee) + ", "
                                                     + @"c.no_critmod, lt.no_libtaille FROM "
                                                     + "critmod AS c "
@@ -154,7 +154,7 @@ namespace evroBex
                                 return;
                             List<string> Stg = new List<string>();
                             // Column 0 is the model code. Columns 3 to 6 are the level labels,
-                            // with level 3 read twice, joined with empty parts dropped. Column 7
+                            // joined with empty parts dropped. Column 7
                             // is the size label, shown in parentheses.
                             Stg.Add(data.DataReader.GetString(0).ToUpper());
                             Stg.Add(FormatString.SansChaineVide(FormatString.Style(data.DataReader.GetString(3)),
@@ -164,7 +164,7 @@ namespace evroBex
                             tmpCadeaux.Libelle = FormatString.SansChaineVide(Stg);
                             // Points come from column 9, the selector's Donnee. Columns 10 and 11
                             // identify the chosen product and size.
-                            tmpCadeaux.Point = Convert.ToInt32(data.DataReader.GetString(9));
+                            tmpCadeaux.Point = Convert.ToInt32(data.DataReader.GetValue(9)); // an integer column (the selector's points)
                             tmpCadeaux.No_CritMod = data.DataReader.GetInt64(10);
                             tmpCadeaux.No_LibTaille = data.DataReader.GetInt64(11);
                             Cadeaux.Add(tmpCadeaux);

@@ -87,5 +87,50 @@ namespace Tests.Fidelite
             p.PauseLog();
             p.RecupeLog();
         }
+
+        /// <summary>Options of a card type as the card-type editor (001) writes them in typecarte.options.</summary>
+        internal static string Options(ralrifen_Clients.TOptionCarte Option)
+        {
+            var w = new StringWriter();
+            new System.Xml.Serialization.XmlSerializer(typeof(ralrifen_Clients.TOptionCarte)).Serialize(w, Option);
+            return w.ToString();
+        }
+
+        /// <summary>A card of a new card type with those options, holding some points.</summary>
+        long Carte(string Code, ralrifen_Clients.TOptionCarte Option, int Points, decimal? Selecteur = null)
+        {
+            var p = new System.Collections.Generic.Dictionary<string, object> { { "o", Options(Option) }, { "c", Code }, { "p", Points } };
+            int type = (int)B.Ctx.Execute("INSERT INTO typecarte (libelle, action_carte, options) VALUES (@c, 2, @o) RETURNING no_typecarte", p);
+            if (Selecteur != null)
+                B.Ctx.Execute($"INSERT INTO typecarte_selecteur VALUES ({type}, 0, 0, {Selecteur.Value.ToString(System.Globalization.CultureInfo.InvariantCulture)}, '')");
+            return (long)B.Ctx.Execute($"INSERT INTO carte (code, no_typecarte, n_point) VALUES (@c, {type}, @p) RETURNING no_carte", p);
+        }
+
+        /// <summary>
+        /// E4: a points card (1 point per 10.00, repeated) on a sale: its gifts are offered, the
+        /// sale's points counted and written to the card on save; its cancellation takes them back.
+        /// </summary>
+        [Fact]
+        public void E4_CarteAPointsStandard()
+        {
+            var o = new ralrifen_Clients.TPoint { ActionCarte = ralrifen_Clients.TypeCarte.Point, Repeat = true, NbPalier = 1, Cadeau = true, Montant = true, SansRemise = false };
+            o.Paliers.Add(new System.Collections.Generic.List<decimal> { 10, 1 });
+            o.ListMontant.Add(new System.Collections.Generic.List<decimal> { 5, 10 });
+            long carte = Carte("PT-1", o, 12, 30);
+
+            var dr = B.Debit();
+            dr.AddCarte(B.Ctx, carte);
+            dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente, 2);
+            dr.SetCadeaux(B.Ctx);
+            Assert.Equal("5€/10;LV01 1|Textile 2|Haut 3|Tee 4|Col rond (U)/30;TS01 1|Textile 2|Haut 3|Tee 4|Col rond (M)/30", string.Join(";", dr.MetierCarteClient.Cadeaux.Select(c => (c.Libelle ?? c.Montant + "€") + "/" + c.Point).OrderBy(c => c)));
+            dr.AddModReg("es");
+            dr.Sauvegarde(B.Ctx);
+            long no = dr.GetLigVteNoLigVte().Value;
+            Assert.Equal("5|1|2|50.00", B.Sql($"SELECT n_point || '|' || n_passage || '|' || n_article || '|' || vente FROM ligvte WHERE no_ligvte = {no}"));
+            Assert.Equal("17|1|2|50.00", B.Sql($"SELECT n_point || '|' || n_passage || '|' || n_article || '|' || vente FROM carte WHERE no_carte = {carte}"));
+
+            dr.Annulation(B.Ctx, "Erreur").Sauvegarde(B.Ctx);
+            Assert.Equal("12|0|0|0.00", B.Sql($"SELECT n_point || '|' || n_passage || '|' || n_article || '|' || vente FROM carte WHERE no_carte = {carte}"));
+        }
     }
 }

@@ -99,7 +99,7 @@ namespace ralrifen_Clients
         public bool ForcerPourcentageDefaut;
     }
 
-    public class TFidelite : TOptionCarte
+    public class TFidelite : TOptionCarte, IOptionDeclancheur
     {
         public Declancheur Declancheur = Declancheur.Passage;
         public bool Repeat;
@@ -115,9 +115,11 @@ namespace ralrifen_Clients
         public List<decimal> ListMontant = new List<decimal>();
         public string MessageTicket = "";
         public bool Cheque;
+        Declancheur IOptionDeclancheur.Declancheur => Declancheur;
+        bool IOptionDeclancheur.Cadeau => Cadeau;
     }
 
-    public class TPoint : TOptionCarte
+    public class TPoint : TOptionCarte, IOptionDeclancheur
     {
         public Declancheur Declancheur = Declancheur.Reel;
         public bool Repeat;
@@ -152,6 +154,8 @@ namespace ralrifen_Clients
                 if (Paliers[i][0] <= Valeur) r = i;
             return r;
         }
+        Declancheur IOptionDeclancheur.Declancheur => Declancheur;
+        bool IOptionDeclancheur.Cadeau => Cadeau;
     }
 
     /// <summary>Automatic end-of-ticket voucher options of a store (paramchauto.optionchauto, XML).</summary>
@@ -209,8 +213,8 @@ namespace ralrifen_Clients
 
         public TOptionCarte GetOptionCarte() => _Option ?? new TOptionCarte();
         public TPoint GetOptionPoint() => _Option as TPoint;
-        /// <summary>Options that trigger gifts: those of a fidelity card.</summary>
-        public TFidelite GetOptionDeclancheur() => _Option as TFidelite;
+        /// <summary>Options that have a trigger and gifts: those of a fidelity or a points card.</summary>
+        public IOptionDeclancheur GetOptionDeclancheur() => _Option as IOptionDeclancheur;
         public TFidelite GetOptionFidelite() => _Option as TFidelite;
         public List<Selecteur> GetSelecteurs() => _Selecteurs;
     }

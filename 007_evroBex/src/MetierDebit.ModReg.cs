@@ -87,6 +87,10 @@ namespace evroBex
                 SetMontant(Montant);
             }
 
+            /// <summary>Même ligne de règlement : même ligne modreg (GetModRegs en crée une par appel ; SansLui l'écarte ainsi).</summary>
+            public override bool Equals(object obj) => obj is ModReg m && ReferenceEquals(m._ModReg, _ModReg);
+            public override int GetHashCode() => _ModReg.GetHashCode();
+
             /// <summary>Valeur en devise arrondie à l'unité supérieure (option DeviseSup).</summary>
             decimal? _MontantSup(decimal? Valeur) => Valeur == null ? (decimal?)null : _MetierDebit._DeviceSup(Valeur.Value);
         }

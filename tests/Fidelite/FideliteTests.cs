@@ -25,8 +25,17 @@ namespace Tests.Fidelite
             while (!File.Exists(Path.Combine(dir, "sql", "002_ventes.sql"))) dir = Path.GetDirectoryName(dir);
             Ctx = new ContexteMetier(Tests.Ventes.BaseVentes.Serveur + ";Database=fidelite_test");
             Ctx.Execute(string.Join("\n", new[] { "002_ventes.sql", "003_clients.sql", "006_fidelite.sql" }.Select(f => File.ReadAllText(Path.Combine(dir, "sql", f))))
-                + Tests.Ventes.BaseVentes.Donnees);
+                + Tests.Ventes.BaseVentes.Donnees + Donnees);
         }
+
+        /// <summary>Payment modes credit note (av), prepaid card top-up (rpp) and spending (cpp); a prepaid card CP-1 holding 30.00.</summary>
+        const string Donnees = @"
+INSERT INTO rev_reglement (no_reglement, type_reg, libelle, libellecourt, libelledevise, flag) VALUES
+ (7, 'av', 'Avoir', 'AV', '', 23592960), (8, 'rpp', 'Recharge carte', 'RPP', '', 17301504), (9, 'cpp', 'Carte prépayée', 'CPP', '', 17825792);
+INSERT INTO reglement (type_reg, libelle, no_rev_reglement) SELECT type_reg, libelle, no_rev_reglement FROM rev_reglement WHERE no_rev_reglement > 6 ORDER BY no_rev_reglement;
+INSERT INTO cp_param (optioncp) VALUES ('<TOptionCP><Rechargeable>true</Rechargeable></TOptionCP>');
+INSERT INTO cp_magasin VALUES (1, 1);
+INSERT INTO cp_carte (code, no_cp_param, valeur, date_depart, vendue) VALUES ('CP-1', 1, 30.00, '2026-01-01', true);";
 
         public ContexteMetier Ctx { get; }
         public object Sql(string SQL) => Ctx.Execute(SQL);
@@ -131,6 +140,43 @@ namespace Tests.Fidelite
 
             dr.Annulation(B.Ctx, "Erreur").Sauvegarde(B.Ctx);
             Assert.Equal("12|0|0|0.00", B.Sql($"SELECT n_point || '|' || n_passage || '|' || n_article || '|' || vente FROM carte WHERE no_carte = {carte}"));
+        }
+    
+
+        /// <summary>
+        /// E4: a T-shirt brought back is refunded by a credit note (voucher issued on save), which
+        /// then pays another sale (voucher used); a prepaid card pays a book and is topped up.
+        /// </summary>
+        [Fact]
+        public void E4_BonsEtCartePrepayee()
+        {
+            var ret = B.Debit();
+            ret.AddDetail(B.Ctx, "3700000000011", TAction.Retour, -1);
+            Assert.Equal(-25.00m, ret.AddModReg("av").Rg);
+            ret.Sauvegarde(B.Ctx);
+            long noBon = (long)B.Sql($"SELECT no_bon FROM modreg WHERE no_ligvte = {ret.GetLigVteNoLigVte()}");
+            Assert.Equal("25.00|1|0", B.Sql($"SELECT montant || '|' || type_bon || '|' || quarantaine FROM bon WHERE no_bon = {noBon}"));
+
+            var dr = B.Debit();
+            dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
+            Assert.Equal(25.00m, dr.AddBonModReg(B.Ctx, noBon).Rg);
+            Assert.True(dr.IsEquilibrer());
+            dr.Sauvegarde(B.Ctx);
+            Assert.Equal(noBon, B.Sql($"SELECT no_bon FROM modreg WHERE no_ligvte = {dr.GetLigVteNoLigVte()}"));
+            Assert.Equal("1|1", B.Sql($"SELECT quarantaine || '|' || nretour FROM bon WHERE no_bon = {noBon}"));
+
+            long cp = (long)B.Sql("SELECT no_cp_carte FROM cp_carte WHERE code = 'CP-1'");
+            var livre = B.Debit();
+            livre.AddDetail(B.Ctx, "9782000000022", TAction.Vente);
+            Assert.Equal(8.00m, livre.AddRegCPCarte(B.Ctx, new gestion::ralrifen_GestionStock.QueVeuxTu.RetourCarteInterne { No_CP_Carte = cp }).Rg);
+            livre.Sauvegarde(B.Ctx);
+            Assert.Equal(22.00m, B.Sql($"SELECT valeur FROM cp_carte WHERE no_cp_carte = {cp}"));
+
+            var recharge = B.Debit();
+            Assert.Equal(-20.00m, recharge.AddRechargeCPCarte(B.Ctx, "CP-1", -20m).Rg);
+            recharge.AddModReg("es");
+            recharge.Sauvegarde(B.Ctx);
+            Assert.Equal(42.00m, B.Sql($"SELECT valeur FROM cp_carte WHERE no_cp_carte = {cp}"));
         }
     }
 }

@@ -26,6 +26,7 @@ namespace RepCommon
         PIECE_SELECT_AVOIR = 43 << 19, PIECE_SELECT_VENTE = 44 << 19,
         Type_AVOIR_MINECO = 45 << 19, Type_AVOIR_MINECO_COMPENSABE = 46 << 19, Type_AVOIR_MINECO_NONUTILISABLE = 47 << 19,
         Type_AVOIR_MINECO_SUFF = 48 << 19, Type_BONREDUCTION = 49 << 19, Type_CHEQUE = 50 << 19, Type_CP_CARTE = 51 << 19,
-        Type_CP_CARTE_VIRTUELLE = 52 << 19, Type_FIDELITE = 53 << 19, Type_PARRAINAGE = 54 << 19, bon = 55 << 19,
+        Type_CP_CARTE_VIRTUELLE = 52 << 19, Type_FIDELITE = 53 << 19, Type_PARRAINAGE = 54 << 19,
+        bon = 0x2000, // a flag outside Mask: OR-ed with a voucher type (AddBonModReg)
     }
 }

@@ -178,5 +178,33 @@ INSERT INTO cp_carte (code, no_cp_param, valeur, date_depart, vendue) VALUES ('C
             recharge.Sauvegarde(B.Ctx);
             Assert.Equal(42.00m, B.Sql($"SELECT valeur FROM cp_carte WHERE no_cp_carte = {cp}"));
         }
+    
+
+        /// <summary>
+        /// E5: "two T-shirts, 20 % off" planned for store 1 over December: at payment the 10.00
+        /// discount is spread over the two T-shirt lines, the book keeps its price; a plan of
+        /// another store or another month gives nothing.
+        /// </summary>
+        [Fact]
+        public void E5_PromotionRepartieSurLesLignes()
+        {
+            B.Sql(@"INSERT INTO lotplan (libelle, datedebut, datefin) VALUES ('Noël', '2026-12-01', '2026-12-31'), ('Janvier', '2027-01-01', '2027-01-31'), ('Lyon', NULL, NULL);
+INSERT INTO lotplanmagasin VALUES (1, 1), (2, 1), (3, 2);
+INSERT INTO promogroup (no_promogroup, no_lotplan, libelle, pourcentage) VALUES ('P1', 1, 'Deux tee-shirts', 0.20), ('P2', 2, 'Janvier', 0.50), ('P3', 3, 'Lyon', 0.50);
+INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code_modele"" Operateur=""="" Valeur=""TS01""/></Filtre>'), ('U2', 'P2', 1, ''), ('U3', 'P3', 1, '');");
+            B.Ctx.UserParams.LocalComportement.OptionVente.Promotion = true;
+            try
+            {
+                var dr = B.Debit();
+                dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
+                dr.AddDetail(B.Ctx, "9782000000022", TAction.Vente);
+                dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
+                Assert.Equal(58.00m, dr.GetTotalDetail());
+                Assert.Equal(48.00m, dr.AddModReg("es").Rg);
+                dr.Sauvegarde(B.Ctx);
+                Assert.Equal("20.00;8.00;20.00", B.Sql($"SELECT string_agg(pvtttc::text, ';' ORDER BY code_ligne) FROM detvte WHERE no_ligvte = {dr.GetLigVteNoLigVte()}"));
+            }
+            finally { B.Ctx.UserParams.LocalComportement.OptionVente.Promotion = false; }
+        }
     }
 }

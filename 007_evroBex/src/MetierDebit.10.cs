@@ -280,11 +280,11 @@ namespace evroBex
                             paramRg = Math.Truncate(paramRg * 10) / 10;
                             if ((resteArrondie >= 3) && (resteArrondie <= 7))
                             {
-                                paramRg = paramRg + ((5m / 100) * ((paramRg) / Math.Abs(paramRg)));
+                                paramRg = paramRg + ((5m / 100) * Math.Sign(value)); // sign of the amount: 0.04 truncates to 0
                             }
                             else if (resteArrondie >= 8)
                             {
-                                paramRg = paramRg + ((1m / 10) * ((paramRg) / Math.Abs(paramRg)));
+                                paramRg = paramRg + ((1m / 10) * Math.Sign(value));
                             }
                         }
                         // The rounded value is stored first, so the tax-exclusive amount and the

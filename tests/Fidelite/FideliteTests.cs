@@ -35,15 +35,16 @@ INSERT INTO rev_reglement (no_reglement, type_reg, libelle, libellecourt, libell
 INSERT INTO reglement (type_reg, libelle, no_rev_reglement) SELECT type_reg, libelle, no_rev_reglement FROM rev_reglement WHERE no_rev_reglement > 6 ORDER BY no_rev_reglement;
 INSERT INTO cp_param (optioncp) VALUES ('<TOptionCP><Rechargeable>true</Rechargeable></TOptionCP>');
 INSERT INTO cp_magasin VALUES (1, 1);
-INSERT INTO cp_carte (code, no_cp_param, valeur, date_depart, vendue) VALUES ('CP-1', 1, 30.00, '2026-01-01', true);";
+INSERT INTO cp_carte (code, no_cp_param, valeur, date_depart, vendue) VALUES ('CP-1', 1, 30.00, '2026-01-01', true);
+INSERT INTO magasin (libelle, code_magasin, no_rev_entite, no_monnaies, pays) VALUES ('Montréal', 2, 1, 1, 'CA');";
 
         public ContexteMetier Ctx { get; }
         public object Sql(string SQL) => Ctx.Execute(SQL);
 
-        /// <summary>A new sale of the day (18/12/2026, store 1, till 4) by seller 1.</summary>
-        public MetierDebit Debit()
+        /// <summary>A new sale of the day (18/12/2026, store 1 or 2 (Canada), till 4) by seller 1.</summary>
+        public MetierDebit Debit(long Magasin = 1)
         {
-            var jr = MetierJourneeVente.AutoCreateVente(Ctx, new DateTime(2026, 12, 18), 1, 4);
+            var jr = MetierJourneeVente.AutoCreateVente(Ctx, new DateTime(2026, 12, 18), Magasin, 4);
             if (jr.IsCreation()) jr.Sauvegarde(Ctx);
             return jr.CreateDebit(Ctx, 1);
         }
@@ -205,6 +206,60 @@ INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code
                 Assert.Equal("20.00;8.00;20.00", B.Sql($"SELECT string_agg(pvtttc::text, ';' ORDER BY code_ligne) FROM detvte WHERE no_ligvte = {dr.GetLigVteNoLigVte()}"));
             }
             finally { B.Ctx.UserParams.LocalComportement.OptionVente.Promotion = false; }
+        }
+    
+
+        /// <summary>E4: the store's end-of-ticket voucher: 5.00 from 50.00 bought, 12.00 from 100.00, issued with the sale.</summary>
+        [Fact]
+        public void E4_ChequeFinDeTicket()
+        {
+            B.Sql(@"INSERT INTO paramchauto VALUES (1, '<TOptionChAuto><TypeChAuto>Pourcentage_sup_seuil</TypeChAuto><DDEnJour>true</DDEnJour><DFEnJour>true</DFEnJour><DFNJour>30</DFNJour>
+<Paliers><Palier><Seuil>50</Seuil><Remise>5</Remise></Palier><Palier><Seuil>100</Seuil><Remise>12</Remise></Palier></Paliers></TOptionChAuto>')");
+            try
+            {
+                var dr = B.Debit();
+                dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente, 2);
+                dr.AddDetail(B.Ctx, "9782000000022", TAction.Vente);
+                dr.AddModReg("cc");
+                dr.Sauvegarde(B.Ctx);
+                Assert.Equal("5.00|2|2026-12-18|2027-01-17", B.Sql($"SELECT montant || '|' || type_bon || '|' || date_emis || '|' || date_validite FROM bon WHERE no_ligvte = {dr.GetLigVteNoLigVte()}"));
+            }
+            finally { B.Sql("DELETE FROM paramchauto"); }
+        }
+
+        /// <summary>Tiers of a points card (20.00: 1 point, 50.00: 3 points, repeated): a return takes points back.</summary>
+        [Theory]
+        [InlineData(1, 15.00, 0)]
+        [InlineData(1, 25.00, 1)]
+        [InlineData(1, 60.00, 3)]
+        [InlineData(2, 60.00, 6)]
+        [InlineData(-1, 25.00, -1)]
+        public void PointsSelonLesPaliers(int Qte, decimal Pv, int Points)
+        {
+            var o = new ralrifen_Clients.TPoint { ActionCarte = ralrifen_Clients.TypeCarte.Point, Repeat = true, NbPalier = 2, SansRemise = false };
+            o.Paliers.Add(new System.Collections.Generic.List<decimal> { 20, 1 });
+            o.Paliers.Add(new System.Collections.Generic.List<decimal> { 50, 3 });
+            long carte = Carte("PAL" + Qte + Pv, o, 100);
+            var dr = B.Debit();
+            dr.AddCarte(B.Ctx, carte);
+            dr.AddDetail(B.Ctx, "3700000000011", Qte < 0 ? TAction.Retour : TAction.Vente, Qte, Pv);
+            dr.AddModReg("es");
+            dr.Sauvegarde(B.Ctx);
+            Assert.Equal(Points, B.Sql($"SELECT n_point FROM ligvte WHERE no_ligvte = {dr.GetLigVteNoLigVte()}"));
+            Assert.Equal(100 + Points, B.Sql($"SELECT n_point FROM carte WHERE no_carte = {carte}"));
+        }
+
+        /// <summary>A cheque in a Canadian store is rounded to five cents (0.04 used to divide 0 by 0).</summary>
+        [Theory]
+        [InlineData(12.31, 12.30)]
+        [InlineData(12.34, 12.35)]
+        [InlineData(12.38, 12.40)]
+        [InlineData(0.04, 0.05)]
+        public void ChequeArrondiAuCanada(decimal Montant, decimal Arrondi)
+        {
+            var dr = B.Debit(2);
+            dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
+            Assert.Equal(Arrondi, dr.AddModReg("ch", Montant).Rg);
         }
     }
 }

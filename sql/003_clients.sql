@@ -1,7 +1,7 @@
--- Customer card types (001 ParamTypeCarteModif): the card type, its stores and gift selectors,
--- with the store list and the print layouts they are chosen from.
+-- Customer card types (001 ParamTypeCarteModif): the card type, its stores and gift selectors, with
+-- the stores (as 002_ventes.sql makes them, when it has not) and print layouts they are chosen from.
 CREATE TABLE IF NOT EXISTS magasin (
-  no_magasin integer PRIMARY KEY,
+  no_magasin bigserial PRIMARY KEY,
   libelle varchar(100) NOT NULL
 );
 CREATE TABLE IF NOT EXISTS customreport (
@@ -17,7 +17,7 @@ CREATE TABLE IF NOT EXISTS typecarte (
 );
 CREATE TABLE IF NOT EXISTS typecarte_magasin (
   no_typecarte integer NOT NULL REFERENCES typecarte ON DELETE CASCADE,
-  no_magasin integer NOT NULL,
+  no_magasin bigint NOT NULL,
   PRIMARY KEY (no_typecarte, no_magasin)
 );
 CREATE TABLE IF NOT EXISTS typecarte_selecteur (

@@ -27,7 +27,7 @@ namespace Clients.Carte
         {
             Items.Clear();
             foreach (var sel in Liste)
-                Items.Add(new BListViewItem(new object[] { Filters.FilterComponent.Description(sel.ParamSelecteur), sel.Type, sel.Donnee }) { Tag = sel });
+                Items.Add(new BListViewItem(new object[] { ExtractionWindow.FiltreEdition.Description(sel.ParamSelecteur), sel.Type, sel.Donnee }) { Tag = sel });
         }
     }
 }

@@ -426,7 +426,7 @@ namespace Clients.Carte
             this.avValidite.DrawMode = System.Windows.Forms.DrawMode.OwnerDrawFixed;
             this.avValidite.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.avValidite.DropDownWidth = 259;
-            this.avValidite.Enumeration = "ralrifen_Clients.Validite, Ecrans";
+            this.avValidite.Enumeration = "ralrifen_Clients.Validite, Gestion";
             this.avValidite.ForeColor_ligne1 = System.Drawing.SystemColors.WindowText;
             this.avValidite.ForeColor_ligne2 = System.Drawing.SystemColors.WindowText;
             this.avValidite.FormattingEnabled = true;
@@ -767,7 +767,7 @@ namespace Clients.Carte
             this.avFideliteDeclancheur.DrawMode = System.Windows.Forms.DrawMode.OwnerDrawFixed;
             this.avFideliteDeclancheur.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.avFideliteDeclancheur.DropDownWidth = 251;
-            this.avFideliteDeclancheur.Enumeration = "ralrifen_Clients.Declancheur, Ecrans";
+            this.avFideliteDeclancheur.Enumeration = "ralrifen_Clients.Declancheur, Gestion";
             this.avFideliteDeclancheur.ForeColor_ligne1 = System.Drawing.SystemColors.WindowText;
             this.avFideliteDeclancheur.ForeColor_ligne2 = System.Drawing.SystemColors.WindowText;
             this.avFideliteDeclancheur.FormattingEnabled = true;
@@ -1239,7 +1239,7 @@ namespace Clients.Carte
             this.avFideliteAvantage.DrawMode = System.Windows.Forms.DrawMode.OwnerDrawFixed;
             this.avFideliteAvantage.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.avFideliteAvantage.DropDownWidth = 342;
-            this.avFideliteAvantage.Enumeration = "ralrifen_Clients.Avantage, Ecrans";
+            this.avFideliteAvantage.Enumeration = "ralrifen_Clients.Avantage, Gestion";
             this.avFideliteAvantage.ForeColor_ligne1 = System.Drawing.SystemColors.WindowText;
             this.avFideliteAvantage.ForeColor_ligne2 = System.Drawing.SystemColors.WindowText;
             this.avFideliteAvantage.FormattingEnabled = true;
@@ -1515,7 +1515,7 @@ namespace Clients.Carte
             this.avPointDeclancheur.DrawMode = System.Windows.Forms.DrawMode.OwnerDrawFixed;
             this.avPointDeclancheur.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.avPointDeclancheur.DropDownWidth = 251;
-            this.avPointDeclancheur.Enumeration = "ralrifen_Clients.Declancheur, Ecrans";
+            this.avPointDeclancheur.Enumeration = "ralrifen_Clients.Declancheur, Gestion";
             this.avPointDeclancheur.ForeColor_ligne1 = System.Drawing.SystemColors.WindowText;
             this.avPointDeclancheur.ForeColor_ligne2 = System.Drawing.SystemColors.WindowText;
             this.avPointDeclancheur.FormattingEnabled = true;
@@ -2080,7 +2080,7 @@ namespace Clients.Carte
             this.avPlugin.DrawMode = System.Windows.Forms.DrawMode.OwnerDrawFixed;
             this.avPlugin.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.avPlugin.DropDownWidth = 129;
-            this.avPlugin.Enumeration = "ralrifen_Clients.PluginFID, Ecrans";
+            this.avPlugin.Enumeration = "ralrifen_Clients.PluginFID, Gestion";
             this.avPlugin.ForeColor_ligne1 = System.Drawing.SystemColors.WindowText;
             this.avPlugin.ForeColor_ligne2 = System.Drawing.SystemColors.WindowText;
             this.avPlugin.FormattingEnabled = true;
@@ -2144,7 +2144,7 @@ namespace Clients.Carte
             this.avTypeCarte.DrawMode = System.Windows.Forms.DrawMode.OwnerDrawFixed;
             this.avTypeCarte.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.avTypeCarte.DropDownWidth = 268;
-            this.avTypeCarte.Enumeration = "ralrifen_Clients.TypeCarte, Ecrans";
+            this.avTypeCarte.Enumeration = "ralrifen_Clients.TypeCarte, Gestion";
             this.avTypeCarte.ForeColor_ligne1 = System.Drawing.SystemColors.WindowText;
             this.avTypeCarte.ForeColor_ligne2 = System.Drawing.SystemColors.WindowText;
             this.avTypeCarte.FormattingEnabled = true;

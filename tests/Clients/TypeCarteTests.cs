@@ -1,3 +1,4 @@
+extern alias gestion;
 using System;
 using System.IO;
 using System.Linq;
@@ -7,13 +8,16 @@ using Clients.Carte;
 using LienSGBDM;
 using Listes;
 using Npgsql;
-using ralrifen_Clients;
+using gestion::ralrifen_Clients;
+using ListeConnexions = gestion::RepGestionSQL.ListeConnexions;
+using FilterComponent = gestion::Filters.FilterComponent;
+using ExtractionWindow;
 using VegaControl;
 using Xunit;
 
 namespace Tests.Clients
 {
-    /// <summary>A database of its own (clients_test) with sql/003_clients.sql and three stores.</summary>
+    /// <summary>A database of its own (clients_test) with the schema of sql/ and three stores.</summary>
     public class BaseClients
     {
         public static readonly string Serveur = Environment.GetEnvironmentVariable("BACKOFFICE_PG") ?? "Host=127.0.0.1;Username=backoffice;Password=backoffice";
@@ -28,11 +32,12 @@ namespace Tests.Clients
             }
             string dir = new Uri(typeof(BaseClients).Assembly.CodeBase).LocalPath;
             while (!File.Exists(Path.Combine(dir, "sql", "003_clients.sql"))) dir = Path.GetDirectoryName(dir);
-            SGBDM.ListeConnexions = new RepGestionSQL.ListeConnexions(Serveur + ";Database=clients_test");
+            SGBDM.ListeConnexions = new ListeConnexions(Serveur + ";Database=clients_test");
             SGBDM.Replicateur = new RepClient.RepStream();
             typeof(RepClient.RepStream).GetField("_CurrentLicence", BindingFlags.NonPublic | BindingFlags.Instance)
                 .SetValue(SGBDM.Replicateur, IOLicence.IOLicence.CreateLicenceFromString("ID=L-0001;Nom=Magasin"));
-            Sql(File.ReadAllText(Path.Combine(dir, "sql", "003_clients.sql")) + "INSERT INTO magasin VALUES (1, 'Paris'), (2, 'Lyon'), (3, 'Lille');");
+            foreach (var f in Directory.GetFiles(Path.Combine(dir, "sql"), "*.sql").OrderBy(f => f, StringComparer.Ordinal)) Sql(File.ReadAllText(f));
+            Sql("INSERT INTO magasin (no_magasin, libelle) VALUES (1, 'Paris'), (2, 'Lyon'), (3, 'Lille');");
         }
 
         public static object Sql(string SQL)
@@ -184,7 +189,7 @@ namespace Tests.Clients
                 if (!(w is ParamFiltre p)) return false;
                 p.avType.SelectedItem = RepCommon.TypeSelecteur.Remise;
                 p.vValeur.Value = 150;
-                p.Filtre.XMLFilter = Filters.FilterComponent.VersXML(new[] { new[] { "m.libelle", "contient", "bougie" } });
+                p.Filtre.XMLFilter = FiltreEdition.VersXML(new[] { new[] { "m.libelle", "LIKE", "%bougie%" } });
                 p.BValider.PerformClick();
                 return true;
             });
@@ -192,16 +197,16 @@ namespace Tests.Clients
 
             C<VCheckBox>(f, "vCheckFiltre").Checked = true;
             Assert.True(C<ExtractionWindow.FiltreBouton>(f, "filtreBouton1").Enabled);
-            C<ExtractionWindow.FrontEndFilterComponent>(f, "extractComponent1").XMLFilter = Filters.FilterComponent.VersXML(new[] { new[] { "marque.libelle", "=", "Nike" } });
+            C<ExtractionWindow.FrontEndFilterComponent>(f, "extractComponent1").XMLFilter = FiltreEdition.VersXML(new[] { new[] { "marque.libelle", "=", "Nike" } });
             C<AvControl.AvMultiMag>(f, "avMultiMagasin").IncludeListMags(new System.Collections.Generic.List<int> { 2 });
             Assert.True(Valide(f));
 
             int no = Convert.ToInt32(BaseClients.Sql("SELECT no_typecarte FROM typecarte WHERE libelle = 'Points C4'"));
-            Assert.Equal("1|150.00|m.libelle ILIKE '%bougie%'", BaseClients.Sql($"SELECT type || '|' || donnee FROM typecarte_selecteur WHERE no_typecarte = {no}") + "|" + new Filters.FilterComponent { XMLFilter = (string)BaseClients.Sql($"SELECT paramselecteur FROM typecarte_selecteur WHERE no_typecarte = {no}") }.SQLFilter);
-            Assert.Equal(2, BaseClients.Sql($"SELECT no_magasin FROM typecarte_magasin WHERE no_typecarte = {no}"));
+            Assert.Equal("1|150.00|m.libelle LIKE '%bougie%'", BaseClients.Sql($"SELECT type || '|' || donnee FROM typecarte_selecteur WHERE no_typecarte = {no}") + "|" + new FilterComponent { XMLFilter = (string)BaseClients.Sql($"SELECT paramselecteur FROM typecarte_selecteur WHERE no_typecarte = {no}") }.SQLFilter);
+            Assert.Equal(2L, BaseClients.Sql($"SELECT no_magasin FROM typecarte_magasin WHERE no_typecarte = {no}"));
             var o = MetierTypeCarteClient.LoadFromTypeCarteClient(new ContexteFrontEnd(null), no.ToString(), null).GetOptionCarte();
             Assert.True(o.Filtre);
-            Assert.Equal("marque.libelle = 'Nike'", new Filters.FilterComponent { XMLFilter = o.DonneeFiltre }.SQLFilter);
+            Assert.Equal("marque.libelle = 'Nike'", new FilterComponent { XMLFilter = o.DonneeFiltre }.SQLFilter);
         }
 
         [Fact]

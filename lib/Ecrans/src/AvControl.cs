@@ -50,7 +50,7 @@ namespace AvControl
             _Genere = true;
             using (var ctx = new ContexteFrontEnd(null))
                 foreach (var r in ctx.SqlQueryRows("SELECT no_magasin, libelle FROM magasin ORDER BY no_magasin"))
-                    _Liste.Items.Add(new Magasin { No = (int)r["no_magasin"], Libelle = (string)r["libelle"] });
+                    _Liste.Items.Add(new Magasin { No = Convert.ToInt32(r["no_magasin"]), Libelle = (string)r["libelle"] });
             BrowseGenerated?.Invoke(this, EventArgs.Empty);
         }
 

@@ -91,6 +91,14 @@ namespace ralrifen_Clients
 
         static readonly XmlSerializer _Serializer = new XmlSerializer(typeof(TOptionCarte));
         public static TOptionCarte LoadFromXML(string Xml) => string.IsNullOrEmpty(Xml) ? null : (TOptionCarte)_Serializer.Deserialize(new StringReader(Xml));
+
+        /// <summary>Options of the class of a kind of card (points for the other kinds).</summary>
+        public static TOptionCarte Create(TypeCarte Type)
+        {
+            TOptionCarte o = Type == TypeCarte.Remise ? new TRemise() : Type == TypeCarte.Fidelite ? (TOptionCarte)new TFidelite() : new TPoint();
+            o.ActionCarte = Type;
+            return o;
+        }
     }
 
     public class TRemise : TOptionCarte
@@ -182,8 +190,12 @@ namespace ralrifen_Clients
         }
     }
 
-    /// <summary>Card type: its options and gift selectors.</summary>
-    public class MetierTypeCarteClient
+    /// <summary>
+    /// Card type: its options and gift selectors; the card-type editor (001) also creates, checks
+    /// and saves it: row of typecarte (label, kind, print layout, options as XML), its stores
+    /// (typecarte_magasin) and its selectors (typecarte_selecteur).
+    /// </summary>
+    public class MetierTypeCarteClient : CMetier
     {
         public class Selecteur
         {
@@ -213,6 +225,124 @@ namespace ralrifen_Clients
         public TFidelite GetOptionDeclancheur() => _Option as TFidelite;
         public TFidelite GetOptionFidelite() => _Option as TFidelite;
         public List<Selecteur> GetSelecteurs() => _Selecteurs;
+
+        int _NoTypeCarte;
+        string _Libelle = "";
+        string _FormatDefUID = "";
+        List<int> _Magasins = new List<int>();
+
+        /// <summary>A new card type, a discount card until its kind is set.</summary>
+        public MetierTypeCarteClient(ContexteMetier ContexteMetier)
+        {
+            _Option = TOptionCarte.Create(TypeCarte.Remise);
+        }
+
+        protected override TClassTable[] NewClass(TClassTable Parent, ContexteCMetier ContexteCMetier)
+        {
+            return new[] { new TClassTable(Parent, new TRefTable("typecarte", TypeRW.Read), ContexteCMetier) };
+        }
+
+        static Dictionary<string, object> P(params object[] NomsValeurs)
+        {
+            var d = new Dictionary<string, object>();
+            for (int i = 0; i < NomsValeurs.Length; i += 2) d[(string)NomsValeurs[i]] = NomsValeurs[i + 1];
+            return d;
+        }
+
+        public static MetierTypeCarteClient LoadFromTypeCarteClient(ContexteMetier ContexteMetier, string NoTypeCarte, Traitment Traitment)
+        {
+            var m = new MetierTypeCarteClient(ContexteMetier, long.Parse(NoTypeCarte));
+            m._NoTypeCarte = int.Parse(NoTypeCarte);
+            var no = P("no", m._NoTypeCarte);
+            var r = ContexteMetier.SqlQueryRows("SELECT libelle, formatdef_uid FROM typecarte WHERE no_typecarte = @no", no).Single();
+            m._Libelle = (string)r["libelle"];
+            m._FormatDefUID = (string)r["formatdef_uid"];
+            m._Magasins = ContexteMetier.SqlQueryRows("SELECT no_magasin FROM typecarte_magasin WHERE no_typecarte = @no ORDER BY no_magasin", no).Select(l => Convert.ToInt32(l["no_magasin"])).ToList();
+            return m;
+        }
+
+        public override object GetReference() => _NoTypeCarte;
+        public string GetTypeCarteLibelle() => _Libelle;
+        public void SetTypeCarteLibelle(string Libelle) { _Libelle = Libelle; }
+        public string GetTypeCarteFormatDefUID() => _FormatDefUID;
+        public void SetTypeCarteFormatDefUID(string UID) { _FormatDefUID = UID ?? ""; }
+        public List<int> GetSMagasins() => _Magasins;
+        public void SetMagasin(List<int> Magasins) { _Magasins = Magasins; }
+
+        /// <summary>A new kind gets fresh options of its class; the common options are kept.</summary>
+        public void SetTypeCarte(TypeCarte Type)
+        {
+            var o = GetOptionCarte();
+            if (o.ActionCarte == Type) return;
+            TOptionCarte n = TOptionCarte.Create(Type);
+            foreach (var f in typeof(TOptionCarte).GetFields()) f.SetValue(n, f.GetValue(o));
+            n.ActionCarte = Type;
+            _Option = n;
+        }
+
+        public override List<int> ListCheckData(ContexteMetier ContexteMetier)
+        {
+            var e = new List<int>();
+            if (string.IsNullOrWhiteSpace(_Libelle)) e.Add((int)RepClient.TypeCarteError.NomVide);
+            if (_Magasins.Count == 0) e.Add((int)RepClient.TypeCarteError.MagasinsVide);
+            if (_Option is TFidelite f)
+            {
+                if (f.NbPalier < 0) e.Add((int)RepClient.TypeCarteError.PaliersNegatif);
+                if (f.Paliers.Any(p => p < 0)) e.Add((int)RepClient.TypeCarteError.SeuilNegatif);
+                else if (f.Paliers.Any(p => p == 0)) e.Add((int)RepClient.TypeCarteError.PalierNullOrNegatif);
+                if (f.ListMontant.Any(p => p < 0)) e.Add((int)RepClient.TypeCarteError.MontantNegatif);
+                if (f.ListPourcentage.Any(p => p < 0 || p > 100)) e.Add((int)RepClient.TypeCarteError.PourcentageNegatif);
+                if (f.MessageTicket.Length > 255) e.Add((int)RepClient.TypeCarteError.TailleMessageMagasin);
+                if (f.Cadeau && f.PointCadeaux.Count != f.NbPalier) e.Add((int)RepClient.TypeCarteError.NbCadeauxErrue);
+                if (f.Cadeau && _Selecteurs.Count == 0) e.Add((int)RepClient.TypeCarteError.ListCadeauEmpty);
+                if (f.Cadeau && f.Avantage == Avantage.Montant) e.Add((int)RepClient.TypeCarteError.MontantOrCadeaux);
+            }
+            else if (_Option is TPoint p)
+            {
+                if (p.NbPalier < 0) e.Add((int)RepClient.TypeCarteError.PaliersPointNegatif);
+                if (p.Paliers.Any(l => l.Any(v => v < 0))) e.Add((int)RepClient.TypeCarteError.PointSeuilNegatif);
+                else if (p.Paliers.Any(l => l[0] == 0)) e.Add((int)RepClient.TypeCarteError.PalierNullOrNegatif2);
+                if (p.PointMin < 0) e.Add((int)RepClient.TypeCarteError.PointMinNegative);
+                if (p.Montant && p.ListMontant.Any(l => l.Any(v => v < 0))) e.Add((int)RepClient.TypeCarteError.MontantPointNegatif);
+                else if (p.Montant && p.ListMontant.Any(l => l[0] == 0)) e.Add((int)RepClient.TypeCarteError.MontantPointNull);
+                if (p.Pourcentage && p.ListPourcentage.Any(l => l.Any(v => v < 0))) e.Add((int)RepClient.TypeCarteError.PourcentagePointNegatif);
+                else if (p.Pourcentage && p.ListPourcentage.Any(l => l[0] == 0)) e.Add((int)RepClient.TypeCarteError.PourcentagePointNull);
+                if (p.Cadeau && _Selecteurs.Count == 0) e.Add((int)RepClient.TypeCarteError.NbCadeauxPointErrue);
+            }
+            return e;
+        }
+
+        static readonly XmlSerializer _Serializer = new XmlSerializer(typeof(TOptionCarte));
+
+        /// <summary>Writes the card type, then its stores and selectors anew, in one transaction.</summary>
+        public override void Sauvegarde(ContexteMetier ContexteMetier, bool Reload = false)
+        {
+            var xml = new StringWriter();
+            using (var w = System.Xml.XmlWriter.Create(xml, new System.Xml.XmlWriterSettings { OmitXmlDeclaration = true, Indent = true }))
+                _Serializer.Serialize(w, GetOptionCarte());
+            var v = P("no", _NoTypeCarte, "libelle", _Libelle, "action", (int)GetOptionCarte().ActionCarte, "uid", _FormatDefUID, "options", xml.ToString());
+            ContexteMetier.Transaction(true);
+            try
+            {
+                if (_NoTypeCarte == 0)
+                    _NoTypeCarte = Convert.ToInt32(ContexteMetier.Execute("INSERT INTO typecarte (libelle, action_carte, formatdef_uid, options) VALUES (@libelle, @action, @uid, @options) RETURNING no_typecarte", v));
+                else
+                    ContexteMetier.Execute("UPDATE typecarte SET libelle = @libelle, action_carte = @action, formatdef_uid = @uid, options = @options WHERE no_typecarte = @no", v);
+                ContexteMetier.Execute("DELETE FROM typecarte_magasin WHERE no_typecarte = @no", P("no", _NoTypeCarte));
+                foreach (int mag in _Magasins)
+                    ContexteMetier.Execute("INSERT INTO typecarte_magasin (no_typecarte, no_magasin) VALUES (@no, @mag)", P("no", _NoTypeCarte, "mag", (long)mag));
+                ContexteMetier.Execute("DELETE FROM typecarte_selecteur WHERE no_typecarte = @no", P("no", _NoTypeCarte));
+                for (int i = 0; i < _Selecteurs.Count; i++)
+                    ContexteMetier.Execute("INSERT INTO typecarte_selecteur (no_typecarte, rang, type, donnee, paramselecteur) VALUES (@no, @rang, @type, @donnee, @param)",
+                        P("no", _NoTypeCarte, "rang", i + 1, "type", (int)_Selecteurs[i].Type, "donnee", _Selecteurs[i].Donnee, "param", _Selecteurs[i].ParamSelecteur ?? ""));
+                ContexteMetier.Commit();
+            }
+            catch
+            {
+                ContexteMetier.RollBack();
+                throw;
+            }
+        }
     }
 }
 

@@ -116,6 +116,17 @@ namespace RepMetier
             return Erreurs.Count == 0;
         }
 
+        /// <summary>Runs the checks and hands each error code to Erreur; true when none fails.</summary>
+        public bool CheckData(ContexteMetier ContexteMetier, EventHandler<ErreurEventArgs> Erreur)
+        {
+            var Erreurs = ListCheckData(ContexteMetier) ?? new List<int>();
+            foreach (int e in Erreurs) Erreur?.Invoke(this, new ErreurEventArgs(e));
+            return Erreurs.Count == 0;
+        }
+
+        /// <summary>The key of the record once saved (null when the object has none).</summary>
+        public virtual object GetReference() => null;
+
         public string GetErreur(int Code) => _Erreurs.TryGetValue(Code, out var s) ? s : Code.ToString();
 
         /// <summary>Makes the object a new one: its rows lose their keys and will be inserted.</summary>

@@ -1,4 +1,3 @@
-// TEMPORARY (until lib/Gestion lands on main): the database access the screens use.
 using Npgsql;
 
 namespace RepGestionSQL

@@ -1,6 +1,7 @@
 -- Sales (007 evroBex): sale days, sales with their lines, payments and VAT lines, and what they
 -- read: stores, currencies, taxes, payment modes, sellers, articles and their codes, markdowns,
 -- cards, vouchers and prepaid cards. Keys are bigint: the business objects read them as Int64.
+-- Tables shared with other parts (magasin, modele, critmod, libtaille) carry their columns too.
 CREATE TABLE IF NOT EXISTS rev_entite (no_rev_entite bigserial PRIMARY KEY, libelle varchar(100));
 CREATE TABLE IF NOT EXISTS monnaies (no_monnaies bigserial PRIMARY KEY, libelle varchar(50) NOT NULL, parite numeric(18,6) NOT NULL DEFAULT 1);
 CREATE TABLE IF NOT EXISTS magasin (
@@ -28,7 +29,7 @@ CREATE TABLE IF NOT EXISTS maxtable (nomtable varchar(50) PRIMARY KEY, max_no_in
 
 CREATE TABLE IF NOT EXISTS sous_famille (no_sous_famille bigserial PRIMARY KEY, code_rfs varchar(20), libelle varchar(100), no_groupe_taxe bigint);
 CREATE TABLE IF NOT EXISTS modele (
-  no_modele bigserial PRIMARY KEY, code_modele varchar(30), libelle varchar(100), no_sous_famille bigint,
+  no_modele bigserial PRIMARY KEY, code varchar(30), code_modele varchar(30), libelle varchar(100), no_sous_famille bigint,
   no_groupe_taxe bigint, ecotaxeht numeric(12,2), flag integer NOT NULL DEFAULT 1, no_marque bigint, unite integer NOT NULL DEFAULT 0, tailleenvente integer NOT NULL DEFAULT 1,
   no_categorie1 bigint, no_categorie2 bigint, no_categorie3 bigint, no_categorie4 bigint
 );
@@ -43,10 +44,11 @@ CREATE TABLE IF NOT EXISTS categorie3 (no_categorie3 bigserial PRIMARY KEY, libe
 CREATE TABLE IF NOT EXISTS categorie4 (no_categorie4 bigserial PRIMARY KEY, libelle varchar(100) NOT NULL DEFAULT '');
 CREATE TABLE IF NOT EXISTS marque (no_marque bigserial PRIMARY KEY, libelle varchar(100) NOT NULL DEFAULT '');
 CREATE TABLE IF NOT EXISTS critmod (
-  no_critmod bigserial PRIMARY KEY, no_modele bigint, no_collection bigint, libelle varchar(100),
+  no_critmod bigserial PRIMARY KEY, no_modele bigint, no_collection bigint, code varchar(30), libelle varchar(100), no_grille_taille integer,
+  t_dispo boolean NOT NULL DEFAULT false,
   no_niveau1 bigint, no_niveau2 bigint, no_niveau3 bigint, no_niveau4 bigint, no_sequencephoto bigint, quarantaine integer NOT NULL DEFAULT 0
 );
-CREATE TABLE IF NOT EXISTS libtaille (no_libtaille bigserial PRIMARY KEY, libelle varchar(20));
+CREATE TABLE IF NOT EXISTS libtaille (no_libtaille bigserial PRIMARY KEY, libelle varchar(20), no_grille_taille integer, ordre integer);
 CREATE TABLE IF NOT EXISTS article (
   no_article bigserial PRIMARY KEY, no_critmod bigint, no_libtaille bigint, no_magasin bigint,
   pva numeric(12,2), pvaht numeric(12,2), stock integer NOT NULL DEFAULT 0

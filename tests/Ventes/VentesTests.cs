@@ -155,11 +155,29 @@ INSERT INTO critcode VALUES (1, 1, 1), (2, 2, 2);";
             Assert.True(lu.IsEquilibrer());
         }
 
+        /// <summary>A closed sale day takes no more sales: the check reports it and the save is refused.</summary>
+        [Fact]
+        public void JourneeCloseRefuseLaVente()
+        {
+            var jr = MetierJourneeVente.AutoCreateVente(B.Ctx, new DateTime(2026, 12, 19), 1, 5);
+            jr.Sauvegarde(B.Ctx);
+            var dr = jr.CreateDebit(B.Ctx, 1);
+            dr.AddDetail(B.Ctx, "9782000000022", TAction.Vente);
+            dr.AddModReg("es");
+            B.Sql($"UPDATE entvte SET findejournee = true WHERE no_entvte = {jr.GetEntVteNoEntVte()}");
+
+            Assert.Equal(new[] { (int)MetierDebit.TIndiceErreur.ERREUR_FIN_DE_JOURNEE }, dr.ListCheckData(B.Ctx));
+            Assert.Equal(1L, B.Sql($"SELECT count(*) FROM entvte WHERE no_entvte = {jr.GetEntVteNoEntVte()} AND findejournee"));
+            var jrLue = MetierJourneeVente.AutoCreateVente(B.Ctx, new DateTime(2026, 12, 19), 1, 5);
+            Assert.Throws<logger.UEG_Exception>(() => jrLue.CreateDebit(B.Ctx, 1).Sauvegarde(B.Ctx));
+            Assert.Equal(0L, B.Sql($"SELECT count(*) FROM ligvte WHERE no_entvte = {jr.GetEntVteNoEntVte()}"));
+        }
+
         /// <summary>E9: CalculTLRKey gives each unnumbered sale line a key and sends the SQL that writes them.</summary>
         [Fact]
         public void E9_CalculTLRKeyNumeroteLesLignes()
         {
-            B.Sql("INSERT INTO ligvte (no_entvte, t_dateinsert) SELECT 1, now() - (i || ' minutes')::interval FROM generate_series(1, 3) AS i");
+            B.Sql("INSERT INTO ligvte (t_dateinsert) SELECT now() - (i || ' minutes')::interval FROM generate_series(1, 3) AS i");
             long attendu = (long)B.Sql("SELECT count(*) FROM ligvte WHERE keytlr IS NULL");
 
             Assert.Equal(attendu, MetierDebit.CalculTLRKey(B.Ctx));

@@ -284,6 +284,7 @@ namespace evroBex
                         if (Erreurs.Count > 0 && Erreurs[0] == 2)
                         {
                             ContexteMetier.Logs.Warning("Erreur de débit déséquilibre : \n" + Debit.InfoVente());
+                            ContexteMetier.RollBack();
                             return;
                         }
 

@@ -544,14 +544,14 @@ namespace evroBex
                         ContexteMetier.NUR))?.ToString();
 
                 // With no finished fiscal-year row, the reference year is 2019. Otherwise it is
-                // the first four characters of the latest finished code.
+                // the year after the latest finished code.
                 if (yearRef == null)
                 {
                     yearRef = "2019";
                 }
                 else
                 {
-                    yearRef = yearRef.Substring(0, 4);
+                    yearRef = (Convert.ToInt32(yearRef.Substring(0, 4)) + 1).ToString();
                 }
 
                 // prochain is the first day of the month after the reference year's fiscal-end

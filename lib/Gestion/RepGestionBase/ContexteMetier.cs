@@ -60,7 +60,8 @@ namespace RepGestionBase
             var cmd = new NpgsqlCommand(sql, _Connexion, _Transaction);
             if (Parametres != null)
                 foreach (var p in Parametres)
-                    cmd.Parameters.AddWithValue(p.Key, p.Value ?? DBNull.Value);
+                    if (p.Value is string) cmd.Parameters.Add(new NpgsqlParameter(p.Key, NpgsqlTypes.NpgsqlDbType.Unknown) { Value = p.Value }); // typed by the server (a date, a number...)
+                    else cmd.Parameters.AddWithValue(p.Key, p.Value ?? DBNull.Value);
             return cmd;
         }
 

@@ -136,7 +136,7 @@ namespace RepGestionBase.Replication
     {
         protected string _Table;
         protected Field[] _Fields;
-        public InstInsertToUpdateMagic(string Table, params Field[] Fields) { _Table = Table; _Fields = Fields; }
+        public InstInsertToUpdateMagic(string Table, params Field[] Fields) { _Table = Table; _Fields = Fields.GroupBy(f => f.Nom).Select(g => g.Last()).ToArray(); } // a field given twice keeps its last value
         public override void Executer(ContexteMetier ContexteMetier)
         {
             var p = new Dictionary<string, object>();

@@ -20,7 +20,7 @@ namespace RepGestionBase.Replication
         public InsSignerVente(string Table, MagicField Cle) { _Table = Table; _Cle = Cle; }
         public override void Executer(ContexteMetier ContexteMetier)
         {
-            var p = new Dictionary<string, object> { { "k", Valeur(_Cle.Valeur) } };
+            var p = new Dictionary<string, object> { { "k", Valeur(_Cle.Location ?? _Cle.Valeur) } };
             var ligne = ContexteMetier.Execute("SELECT t::text FROM " + _Table + " AS t WHERE " + Colonne(_Cle.Nom) + " = @k", p) as string;
             var precedente = ContexteMetier.Execute("SELECT signature FROM " + _Table + " WHERE signature IS NOT NULL AND " + Colonne(_Cle.Nom) + " <> @k ORDER BY " + Colonne(_Cle.Nom) + " DESC LIMIT 1", p) as string;
             string empreinte;
@@ -140,7 +140,7 @@ namespace RepGestionBase.Replication
         {
             DateTime debut = _Type == TypeGeneneration.GtMensuel ? _Periode : _Periode.AddMonths(-11);
             var lignes = new List<string>();
-            ContexteMetier.SQLReader(string.Format("SELECT l.no_ligvte, e.date_vte, l.vente, COALESCE(l.signature, '') FROM ligvte AS l JOIN entvte AS e USING(no_entvte) WHERE e.date_vte >= '{0}' AND e.date_vte < '{1}' ORDER BY l.no_ligvte",
+            ContexteMetier.SQLReader(string.Format("SELECT l.no_ligvte, e.date_vte, l.pvtttc, COALESCE(l.signature, '') FROM ligvte AS l JOIN entvte AS e USING(no_entvte) WHERE e.date_vte >= '{0}' AND e.date_vte < '{1}' ORDER BY l.no_ligvte",
                 StringSQL.FormatSQLDate(debut), StringSQL.FormatSQLDate(_Periode.AddMonths(1))),
                 d => lignes.Add(string.Join("\t", d.DataReader.GetInt64(0), d.DataReader.GetDateTime(1).ToString("yyyyMMdd"), d.DataReader.GetDecimal(2).ToString(System.Globalization.CultureInfo.InvariantCulture), d.DataReader.GetString(3))));
             Directory.CreateDirectory(Dossier);

@@ -42,13 +42,8 @@ namespace ralrifen_Systeme
 
         public static string GetTagKeyTlr(long Keytlr, string LicenceID) => LicenceID + "-" + Keytlr;
 
-        /// <summary>Une valeur est un tag quand elle en a la forme "licence-clé".</summary>
-        public static bool TagExiste(string Tag)
-        {
-            if (string.IsNullOrEmpty(Tag)) return false;
-            var p = Tag.Split('-');
-            return p.Length == 2 && p[0].Length > 0 && long.TryParse(p[1], out _);
-        }
+        /// <summary>Une valeur (tag, code, type de règlement) est donnée quand elle n'est pas vide.</summary>
+        public static bool TagExiste(string Tag) => !string.IsNullOrWhiteSpace(Tag);
     }
 }
 

@@ -112,6 +112,9 @@ namespace Replicateur
 					case "/api/Files/Media/Photo":
 						Envoyer(rq, rp, Path.Combine(_Service.DossierFichiers, "photos", long.Parse(rq.QueryString["noPhoto"]) + ".jpg"));
 						return;
+					case "/api/WebConnect/Vente":
+						WebConnectVente.Creer(_Service, rq, rp);
+						return;
 				}
 				Texte(rp, 404, "{\"Message\":\"API inconnue\"}");
 			}
@@ -128,7 +131,7 @@ namespace Replicateur
 			get { return Path.Combine(_Service.DossierFichiers, "journaux", "recus.log"); }
 		}
 
-		private static void Texte(HttpListenerResponse Rp, int Code, string Texte)
+		internal static void Texte(HttpListenerResponse Rp, int Code, string Texte)
 		{
 			byte[] b = Encoding.UTF8.GetBytes(Texte);
 			Rp.StatusCode = Code;

@@ -14,7 +14,7 @@ namespace Replicateur
 		/// <summary>
 		/// Replicateur.exe [réglages.xml] : démarre le service. Sur la console : «avis TETE message» envoie un avis
 		/// aux connectés (TBL_CHANGED, RIGHTS_CHANGED, MSG, FREEMSG, REPSTAT...), «expulse RAISON» les déconnecte,
-		/// «quitte» arrête.
+		/// «taches» liste les tâches des modules, «tache UTILISATEUR N [arguments JSON]» lance la tâche n° N, «quitte» arrête.
 		/// </summary>
 		public static int Main(string[] args)
 		{
@@ -38,6 +38,19 @@ namespace Replicateur
 							break;
 						case "expulse":
 							service.Expulser(mots.Length > 1 ? mots[1] : "KickByAdmin");
+							break;
+						case "taches":
+							foreach (string l in service.Taches.Lignes()) Console.WriteLine(l);
+							break;
+						case "tache":
+							// «tache UTILISATEUR N [arguments JSON]»
+							try
+							{
+								string[] a = mots.Length > 2 ? mots[2].Split(new[] { ' ' }, 2) : new[] { "0" };
+								var r = service.Taches.Lancer(mots[1], int.Parse(a[0]), a.Length > 1 ? a[1] : "");
+								Console.WriteLine(r.IsError ? "Terminée en erreur (voir les journaux) " + r.Message : "Terminée");
+							}
+							catch (Exception e) { Console.WriteLine("Refusée : " + e.Message); }
 							break;
 						case "quitte":
 							return 0;

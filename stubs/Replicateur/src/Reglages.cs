@@ -19,6 +19,14 @@ namespace Replicateur
 		[XmlAttribute] public string Message = "";
 	}
 
+	/// <summary>Une tâche de module lancée au démarrage : son numéro dans la liste, l'utilisateur et ses arguments JSON.</summary>
+	public class TacheAuDemarrage
+	{
+		[XmlAttribute] public int Numero;
+		[XmlAttribute] public string Utilisateur = "";
+		[XmlAttribute] public string Args = "";
+	}
+
 	/// <summary>Fichier de réglages du service (replicateur.xml).</summary>
 	public class Reglages : SerializableXml<Reglages>
 	{
@@ -40,5 +48,11 @@ namespace Replicateur
 		public string DiffusionIPv6 = "::1";
 		public List<Utilisateur> Utilisateurs = new List<Utilisateur>();
 		public List<Avis> AvisALaConnexion = new List<Avis>();
+		/// <summary>Assemblages dont les modules (Plugin) sont chargés</summary>
+		[XmlArrayItem("PlugIn")] public List<string> PlugIns = new List<string> { "Ventes" };
+		/// <summary>Caisse, caissier, magasin et préfixe des ventes reçues par l'API web (/api/WebConnect/Vente)</summary>
+		public RepGestionBase.Methodes.WebConnectConfig WebConnect = new RepGestionBase.Methodes.WebConnectConfig();
+		/// <summary>Tâches lancées au démarrage du service</summary>
+		public List<TacheAuDemarrage> Taches = new List<TacheAuDemarrage>();
 	}
 }

@@ -44,6 +44,8 @@ namespace Replicateur
 		public readonly Reglages Reglages;
 		public readonly string DossierFichiers;
 		public readonly ULog Logs;
+		/// <summary>Tâches des modules chargés (PlugInfos...)</summary>
+		public Taches Taches;
 		private readonly Certificat _Certificat;
 		private readonly ConcurrentDictionary<int, Session> _Sessions = new ConcurrentDictionary<int, Session>();
 		private readonly ConcurrentDictionary<string, Travail> _Travaux = new ConcurrentDictionary<string, Travail>();
@@ -83,6 +85,11 @@ namespace Replicateur
 				_Annonceur.Start();
 			}
 			Logs.Info("Service de réplication (remplaçant) à l'écoute sur {0}:{1}, API HTTP sur le port {2}", Reglages.Adresse, Reglages.Port, Reglages.Port + WebAPI.WebPortOffset);
+			Taches = new Taches(this);
+			foreach (string l in Taches.Lignes()) Logs.Info("Tâche {0}", l);
+			foreach (var t in Reglages.Taches)
+				try { Taches.Lancer(t.Utilisateur, t.Numero, t.Args); }
+				catch (Exception e) { Logs.Warning(e, "Tâche {0} au démarrage", t.Numero); }
 		}
 
 		public void Dispose()

@@ -1,4 +1,3 @@
-using logger;
 using System.ComponentModel;
 using System.IO;
 using System.Xml.Serialization;
@@ -10,7 +9,6 @@ using RepCommon;
 using RepGestionBase;
 using RepGestionBase.Replication;
 using RepMetier;
-using TemplateObjet;
 
 namespace ralrifen_Clients
 {

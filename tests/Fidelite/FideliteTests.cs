@@ -261,5 +261,27 @@ INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code
             dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
             Assert.Equal(Arrondi, dr.AddModReg("ch", Montant).Rg);
         }
+    
+
+        /// <summary>
+        /// E4: a card type whose plug-in is the progressive card (PluginFID) gets the progressive
+        /// engine: the sale's amount reaches the second tier (50.00: 5 points).
+        /// </summary>
+        [Fact]
+        public void E4_CarteProgressive()
+        {
+            var o = new ralrifen_Clients.TPoint { ActionCarte = ralrifen_Clients.TypeCarte.Point, PluginFID = ralrifen_Clients.PluginFID.CarteProgressive,
+                Declancheur = ralrifen_Clients.Declancheur.MontantEtTDC, NbPalier = 2, SansRemise = false };
+            o.Paliers.Add(new System.Collections.Generic.List<decimal> { 20, 2 });
+            o.Paliers.Add(new System.Collections.Generic.List<decimal> { 50, 5 });
+            long carte = Carte("PROG-1", o, 0);
+            var dr = B.Debit();
+            dr.AddCarte(B.Ctx, carte);
+            dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente, 2);
+            dr.AddModReg("es");
+            dr.Sauvegarde(B.Ctx);
+            Assert.Equal("5|0|0|0.00|0", B.Sql($"SELECT n_point || '|' || n_passage || '|' || n_article || '|' || vente || '|' || cptbonus FROM ligvte WHERE no_ligvte = {dr.GetLigVteNoLigVte()}"));
+            Assert.Equal("5|1|1|50.00|0", B.Sql($"SELECT n_point || '|' || n_passage || '|' || n_article || '|' || vente || '|' || cptbonus FROM carte WHERE no_carte = {carte}"));
+        }
     }
 }

@@ -28,7 +28,11 @@ namespace Tests.Fidelite
                 + Tests.Ventes.BaseVentes.Donnees + Donnees);
         }
 
-        /// <summary>Payment modes credit note (av), prepaid card top-up (rpp) and spending (cpp); a prepaid card CP-1 holding 30.00.</summary>
+        /// <summary>
+        /// Payment modes credit note (av), prepaid card top-up (rpp) and spending (cpp); a prepaid
+        /// card CP-1 holding 30.00; a Canadian store; the promotion "two T-shirts, 20 % off" of
+        /// store 1 in December, and two others (January; store 2).
+        /// </summary>
         const string Donnees = @"
 INSERT INTO rev_reglement (no_reglement, type_reg, libelle, libellecourt, libelledevise, flag) VALUES
  (7, 'av', 'Avoir', 'AV', '', 23592960), (8, 'rpp', 'Recharge carte', 'RPP', '', 17301504), (9, 'cpp', 'Carte prépayée', 'CPP', '', 17825792);
@@ -36,7 +40,11 @@ INSERT INTO reglement (type_reg, libelle, no_rev_reglement) SELECT type_reg, lib
 INSERT INTO cp_param (optioncp) VALUES ('<TOptionCP><Rechargeable>true</Rechargeable></TOptionCP>');
 INSERT INTO cp_magasin VALUES (1, 1);
 INSERT INTO cp_carte (code, no_cp_param, valeur, date_depart, vendue) VALUES ('CP-1', 1, 30.00, '2026-01-01', true);
-INSERT INTO magasin (libelle, code_magasin, no_rev_entite, no_monnaies, pays) VALUES ('Montréal', 2, 1, 1, 'CA');";
+INSERT INTO magasin (libelle, code_magasin, no_rev_entite, no_monnaies, pays) VALUES ('Montréal', 2, 1, 1, 'CA');
+INSERT INTO lotplan (libelle, datedebut, datefin) VALUES ('Noël', '2026-12-01', '2026-12-31'), ('Janvier', '2027-01-01', '2027-01-31'), ('Montréal', NULL, NULL);
+INSERT INTO lotplanmagasin VALUES (1, 1), (2, 1), (3, 2);
+INSERT INTO promogroup (no_promogroup, no_lotplan, libelle, pourcentage) VALUES ('P1', 1, 'Deux tee-shirts', 0.20), ('P2', 2, 'Janvier', 0.50), ('P3', 3, 'Montréal', 0.50);
+INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code_modele"" Operateur=""="" Valeur=""TS01""/></Filtre>'), ('U2', 'P2', 1, ''), ('U3', 'P3', 1, '');";
 
         public ContexteMetier Ctx { get; }
         public object Sql(string SQL) => Ctx.Execute(SQL);
@@ -182,17 +190,13 @@ INSERT INTO magasin (libelle, code_magasin, no_rev_entite, no_monnaies, pays) VA
     
 
         /// <summary>
-        /// E5: "two T-shirts, 20 % off" planned for store 1 over December: at payment the 10.00
+        /// E5: "two T-shirts, 20 % off", planned for store 1 over December: at payment the 10.00
         /// discount is spread over the two T-shirt lines, the book keeps its price; a plan of
         /// another store or another month gives nothing.
         /// </summary>
         [Fact]
         public void E5_PromotionRepartieSurLesLignes()
         {
-            B.Sql(@"INSERT INTO lotplan (libelle, datedebut, datefin) VALUES ('Noël', '2026-12-01', '2026-12-31'), ('Janvier', '2027-01-01', '2027-01-31'), ('Lyon', NULL, NULL);
-INSERT INTO lotplanmagasin VALUES (1, 1), (2, 1), (3, 2);
-INSERT INTO promogroup (no_promogroup, no_lotplan, libelle, pourcentage) VALUES ('P1', 1, 'Deux tee-shirts', 0.20), ('P2', 2, 'Janvier', 0.50), ('P3', 3, 'Lyon', 0.50);
-INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code_modele"" Operateur=""="" Valeur=""TS01""/></Filtre>'), ('U2', 'P2', 1, ''), ('U3', 'P3', 1, '');");
             B.Ctx.UserParams.LocalComportement.OptionVente.Promotion = true;
             try
             {
@@ -282,6 +286,38 @@ INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code
             dr.Sauvegarde(B.Ctx);
             Assert.Equal("5|0|0|0.00|0", B.Sql($"SELECT n_point || '|' || n_passage || '|' || n_article || '|' || vente || '|' || cptbonus FROM ligvte WHERE no_ligvte = {dr.GetLigVteNoLigVte()}"));
             Assert.Equal("5|1|1|50.00|0", B.Sql($"SELECT n_point || '|' || n_passage || '|' || n_article || '|' || vente || '|' || cptbonus FROM carte WHERE no_carte = {carte}"));
+        }
+    
+
+        /// <summary>
+        /// Of two promotions on the same T-shirt, the combination with the larger discount wins:
+        /// "T-shirt + book" at 30 % (9.90) loses to the two T-shirts' 10.00, at 40 % (13.20) it wins.
+        /// </summary>
+        [Theory]
+        [InlineData(0.30, "20.00;8.00;20.00")]
+        [InlineData(0.40, "15.00;4.80;25.00")]
+        public void MeilleureCombinaisonDePromotions(decimal Pourcentage, string Lignes)
+        {
+            var p = new System.Collections.Generic.Dictionary<string, object> { { "p", Pourcentage } };
+            B.Ctx.Execute(@"INSERT INTO promogroup (no_promogroup, no_lotplan, libelle, pourcentage) VALUES ('P4', 1, 'Tee-shirt et livre', @p);
+INSERT INTO promounite VALUES ('U4a', 'P4', 1, '<Filtre><Condition Champ=""m.code_modele"" Operateur=""="" Valeur=""TS01""/></Filtre>'),
+ ('U4b', 'P4', 1, '<Filtre><Condition Champ=""m.code_modele"" Operateur=""="" Valeur=""LV01""/></Filtre>');", p);
+            B.Ctx.UserParams.LocalComportement.OptionVente.Promotion = true;
+            try
+            {
+                var dr = B.Debit();
+                dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
+                dr.AddDetail(B.Ctx, "9782000000022", TAction.Vente);
+                dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
+                dr.AddModReg("es");
+                dr.Sauvegarde(B.Ctx);
+                Assert.Equal(Lignes, B.Sql($"SELECT string_agg(pvtttc::text, ';' ORDER BY code_ligne) FROM detvte WHERE no_ligvte = {dr.GetLigVteNoLigVte()}"));
+            }
+            finally
+            {
+                B.Ctx.UserParams.LocalComportement.OptionVente.Promotion = false;
+                B.Sql("DELETE FROM promounite WHERE no_promogroup = 'P4'; DELETE FROM promogroup WHERE no_promogroup = 'P4'");
+            }
         }
     }
 }

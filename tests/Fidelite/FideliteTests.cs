@@ -149,6 +149,12 @@ INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code
 
             dr.Annulation(B.Ctx, "Erreur").Sauvegarde(B.Ctx);
             Assert.Equal("12|0|0|0.00", B.Sql($"SELECT n_point || '|' || n_passage || '|' || n_article || '|' || vente FROM carte WHERE no_carte = {carte}"));
+
+            // The same card given by its code in a web sale request.
+            Newtonsoft.Json.JsonConvert.DeserializeObject<MetierDebit.WebConnectVenteUpdateable>(@"{ 'RefExt': 'F1', 'CodeCarteFidelite': 'PT-1', 'DateVente': '2026-12-18T10:00:00',
+                'Details': [ { 'SKU': '3700000000011', 'MontantTTC': 50.00, 'Qte': 2 } ], 'Reglements': [ { 'Code': 'CC', 'Montant': 50.00 } ] }")
+                .CreateMetierDebit(B.Ctx, new gestion::RepGestionBase.Methodes.WebConnectConfig { Prefix = "WEB", CodeCaisse = 3, CodeCaissier = 7, NoMagasin = 1 }, true);
+            Assert.Equal("17|1|2|50.00", B.Sql($"SELECT n_point || '|' || n_passage || '|' || n_article || '|' || vente FROM carte WHERE no_carte = {carte}"));
         }
     
 

@@ -325,5 +325,25 @@ INSERT INTO promounite VALUES ('U4a', 'P4', 1, '<Filtre><Condition Champ=""m.cod
                 B.Sql("DELETE FROM promounite WHERE no_promogroup = 'P4'; DELETE FROM promogroup WHERE no_promogroup = 'P4'");
             }
         }
+    
+
+        /// <summary>A gift product chosen among the card's gifts is a free line, and its points are taken from the card on save.</summary>
+        [Fact]
+        public void CadeauChoisiPayeEnPoints()
+        {
+            var o = new ralrifen_Clients.TPoint { ActionCarte = ralrifen_Clients.TypeCarte.Point, Repeat = true, NbPalier = 1, Cadeau = true, SansRemise = false };
+            o.Paliers.Add(new System.Collections.Generic.List<decimal> { 10, 1 });
+            long carte = Carte("CAD-1", o, 40, 30);
+            var dr = B.Debit();
+            dr.AddCarte(B.Ctx, carte);
+            dr.AddDetail(B.Ctx, "9782000000022", TAction.Vente);
+            var cadeau = dr.MetierCarteClient.Cadeaux.Single(c => c.Libelle.StartsWith("TS01"));
+            var ligne = dr.AddCadeaux(B.Ctx, cadeau);
+            Assert.Equal(0m, ligne.PVT);
+            dr.AddModReg("es");
+            dr.Sauvegarde(B.Ctx);
+            Assert.Equal("0.00|true", B.Sql($"SELECT pvtttc || '|' || (infovte LIKE '%<Point>30</Point>%') FROM detvte WHERE no_ligvte = {dr.GetLigVteNoLigVte()} AND no_critmod = 1"));
+            Assert.Equal(40 - 30, B.Sql($"SELECT n_point FROM carte WHERE no_carte = {carte}"));
+        }
     }
 }

@@ -64,7 +64,7 @@ CREATE TABLE IF NOT EXISTS membre (
   pays varchar(50), tel1 varchar(20), tel2 varchar(20), mail1 varchar(100), okmail boolean NOT NULL DEFAULT false, sexe integer NOT NULL DEFAULT 0
 );
 CREATE TABLE IF NOT EXISTS carte (
-  no_carte bigserial PRIMARY KEY, code varchar(30), no_membre bigint, no_typecarte bigint, no_magasin bigint, quarantaine integer NOT NULL DEFAULT 0,
+  no_carte bigserial PRIMARY KEY, code varchar(30), no_membre bigint, no_typecarte bigint, quarantaine integer NOT NULL DEFAULT 0,
   date_fin date, date_validite date, n_article integer NOT NULL DEFAULT 0, n_passage integer NOT NULL DEFAULT 0, n_point integer NOT NULL DEFAULT 0,
   vente numeric(12,2) NOT NULL DEFAULT 0, montant_cadeaux numeric(12,2) NOT NULL DEFAULT 0, cptbonus integer NOT NULL DEFAULT 0,
   pointflottant integer NOT NULL DEFAULT 0, p_remise numeric(6,2) NOT NULL DEFAULT 0

@@ -152,7 +152,7 @@ namespace Tests.NF525
 
         /// <summary>
         /// E6: a ticket from the central site is imported as a local sale (its text record given by
-        /// InfoVente), a second import is skipped, an unbalanced one is refused and leaves no transaction open.
+        /// InfoVente) and exported again, a second import is skipped, an unbalanced one is refused and leaves no transaction open.
         /// </summary>
         [Fact]
         public void E6_ImportationDeTickets()
@@ -169,6 +169,11 @@ namespace Tests.NF525
             Assert.Equal("1:58.00:2", B.Sql("SELECT count(*) || ':' || sum(pvtttc) || ':' || sum((SELECT count(*) FROM detvte AS d WHERE d.no_ligvte = l.no_ligvte)) FROM ligvte AS l WHERE tagmeta = 'C9-41'"));
             long no = (long)B.Sql("SELECT no_ligvte FROM ligvte WHERE tagmeta = 'C9-41'");
             Assert.StartsWith("|EE|2026-11-03|1|4|", MetierDebit.LoadLigVte(B.Ctx, no).InfoVente().ToString());
+
+            MetierDebit.CalculTLRKey(B.Ctx);
+            var exportes = new List<MetierDebit.Ticket>();
+            MetierDebit.Ticket.Export(B.Ctx, new MetaCentral.EtatServeur { MetaComportement = { Magasins = { 1 } } }, exportes.Add);
+            Assert.Contains(exportes, t => t.Caisse == 4 && t.Details.Count == 2 && t.Reglements.Count == 1);
 
             MetierDebit.Ticket.Importation(B.Ctx, comportement, ticket("C9-42", 10.00m));
             Assert.False(B.Ctx.EnTransaction);

@@ -505,7 +505,6 @@ namespace ralrifen_Clients
             foreach (var c in Cartes)
             {
                 if (!c.IsCarteValide(No_Magasin, Date)) AutreCarte.Add(c);
-                else if (c._Carte["no_magasin"] != null && Convert.ToInt64(c._Carte["no_magasin"]) != No_Magasin) CarteMagasin.Add(c);
                 else CarteValide.Add(c);
             }
         }

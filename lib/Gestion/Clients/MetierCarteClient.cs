@@ -529,9 +529,11 @@ namespace ralrifen_Clients
         {
             var c = new MetierClient();
             if (!string.IsNullOrEmpty(Cle))
-                c.Load(ContexteMetier, new ChampWhere("membre", "membre.cleext = '" + Cle.Replace("'", "''") + "'"));
+                foreach (var r in ContexteMetier.SqlQueryRows("SELECT no_membre FROM membre WHERE cleext = @v LIMIT 1", new Dictionary<string, object> { { "v", Cle } }))
+                    c.Load(ContexteMetier, new ChampWhere("membre", "membre.no_membre = " + Convert.ToInt64(r["no_membre"])));
             if (c.IsCreation() && !string.IsNullOrEmpty(Mail))
-                c.Load(ContexteMetier, new ChampWhere("membre", "membre.mail1 = '" + Mail.Replace("'", "''") + "'"));
+                foreach (var r in ContexteMetier.SqlQueryRows("SELECT no_membre FROM membre WHERE mail1 = @v LIMIT 1", new Dictionary<string, object> { { "v", Mail } }))
+                    c.Load(ContexteMetier, new ChampWhere("membre", "membre.no_membre = " + Convert.ToInt64(r["no_membre"])));
             if (c.IsCreation())
             {
                 if (!Creer) return null;

@@ -93,7 +93,11 @@ namespace RepMetier
         }
 
         public static MetierCPCarte LoadFromCPCarte(ContexteMetier ContexteMetier, long No_CP_Carte) => Charger(ContexteMetier, "cp_carte.no_cp_carte = " + No_CP_Carte);
-        public static MetierCPCarte LoadFromCPCarte(ContexteMetier ContexteMetier, string Code) => Charger(ContexteMetier, "cp_carte.code = '" + (Code ?? "").Replace("'", "''") + "'");
+        public static MetierCPCarte LoadFromCPCarte(ContexteMetier ContexteMetier, string Code)
+        {
+            var no = ContexteMetier.Execute("SELECT no_cp_carte FROM cp_carte WHERE code = @c LIMIT 1", new Dictionary<string, object> { { "c", Code ?? "" } });
+            return no == null ? null : LoadFromCPCarte(ContexteMetier, Convert.ToInt64(no));
+        }
 
         public long? GetCPCarteNoCPCarte() => (long?)_CPCarte["no_cp_carte"];
         public string GetCodeCode() => (string)_CPCarte["code"];

@@ -505,7 +505,6 @@ namespace ralrifen_Clients
             foreach (var c in Cartes)
             {
                 if (!c.IsCarteValide(No_Magasin, Date)) AutreCarte.Add(c);
-                else if (c._Carte["no_magasin"] != null && Convert.ToInt64(c._Carte["no_magasin"]) != No_Magasin) CarteMagasin.Add(c);
                 else CarteValide.Add(c);
             }
         }
@@ -529,9 +528,11 @@ namespace ralrifen_Clients
         {
             var c = new MetierClient();
             if (!string.IsNullOrEmpty(Cle))
-                c.Load(ContexteMetier, new ChampWhere("membre", "membre.cleext = '" + Cle.Replace("'", "''") + "'"));
+                foreach (var r in ContexteMetier.SqlQueryRows("SELECT no_membre FROM membre WHERE cleext = @v LIMIT 1", new Dictionary<string, object> { { "v", Cle } }))
+                    c.Load(ContexteMetier, new ChampWhere("membre", "membre.no_membre = " + Convert.ToInt64(r["no_membre"])));
             if (c.IsCreation() && !string.IsNullOrEmpty(Mail))
-                c.Load(ContexteMetier, new ChampWhere("membre", "membre.mail1 = '" + Mail.Replace("'", "''") + "'"));
+                foreach (var r in ContexteMetier.SqlQueryRows("SELECT no_membre FROM membre WHERE mail1 = @v LIMIT 1", new Dictionary<string, object> { { "v", Mail } }))
+                    c.Load(ContexteMetier, new ChampWhere("membre", "membre.no_membre = " + Convert.ToInt64(r["no_membre"])));
             if (c.IsCreation())
             {
                 if (!Creer) return null;

@@ -47,6 +47,8 @@ namespace evroBex
                     }
                 }
                 MetierDebit.SetNPoint(Point);
+                // Points the card may spend on this sale: its own, with this sale's unless NoDebitEncours.
+                MetierDebit._Totalpoint = MetierDebit.MetierCarteClient.GetMetaCarteNPoint() + (OPoint != null && OPoint.NoDebitEncours ? 0 : Point);
                 CalCulMinPoint(MetierDebit);
             }
 

@@ -327,7 +327,10 @@ INSERT INTO promounite VALUES ('U4a', 'P4', 1, '<Filtre><Condition Champ=""m.cod
         }
     
 
-        /// <summary>A gift product chosen among the card's gifts is a free line, and its points are taken from the card on save.</summary>
+        /// <summary>
+        /// A gift product chosen among the card's gifts is a free line, and its points are taken
+        /// from the card on save; a gift beyond the card's points is refused.
+        /// </summary>
         [Fact]
         public void CadeauChoisiPayeEnPoints()
         {
@@ -341,6 +344,12 @@ INSERT INTO promounite VALUES ('U4a', 'P4', 1, '<Filtre><Condition Champ=""m.cod
             var ligne = dr.AddCadeaux(B.Ctx, cadeau);
             Assert.Equal(0m, ligne.PVT);
             dr.AddModReg("es");
+            Assert.Empty(dr.ListCheckData(B.Ctx));
+            // A second one would take more points than the card holds.
+            var deux = dr.AddCadeaux(B.Ctx, cadeau);
+            Assert.Equal(new[] { (int)MetierDebit.TIndiceErreur.ERREUR_SUR_FINDEJOURNEE }, dr.ListCheckData(B.Ctx));
+            deux.Remove();
+            Assert.Empty(dr.ListCheckData(B.Ctx));
             dr.Sauvegarde(B.Ctx);
             Assert.Equal("0.00|true", B.Sql($"SELECT pvtttc || '|' || (infovte LIKE '%<Point>30</Point>%') FROM detvte WHERE no_ligvte = {dr.GetLigVteNoLigVte()} AND no_critmod = 1"));
             Assert.Equal(40 - 30, B.Sql($"SELECT n_point FROM carte WHERE no_carte = {carte}"));

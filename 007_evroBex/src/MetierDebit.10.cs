@@ -19,18 +19,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using MySQL.Repartiteur.BdD;
 using TemplateObjet.API;
 using Filters;
 using ralrifen_Clients;
-using Images;
-using MouchardMail;
 using TemplateObjet.ParamsControl;
 using System.Security.Cryptography.X509Certificates;
-using BarCodeCommun.Reader;
 using Newtonsoft.Json;
-using ralrifen_Access;
-using ralrifen_Clients.WebService;
 
 
 
@@ -286,11 +280,11 @@ namespace evroBex
                             paramRg = Math.Truncate(paramRg * 10) / 10;
                             if ((resteArrondie >= 3) && (resteArrondie <= 7))
                             {
-                                paramRg = paramRg + ((5m / 100) * ((paramRg) / Math.Abs(paramRg)));
+                                paramRg = paramRg + ((5m / 100) * Math.Sign(value)); // sign of the amount: 0.04 truncates to 0
                             }
                             else if (resteArrondie >= 8)
                             {
-                                paramRg = paramRg + ((1m / 10) * ((paramRg) / Math.Abs(paramRg)));
+                                paramRg = paramRg + ((1m / 10) * Math.Sign(value));
                             }
                         }
                         // The rounded value is stored first, so the tax-exclusive amount and the

@@ -11,9 +11,8 @@
  */
 using ralrifen_Clients;
 using ralrifen_GestionStock;
+using QueVeuxTu = ralrifen_GestionStock.QueVeuxTu;
 using ralrifen_Systeme;
-using evroBex.IHM;
-using evroBex.ScriptAssembly;
 using RepCommon;
 using RepGestionBase;
 using RepGestionSQL;
@@ -22,7 +21,6 @@ using System;
 using System.Collections.Generic;
 using TemplateObjet;
 using logger;
-using evroBex.ScriptAssembly.Executeur;
 
 
 namespace evroBex
@@ -121,7 +119,7 @@ namespace evroBex
             {
                 switch (MetierCarteClient.MetierTypeCarteClient.GetOptionCarte().ActionCarte)
                 {
-                    case TypeCarte.Permanente:
+                    case TypeCarte.Point: // a points card as the card-type editor (001) saves it (was Permanente)
                         return _Totalpoint;
 
                     case TypeCarte.Flottante:

@@ -3,9 +3,8 @@ using System.Linq;
 using System.Windows.Forms;
 using AvForm;
 using AvTextBox;
-using evroBex;
 using GestionVteBis.Cartepaiement;
-using ralrifen_Clients;
+using RepMetier;
 using RepGestionBase;
 using Xunit;
 using static Tests.GestionVteBis.Ecran;
@@ -22,7 +21,7 @@ namespace Tests.GestionVteBis
         [Fact]
         public void V1_CardDetailsCheckedClientCreatedCodeAlreadyUsed()
         {
-            var carte = new MetierCPCarte(new MetierCPParam());
+            var carte = new MetierCPCarte(new MetierCPParam(new System.Collections.Generic.Dictionary<string, object>(), new long[0]));
             var f = new AddInfoCarteNF525(carte, DateTime.Today);
             DialogResult res = DialogResult.None;
             Pendant(() => res = f.ShowDialog(), w =>
@@ -61,8 +60,8 @@ namespace Tests.GestionVteBis
                 return true;
             });
             Assert.Equal(DialogResult.OK, res);
-            Assert.Equal("3760000000024|abc|30|" + DateTime.Today.ToShortDateString(), string.Join("|", carte.GetCodeCode(), carte.GetCPCartePW(), carte.GetCPCarteValeur(), carte.GetCPCarteDateDepart().ToShortDateString()));
-            Assert.Equal(BaseGestVte.Sql("SELECT max(no_membre) FROM membre"), (int)carte.GetCPCarteNoMembre().Value);
+            Assert.Equal("3760000000024|abc|30|" + DateTime.Today.ToShortDateString(), string.Join("|", carte.GetCodeCode(), carte.GetCPCartePW(), carte.GetCPCarteValeur(), carte.GetCPCarteDateDepart().Value.ToShortDateString()));
+            Assert.Equal(Convert.ToInt64(BaseGestVte.Sql("SELECT max(no_membre) FROM membre")), carte.GetCPCarteNoMembre().Value);
         }
 
         [Theory]
@@ -89,7 +88,7 @@ namespace Tests.GestionVteBis
                 Assert.False(active.IsActive(DateTime.Today.AddDays(-11)));
                 Assert.False(finie.IsActive(DateTime.Now));
                 Assert.False(active.IsCodeExsite(ctx));
-                var nouvelle = new MetierCPCarte(new MetierCPParam());
+                var nouvelle = new MetierCPCarte(new MetierCPParam(new System.Collections.Generic.Dictionary<string, object>(), new long[0]));
                 nouvelle.SetCodeCode("3760000000017");
                 Assert.True(nouvelle.IsCodeExsite(ctx));
                 Assert.Null(MetierCPCarte.LoadFromCPCarte(ctx, "0000000000000"));

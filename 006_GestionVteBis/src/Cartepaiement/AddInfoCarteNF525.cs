@@ -14,7 +14,7 @@ using LienSGBDM.UIs;
 using RepGestionBase;
 using Clients;
 using ralrifen_Clients;
-using evroBex;
+using RepMetier;
 using AvControl;
 using AvTextBox;
 using Filters;
@@ -28,8 +28,8 @@ namespace GestionVteBis.Cartepaiement
 {
 	public partial class AddInfoCarteNF525 : VForm
 	{
-		private OptionCP _OptionCP;
-		public evroBex.MetierCPCarte MetierCPCarte;
+		private TOptionCP _OptionCP;
+		public RepMetier.MetierCPCarte MetierCPCarte;
 		private DateTime _DateVte;
 		
         public AddInfoCarteNF525()
@@ -38,11 +38,11 @@ namespace GestionVteBis.Cartepaiement
             // Closing the window any other way reports Cancel.
             this.DialogResult = DialogResult.Cancel;
         }
-        public AddInfoCarteNF525(evroBex.MetierCPCarte MetierCPCarte, DateTime DateVte):this()
+        public AddInfoCarteNF525(RepMetier.MetierCPCarte MetierCPCarte, DateTime DateVte):this()
         {
         	this._OptionCP = MetierCPCarte.MetierCPParam.OptionCP;
         	this.MetierCPCarte = MetierCPCarte;
-        	avDate1.Date = MetierCPCarte.GetCPCarteDateDepart();
+        	avDate1.Date = MetierCPCarte.GetCPCarteDateDepart() ?? DateVte;
         	schemaTextBox1.Text = MetierCPCarte.GetCPCartePW();
         	schemaTextBox2.Text = MetierCPCarte.GetCPCartePW();
         	vTextBox1.Text = MetierCPCarte.GetCodeCode();

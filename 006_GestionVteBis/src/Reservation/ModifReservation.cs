@@ -1250,7 +1250,7 @@ namespace GestionVteBis.Reservation
             this.avTypeCde.DrawMode = System.Windows.Forms.DrawMode.OwnerDrawFixed;
             this.avTypeCde.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.avTypeCde.DropDownWidth = 126;
-            this.avTypeCde.Enumeration = "RepCommon.TypeCdeClient, Ecrans";
+            this.avTypeCde.Enumeration = "RepCommon.TypeCdeClient, Gestion";
             this.avTypeCde.ForeColor_ligne1 = System.Drawing.SystemColors.WindowText;
             this.avTypeCde.ForeColor_ligne2 = System.Drawing.SystemColors.WindowText;
             this.avTypeCde.FormattingEnabled = true;

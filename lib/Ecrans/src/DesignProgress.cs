@@ -44,7 +44,7 @@ namespace DesignProgress
         public void Cancel() { _Annule = true; }
 
         /// <summary>Stops the work (OperationCanceledException) once it has been cancelled.</summary>
-        public void CancelCheck()
+        public override void CancelCheck()
         {
             if (_Annule) throw new OperationCanceledException();
         }

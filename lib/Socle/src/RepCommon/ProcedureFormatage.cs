@@ -23,6 +23,15 @@ namespace RepCommon
 
     public static class ProcedureFormatage
     {
+        /// <summary>Colonnes d'un magasin lues pour PMagasin, et leur nombre.</summary>
+        public static string ChampSqlMagasin(string Alias) => Alias + ".code_magasin, " + Alias + ".libelle";
+        public const int NbSqlField_Magasin = 2;
+        /// <summary>"code libellé" d'un magasin lu par ChampSqlMagasin.</summary>
+        public static string PMagasin(IParamsValues Params, IDonneeTransform Format, object[] Valeurs) => string.Join(" ", System.Linq.Enumerable.Where(Valeurs, v => v != null && v != DBNull.Value));
+        public static string PSousFamille(IParamsValues Params, IDonneeTransform Format, string Code, string Libelle) => ((Code ?? "") + " " + (Libelle ?? "")).Trim();
+        /// <summary>Numéro d'un code de ticket mis en forme (ses chiffres).</summary>
+        public static long PCodeRevert(string Code) => Convert.ToInt64(new string(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(Code, char.IsDigit))));
+
         /// <summary>Formatting of an enum column: the value's Description, else its name.</summary>
         public static class CEnum<T> where T : struct
         {

@@ -25,6 +25,10 @@ namespace logger
 		public readonly int NUR;
 		public readonly string Operation;
 
+		private LogNF525 _NF525;
+		/// <summary>Événements du journal d'audit NF525 de l'opération.</summary>
+		public LogNF525 NF525 { get { return _NF525 ?? (_NF525 = new LogNF525(this)); } }
+
 		public ULog(ULogSystem LogSystem, int NUR, string Operation)
 		{
 			this.LogSystem = LogSystem;

@@ -71,7 +71,7 @@ CREATE TABLE IF NOT EXISTS carte (
 );
 CREATE TABLE IF NOT EXISTS compteclient (no_compteclient bigserial PRIMARY KEY, no_membre bigint NOT NULL, date_mvt date NOT NULL, montant numeric(12,2) NOT NULL);
 CREATE TABLE IF NOT EXISTS bon (
-  no_bon bigserial PRIMARY KEY, code varchar(30), montant numeric(12,2), p100 numeric(6,2) NOT NULL DEFAULT 0, type_bon integer NOT NULL DEFAULT 0,
+  no_bon bigserial PRIMARY KEY, no_code bigint, montant numeric(12,2), p100 numeric(6,2) NOT NULL DEFAULT 0, type_bon integer NOT NULL DEFAULT 0,
   flag integer NOT NULL DEFAULT 0, date_emis date, date_validite date, no_membre bigint, no_monnaies bigint, no_ligvte bigint,
   no_si_entcdecli bigint, libelle varchar(100), quarantaine integer NOT NULL DEFAULT 0, nretour integer NOT NULL DEFAULT 0
 );

@@ -40,6 +40,5 @@ INSERT INTO classification (no_classification, t_coderef, libelle) VALUES (0, ''
 ALTER TABLE detvte ADD COLUMN IF NOT EXISTS no_classification bigint NOT NULL DEFAULT 0;
 ALTER TABLE modreg ADD COLUMN IF NOT EXISTS no_monnaies bigint;
 ALTER TABLE monnaies ADD COLUMN IF NOT EXISTS nom varchar(50);
-ALTER TABLE bon ADD COLUMN IF NOT EXISTS no_code bigint;
 ALTER TABLE carte ADD COLUMN IF NOT EXISTS t_lastmodif timestamp DEFAULT now();
 CREATE OR REPLACE AGGREGATE array_accum (anycompatible) (sfunc = array_append, stype = anycompatiblearray, initcond = '{}');

@@ -29,13 +29,15 @@ namespace Tests.Fidelite
         }
 
         /// <summary>
-        /// Payment modes credit note (av), prepaid card top-up (rpp) and spending (cpp); a prepaid
+        /// Payment modes credit note (av), prepaid card top-up (rpp) and spending (cpp), automatic
+        /// discount (ra); a prepaid
         /// card CP-1 holding 30.00; a Canadian store; the promotion "two T-shirts, 20 % off" of
         /// store 1 in December, and two others (January; store 2).
         /// </summary>
         const string Donnees = @"
 INSERT INTO rev_reglement (no_reglement, type_reg, libelle, libellecourt, libelledevise, flag) VALUES
- (7, 'av', 'Avoir', 'AV', '', 23592960), (8, 'rpp', 'Recharge carte', 'RPP', '', 17301504), (9, 'cpp', 'Carte prépayée', 'CPP', '', 17825792);
+ (7, 'av', 'Avoir', 'AV', '', 23592960), (8, 'rpp', 'Recharge carte', 'RPP', '', 17301504), (9, 'cpp', 'Carte prépayée', 'CPP', '', 17825792),
+ (10, 'ra', 'Remise automatique', 'RA', '', 67115008);
 INSERT INTO reglement (type_reg, libelle, no_rev_reglement) SELECT type_reg, libelle, no_rev_reglement FROM rev_reglement WHERE no_rev_reglement > 6 ORDER BY no_rev_reglement;
 INSERT INTO cp_param (optioncp) VALUES ('<TOptionCP><Rechargeable>true</Rechargeable></TOptionCP>');
 INSERT INTO cp_magasin VALUES (1, 1);
@@ -172,9 +174,10 @@ INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code
             long noBon = (long)B.Sql($"SELECT no_bon FROM modreg WHERE no_ligvte = {ret.GetLigVteNoLigVte()}");
             Assert.Equal("25.00|1|0", B.Sql($"SELECT montant || '|' || type_bon || '|' || quarantaine FROM bon WHERE no_bon = {noBon}"));
 
+            string code = (string)B.Sql($"SELECT code FROM bon JOIN code USING(no_code) WHERE no_bon = {noBon}");
             var dr = B.Debit();
             dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
-            Assert.Equal(25.00m, dr.AddBonModReg(B.Ctx, noBon).Rg);
+            Assert.Equal(25.00m, dr.AddBonModReg(B.Ctx, code).Rg);
             Assert.True(dr.IsEquilibrer());
             dr.Sauvegarde(B.Ctx);
             Assert.Equal(noBon, B.Sql($"SELECT no_bon FROM modreg WHERE no_ligvte = {dr.GetLigVteNoLigVte()}"));
@@ -218,6 +221,21 @@ INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code
             finally { B.Ctx.UserParams.LocalComportement.OptionVente.Promotion = false; }
         }
     
+
+        /// <summary>E5 with the Promotion option off: the same 10.00 is booked on the automatic discount payment line.</summary>
+        [Fact]
+        public void E5_PromotionSurLaLigneDeRemise()
+        {
+            var dr = B.Debit();
+            var ra = dr.AddModReg("ra", 0m);
+            dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
+            dr.AddDetail(B.Ctx, "9782000000022", TAction.Vente);
+            dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
+            Assert.Equal(10.00m, ra.Rg);
+            Assert.Equal(48.00m, dr.AddModReg("es").Rg);
+            dr.Sauvegarde(B.Ctx);
+            Assert.Equal("ra 10.00;es 48.00", B.Sql($"SELECT string_agg(type_reg || ' ' || rg, ';' ORDER BY no_modreg) FROM modreg JOIN reglement USING(no_reglement) WHERE no_ligvte = {dr.GetLigVteNoLigVte()}"));
+        }
 
         /// <summary>E4: the store's end-of-ticket voucher: 5.00 from 50.00 bought, 12.00 from 100.00, issued with the sale.</summary>
         [Fact]

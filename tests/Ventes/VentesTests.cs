@@ -26,7 +26,7 @@ INSERT INTO magasin (libelle, code_magasin, no_rev_entite, no_monnaies) VALUES (
 INSERT INTO taxe VALUES (1, 'TVA 20', 1.20, 0, 0, 0, 1), (2, 'TVA 5,5', 1.055, 0, 0, 0, 2), (16384, 'Défaut', 1.20, 0, 0, 0, 1);
 INSERT INTO rev_reglement (no_reglement, type_reg, libelle, libellecourt, libelledevise, flag, no_monnaies) VALUES
  (1, 'es', 'Espèces', 'ES', '', 524288, NULL), (2, 'cc', 'Carte bancaire', 'CC', '', 1572864, NULL), (3, 'ch', 'Chèque', 'CH', '', 26214400, NULL),
- (4, 'rf', 'Remise montant', 'RF', '', 18878464, NULL), (5, 'ru', 'Remise pourcentage', 'RU', '', 19402752, NULL), (6, 'us', 'Dollars', 'US', 'USD', 524320, 2);
+ (4, 'rf', 'Remise montant', 'RF', '', 85987328, NULL), (5, 'ru', 'Remise pourcentage', 'RU', '', 86511616, NULL), (6, 'us', 'Dollars', 'US', 'USD', 524320, 2);
 INSERT INTO reglement (type_reg, libelle, no_rev_reglement) SELECT type_reg, libelle, no_rev_reglement FROM rev_reglement ORDER BY no_rev_reglement;
 INSERT INTO rev_user (code_user, nom, prenom) VALUES (7, 'Martin', 'Anne');
 INSERT INTO vendeur (code_vendeur, no_rev_user) VALUES (7, 1);

@@ -17,6 +17,13 @@ namespace ralrifen_GestionStock.Metier.Vente
         protected override TClassTable[] NewClass(TClassTable Parent, ContexteCMetier ContexteCMetier)
         {
             _BonRow = new TClassTable(Parent, new TRefTable("bon"), ContexteCMetier);
+            AddRefCode(_BonRow);
+            // The code of a new bon is written to the code table, which bon.no_code then points at.
+            EvAvantSauvegardeBlock += (s, e) =>
+            {
+                if (_BonRow["no_code"] == null && GetBonCode() != null)
+                    _BonRow.GetTable("code")["no_code"] = e.ContexteMetier.Execute("INSERT INTO code (code) VALUES (@c) RETURNING no_code", new Dictionary<string, object> { { "c", GetBonCode() } });
+            };
             _BonRow.SetLecture("flag", 0);
             _BonRow.SetLecture("quarantaine", 0);
             _BonRow.SetLecture("p100", 0m);
@@ -24,7 +31,15 @@ namespace ralrifen_GestionStock.Metier.Vente
         }
 
         /// <summary>Joins the bon table under the parent row (by its no_bon).</summary>
-        public static TClassTable AddRefBon(TClassTable Parent, string Alias, TypeRW TypeRW) => new TClassTable(Parent, new TRefTable("bon", Alias) { TypeRW = TypeRW });
+        public static TClassTable AddRefBon(TClassTable Parent, string Alias, TypeRW TypeRW)
+        {
+            var Bon = new TClassTable(Parent, new TRefTable("bon", Alias) { TypeRW = TypeRW });
+            AddRefCode(Bon);
+            return Bon;
+        }
+
+        /// <summary>A bon's code is a row of the code table (bon.no_code).</summary>
+        static void AddRefCode(TClassTable Bon) => new TClassTable(Bon, new TRefTable("code", TypeRW.Read));
 
         public static MetierBon LoadFromBon(ContexteMetier ContexteMetier, long? No_Bon)
         {
@@ -34,17 +49,12 @@ namespace ralrifen_GestionStock.Metier.Vente
             return b.IsCreation() ? null : b;
         }
 
-        public static MetierBon LoadFromBon(ContexteMetier ContexteMetier, string Code)
-        {
-            var no = ContexteMetier.Execute("SELECT no_bon FROM bon WHERE code = @c", new Dictionary<string, object> { { "c", Code } });
-            return no == null ? null : LoadFromBon(ContexteMetier, Convert.ToInt64(no));
-        }
-
         /// <summary>Bon read with a sale (the joined row).</summary>
         public static MetierBon CreateFromTable(TClassTable Bon)
         {
             var b = new MetierBon();
             b._BonRow.LienTClassTable(Bon);
+            b._BonRow.GetTable("code").LienTClassTable(Bon.GetTable("code"));
             return b;
         }
 
@@ -52,12 +62,12 @@ namespace ralrifen_GestionStock.Metier.Vente
         public static MetierBon CreateBon(ContexteMetier ContexteMetier)
         {
             var b = new MetierBon();
-            b._BonRow["code"] = "B" + MagicNumber.CreateMagic().Value;
+            b._BonRow.GetTable("code")["code"] = "B" + MagicNumber.CreateMagic().Value;
             return b;
         }
 
         public long? GetBonNoBon() => (long?)_BonRow["no_bon"];
-        public string GetBonCode() => (string)_BonRow["code"];
+        public string GetBonCode() => (string)_BonRow.GetTable("code")["code"];
         public decimal GetBonMontant() => _BonRow["montant"] == null ? 0 : (decimal)_BonRow["montant"];
         public int GetBonFlag() => Convert.ToInt32(_BonRow["flag"] ?? 0);
         public TType_Bon GetBonTypeBon() => (TType_Bon)Convert.ToInt32(_BonRow["type_bon"] ?? 0);

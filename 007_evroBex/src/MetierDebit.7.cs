@@ -611,9 +611,8 @@ namespace evroBex
         
         /// <summary>
         /// Returns the seller for No_Vendeur from the day-wide _DicVendeur cache, loading it from
-        /// vendeur joined with rev_user on the first request. The loading path also assigns
-        /// _Vendeur directly. When no row exists, nothing is added and the dictionary indexer at
-        /// the end throws KeyNotFoundException.
+        /// vendeur joined with rev_user on the first request. When no row exists, nothing is added
+        /// and the dictionary indexer at the end throws KeyNotFoundException.
         /// </summary>
         internal Vendeur _GetVendeur(ContexteMetier ContexteMetier, long No_Vendeur)
         {
@@ -632,7 +631,6 @@ namespace evroBex
                                 data.DataReader.GetString(2), 
                                 data.DataReader.GetInt64(3),
                                 data.DataReader.GetInt64(4));
-                            _Vendeur = vendeur;
                             
                             lock (_MetierJourneeVente._DicVendeur)
                             {

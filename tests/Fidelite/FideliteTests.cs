@@ -222,6 +222,16 @@ INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code
         }
     
 
+        /// <summary>A line sold by a second seller: the next line still takes the sale's seller.</summary>
+        [Fact]
+        public void VendeurDUneLigneGardeCeluiDeLaVente()
+        {
+            long vendeur2 = Convert.ToInt64(B.Sql("INSERT INTO rev_user (code_user, nom, prenom) VALUES (8, 'Durand', 'Paul'); INSERT INTO vendeur (code_vendeur, no_rev_user) VALUES (8, 2) RETURNING no_vendeur"));
+            var dr = B.Debit();
+            dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente).SetVendeur(B.Ctx, vendeur2);
+            Assert.Equal(1L, dr.AddDetail(B.Ctx, "9782000000022", TAction.Vente).GetVendeur().No_Vendeur);
+        }
+
         /// <summary>E5 with the Promotion option off: the same 10.00 is booked on the automatic discount payment line.</summary>
         [Fact]
         public void E5_PromotionSurLaLigneDeRemise()

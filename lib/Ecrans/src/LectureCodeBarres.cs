@@ -26,6 +26,11 @@ namespace LectureCodeBarres
 
         public event EventHandler<EventArgsSelect> EvRechercheTerminee;
 
+        protected override bool IsInputKey(Keys keyData)
+        {
+            return keyData == Keys.Enter || base.IsInputKey(keyData);
+        }
+
         protected override void OnKeyDown(KeyEventArgs e)
         {
             base.OnKeyDown(e);

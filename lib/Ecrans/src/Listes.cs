@@ -294,7 +294,7 @@ namespace Listes
             base.OnKeyDown(e);
             if (e.KeyCode == Keys.Down && _Selected < Items.Count - 1) Selected = _Selected + 1;
             else if (e.KeyCode == Keys.Up && _Selected > 0) Selected = _Selected - 1;
-            else if (e.KeyCode == Keys.Enter && SelectValide()) EditCase(_Selected, 0);
+            else if (e.KeyCode == Keys.Enter && SelectValide()) DoubleClicLigne(_Selected, 0);
         }
 
         /// <summary>Opens the entry box on a cell (or the next editable cell of the row).</summary>
@@ -309,7 +309,7 @@ namespace Listes
             _EditLigne = Ligne;
             _EditColonne = Colonne;
             _Editeur.Bounds = Case(Ligne, Colonne);
-            _Editeur.PreviewKeyDown += (s, e) => { if (e.KeyCode == Keys.Tab) e.IsInputKey = true; };
+            _Editeur.PreviewKeyDown += (s, e) => { if (e.KeyCode == Keys.Tab || e.KeyCode == Keys.Enter || e.KeyCode == Keys.Escape) e.IsInputKey = true; };
             _Editeur.KeyDown += (s, e) =>
             {
                 if (e.KeyCode == Keys.Escape) { AnnuleSaisie(); e.Handled = true; }

@@ -22,44 +22,46 @@ namespace Tests.GestionVteBis
         public void V1_CardDetailsCheckedClientCreatedCodeAlreadyUsed()
         {
             var carte = new MetierCPCarte(new MetierCPParam(new System.Collections.Generic.Dictionary<string, object>(), new long[0]));
+            var vente = new Form();
+            vente.Show();
             var f = new AddInfoCarteNF525(carte, DateTime.Today);
-            DialogResult res = DialogResult.None;
-            Pendant(() => res = f.ShowDialog(), w =>
-            {
-                if (w != f) return false;
-                F<TextBox>(f, "schemaTextBox1").Text = "abc";
-                F<TextBox>(f, "schemaTextBox2").Text = "abd";
-                F<AvDate>(f, "avDate1").Date = DateTime.Today.AddDays(-1);
-                F<TextBox>(f, "vTextBox1").Text = "3760000000018";
-                Clic(f, "vOk");
-                var marques = Marques(f);
-                Assert.Equal(new[] { "avDate1", "schemaTextBox2", "vTextBox1", "vValeur" }, marques.Select(h => h.Cible.Name).OrderBy(n => n));
-                Assert.Equal("7", marques.Single(h => h.Cible.Name == "vTextBox1").Text);
-                marques.ForEach(h => h.Close());
+            f.ShowOwned(vente);
+            F<TextBox>(f, "schemaTextBox1").Text = "abc";
+            F<TextBox>(f, "schemaTextBox2").Text = "abd";
+            F<AvDate>(f, "avDate1").Date = DateTime.Today.AddDays(-1);
+            F<TextBox>(f, "vTextBox1").Text = "3760000000018";
+            Clic(f, "vOk");
+            Application.DoEvents();
+            Assert.True(f.Visible);
+            var marques = Marques(f);
+            Assert.Equal(new[] { "avDate1", "schemaTextBox2", "vTextBox1", "vValeur" }, marques.Select(h => h.Cible.Name).OrderBy(n => n));
+            Assert.Equal("7", marques.Single(h => h.Cible.Name == "vTextBox1").Text);
+            marques.ForEach(h => h.Close());
 
-                F<TextBox>(f, "schemaTextBox2").Text = "abc";
-                F<AvDate>(f, "avDate1").Date = DateTime.Today;
-                F<NumericUpDown>(f, "vValeur").Value = 30;
-                F<TextBox>(f, "vTextBox1").Text = "3760000000017";
-                var refus = Repondre(DialogResult.OK);
-                Clic(f, "vOk");
-                Attendre(() => refus.Count == 1);
-                Assert.Equal("Attention", refus[0]);
-                Assert.True(f.Visible);
+            F<TextBox>(f, "schemaTextBox2").Text = "abc";
+            F<AvDate>(f, "avDate1").Date = DateTime.Today;
+            F<NumericUpDown>(f, "vValeur").Value = 30;
+            F<TextBox>(f, "vTextBox1").Text = "3760000000017";
+            var refus = Repondre(DialogResult.OK);
+            Clic(f, "vOk");
+            Attendre(() => refus.Count == 1);
+            Assert.Equal("Attention", refus[0]);
+            Application.DoEvents();
+            Assert.True(f.Visible);
 
-                Clic(f, "vCreer");
-                var fen = Application.OpenForms.OfType<AvForm.VirtualForms.VirtualRecordForm>().Single(x => x.Visible && x.GetContain() is global::Clients.ClientsModif);
-                F<TextBox>(fen.GetContain(), "vNom").Text = "Martin";
-                fen.BValider.PerformClick();
-                Assert.Equal("Martin", BaseGestVte.Sql("SELECT nom FROM membre WHERE no_membre = " + F<AvRechFile>(f, "avRechClient").Choix));
-                Assert.True(F<Button>(f, "vModifier").Enabled);
+            Clic(f, "vCreer");
+            var fen = Application.OpenForms.OfType<AvForm.VirtualForms.VirtualRecordForm>().Single(x => x.Visible && x.GetContain() is global::Clients.ClientsModif);
+            F<TextBox>(fen.GetContain(), "vNom").Text = "Martin";
+            fen.BValider.PerformClick();
+            Assert.Equal("Martin", BaseGestVte.Sql("SELECT nom FROM membre WHERE no_membre = " + F<AvRechFile>(f, "avRechClient").Choix));
+            Assert.True(F<Button>(f, "vModifier").Enabled);
 
-                F<TextBox>(f, "vTextBox1").Text = "3760000000024";
-                Repondre(DialogResult.Yes);
-                Clic(f, "vOk");
-                return true;
-            });
-            Assert.Equal(DialogResult.OK, res);
+            F<TextBox>(f, "vTextBox1").Text = "3760000000024";
+            Repondre(DialogResult.Yes);
+            Clic(f, "vOk");
+            Attendre(() => f.IsDisposed);
+            vente.Close();
+            Assert.Equal(DialogResult.OK, f.DialogResult);
             Assert.Equal("3760000000024|abc|30|" + DateTime.Today.ToShortDateString(), string.Join("|", carte.GetCodeCode(), carte.GetCPCartePW(), carte.GetCPCarteValeur(), carte.GetCPCarteDateDepart().Value.ToShortDateString()));
             Assert.Equal(Convert.ToInt64(BaseGestVte.Sql("SELECT max(no_membre) FROM membre")), carte.GetCPCarteNoMembre().Value);
         }

@@ -34,6 +34,8 @@ namespace Replicateur
 		/// <summary>Port du protocole ; l'API HTTP écoute sur Port + 10</summary>
 		public int Port = 3000;
 		public string NomHote = "localhost";
+		/// <summary>Magasin du service, remis aux clients (RepServerInfos.NoMagasin) : celui où ils travaillent</summary>
+		public string NoMagasin = "1";
 		/// <summary>Version annoncée du service ; vide : celle du programme</summary>
 		public string Version = "";
 		/// <summary>Licence remise aux clients (sans spécifique)</summary>

@@ -197,7 +197,7 @@ namespace Replicateur
 				case "serverinfos":
 					var infos = new RepServerInfos
 					{
-						HostName = Reglages.NomHote, ListenPort = Reglages.Port, IsSureNetwork = Reglages.ReseauSur, ProductRevision = Version,
+						HostName = Reglages.NomHote, NoMagasin = Reglages.NoMagasin, ListenPort = Reglages.Port, IsSureNetwork = Reglages.ReseauSur, ProductRevision = Version,
 						NUR = 1, CompressionLayer = "gzip", ZipPoint = Reglages.SeuilCompression, LicenceString = Reglages.Licence,
 						PEMCertificate = _Certificat.PEM, CertificateFingerPrint = _Certificat.X509.Thumbprint
 					};

@@ -27,6 +27,8 @@ namespace AvForm
             ForeColor = Color.White;
             Font = new Font(SystemFonts.DefaultFont, FontStyle.Bold);
             Click += (s, e) => Close();
+            // The mark goes once the user comes back to the control to mend it.
+            Cible.Enter += Entre;
             Control hote = Cible.Parent ?? Cible;
             Location = hote == Cible ? new Point(0, 0) : new Point(Cible.Left, Math.Min(Cible.Bottom, Math.Max(0, hote.ClientSize.Height - 16)));
             hote.Controls.Add(this);
@@ -43,10 +45,13 @@ namespace AvForm
             }
         }
 
+        void Entre(object sender, EventArgs e) { Close(); }
+
         public void Close()
         {
             if (Closed) return;
             Closed = true;
+            Cible.Enter -= Entre;
             Parent?.Controls.Remove(this);
             Dispose();
         }

@@ -23,17 +23,10 @@ namespace Tests.FicheStock
 
         public BaseFicheStock()
         {
-            using (var c = new NpgsqlConnection(Serveur + ";Database=postgres"))
-            {
-                c.Open();
-                new NpgsqlCommand("DROP DATABASE IF EXISTS fichestock_test WITH (FORCE)", c).ExecuteNonQuery();
-                new NpgsqlCommand("CREATE DATABASE fichestock_test", c).ExecuteNonQuery();
-            }
-            string dir = new Uri(typeof(BaseFicheStock).Assembly.CodeBase).LocalPath;
-            while (!File.Exists(Path.Combine(dir, "sql", "004_commandes.sql"))) dir = Path.GetDirectoryName(dir);
+            string sql = Tests.Ventes.BaseVentes.NouvelleBase("fichestock_test");
             Base();
             using (var c = SGBDM.ListeConnexions.Ouvrir())
-                new NpgsqlCommand(File.ReadAllText(Path.Combine(dir, "sql", "003_clients.sql")) + File.ReadAllText(Path.Combine(dir, "sql", "004_commandes.sql")) + @"
+                new NpgsqlCommand(File.ReadAllText(Path.Combine(sql, "003_clients.sql")) + File.ReadAllText(Path.Combine(sql, "004_commandes.sql")) + @"
 INSERT INTO magasin (no_magasin, libelle) VALUES (1, 'Paris'), (2, 'Lyon');
 INSERT INTO modele (code, libelle) VALUES ('TSHIRT', 'Tee-shirt'), ('CEINT', 'Ceinture');
 INSERT INTO libtaille (no_grille_taille, ordre, libelle) VALUES (1,1,'S'),(1,2,'M'),(1,3,'L'),(1,4,'XL'),(2,1,'85'),(2,2,'95');

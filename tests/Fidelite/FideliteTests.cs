@@ -15,16 +15,9 @@ namespace Tests.Fidelite
     {
         public BaseFidelite()
         {
-            using (var c = new NpgsqlConnection(Tests.Ventes.BaseVentes.Serveur + ";Database=postgres"))
-            {
-                c.Open();
-                new NpgsqlCommand("DROP DATABASE IF EXISTS fidelite_test WITH (FORCE)", c).ExecuteNonQuery();
-                new NpgsqlCommand("CREATE DATABASE fidelite_test", c).ExecuteNonQuery();
-            }
-            string dir = new Uri(typeof(BaseFidelite).Assembly.CodeBase).LocalPath;
-            while (!File.Exists(Path.Combine(dir, "sql", "002_ventes.sql"))) dir = Path.GetDirectoryName(dir);
+            string sql = Tests.Ventes.BaseVentes.NouvelleBase("fidelite_test");
             Ctx = new ContexteMetier(Tests.Ventes.BaseVentes.Serveur + ";Database=fidelite_test");
-            Ctx.Execute(string.Join("\n", new[] { "002_ventes.sql", "003_clients.sql", "006_fidelite.sql" }.Select(f => File.ReadAllText(Path.Combine(dir, "sql", f))))
+            Ctx.Execute(string.Join("\n", new[] { "002_ventes.sql", "003_clients.sql", "006_fidelite.sql" }.Select(f => File.ReadAllText(Path.Combine(sql, f))))
                 + Tests.Ventes.BaseVentes.Donnees + Donnees);
         }
 
@@ -198,6 +191,14 @@ INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code
         }
     
 
+        /// <summary>The basket of the promotion tests: a T-shirt, a book, a T-shirt.</summary>
+        void DeuxTShirtsEtUnLivre(MetierDebit dr)
+        {
+            dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
+            dr.AddDetail(B.Ctx, "9782000000022", TAction.Vente);
+            dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
+        }
+
         /// <summary>
         /// E5: "two T-shirts, 20 % off", planned for store 1 over December: at payment the 10.00
         /// discount is spread over the two T-shirt lines, the book keeps its price; a plan of
@@ -210,9 +211,7 @@ INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code
             try
             {
                 var dr = B.Debit();
-                dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
-                dr.AddDetail(B.Ctx, "9782000000022", TAction.Vente);
-                dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
+                DeuxTShirtsEtUnLivre(dr);
                 Assert.Equal(58.00m, dr.GetTotalDetail());
                 Assert.Equal(48.00m, dr.AddModReg("es").Rg);
                 dr.Sauvegarde(B.Ctx);
@@ -238,9 +237,7 @@ INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code
         {
             var dr = B.Debit();
             var ra = dr.AddModReg("ra", 0m);
-            dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
-            dr.AddDetail(B.Ctx, "9782000000022", TAction.Vente);
-            dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
+            DeuxTShirtsEtUnLivre(dr);
             Assert.Equal(10.00m, ra.Rg);
             Assert.Equal(48.00m, dr.AddModReg("es").Rg);
             dr.Sauvegarde(B.Ctx);
@@ -340,9 +337,7 @@ INSERT INTO promounite VALUES ('U4a', 'P4', 1, '<Filtre><Condition Champ=""m.cod
             try
             {
                 var dr = B.Debit();
-                dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
-                dr.AddDetail(B.Ctx, "9782000000022", TAction.Vente);
-                dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
+                DeuxTShirtsEtUnLivre(dr);
                 dr.AddModReg("es");
                 dr.Sauvegarde(B.Ctx);
                 Assert.Equal(Lignes, B.Sql($"SELECT string_agg(pvtttc::text, ';' ORDER BY code_ligne) FROM detvte WHERE no_ligvte = {dr.GetLigVteNoLigVte()}"));

@@ -24,17 +24,10 @@ namespace Tests.GestionVteBis
             if (_Prete) return;
             _Prete = true;
             NpgsqlConnection.ClearAllPools();
-            using (var c = new NpgsqlConnection(Serveur + ";Database=postgres"))
-            {
-                c.Open();
-                new NpgsqlCommand("DROP DATABASE IF EXISTS gestvte_test WITH (FORCE)", c).ExecuteNonQuery();
-                new NpgsqlCommand("CREATE DATABASE gestvte_test", c).ExecuteNonQuery();
-            }
-            string dir = new Uri(typeof(BaseGestVte).Assembly.CodeBase).LocalPath;
-            while (!File.Exists(Path.Combine(dir, "sql", "005_reservations.sql"))) dir = Path.GetDirectoryName(dir);
+            string sql = Tests.Ventes.BaseVentes.NouvelleBase("gestvte_test");
             Connecte();
-            foreach (var f in Directory.GetFiles(Path.Combine(dir, "sql"), "*.sql").OrderBy(f => f)) Sql(File.ReadAllText(f));
-            Sql(File.ReadAllText(Path.Combine(dir, "tests", "GestionVteBis", "Donnees.sql")));
+            foreach (var f in Directory.GetFiles(sql, "*.sql").OrderBy(f => f)) Sql(File.ReadAllText(f));
+            Sql(File.ReadAllText(Path.Combine(sql, "..", "tests", "GestionVteBis", "Donnees.sql")));
             Environment.SetEnvironmentVariable("BACKOFFICE_IMPRESSIONS", Impressions);
         }
 

@@ -30,16 +30,9 @@ namespace Tests.NF525
         public BaseNF525()
         {
             string serveur = Tests.Ventes.BaseVentes.Serveur;
-            using (var c = new NpgsqlConnection(serveur + ";Database=postgres"))
-            {
-                c.Open();
-                new NpgsqlCommand("DROP DATABASE IF EXISTS nf525_test WITH (FORCE)", c).ExecuteNonQuery();
-                new NpgsqlCommand("CREATE DATABASE nf525_test", c).ExecuteNonQuery();
-            }
-            string dir = new Uri(typeof(BaseNF525).Assembly.CodeBase).LocalPath;
-            while (!File.Exists(Path.Combine(dir, "sql", "007_nf525.sql"))) dir = Path.GetDirectoryName(dir);
+            string sql = Tests.Ventes.BaseVentes.NouvelleBase("nf525_test");
             Ctx = new ContexteMetier(serveur + ";Database=nf525_test");
-            Ctx.Execute(File.ReadAllText(Path.Combine(dir, "sql", "002_ventes.sql")) + File.ReadAllText(Path.Combine(dir, "sql", "007_nf525.sql"))
+            Ctx.Execute(File.ReadAllText(Path.Combine(sql, "002_ventes.sql")) + File.ReadAllText(Path.Combine(sql, "007_nf525.sql"))
                 + Tests.Ventes.BaseVentes.Donnees + " UPDATE code SET type = 1; INSERT INTO societe (date_exercice) VALUES ('2019-12-31');");
 
             var b = new NpgsqlConnectionStringBuilder(serveur + ";Database=nf525_test");

@@ -43,16 +43,23 @@ INSERT INTO critcode VALUES (1, 1, 1), (2, 2, 2);";
 
         public BaseVentes()
         {
+            string sql = NouvelleBase("ventes_test");
+            Ctx = new ContexteMetier(Serveur + ";Database=ventes_test");
+            Ctx.Execute(File.ReadAllText(Path.Combine(sql, "002_ventes.sql")) + Donnees);
+        }
+
+        /// <summary>Makes the database Nom anew on the server; gives the repository's sql/ folder.</summary>
+        public static string NouvelleBase(string Nom)
+        {
             using (var c = new NpgsqlConnection(Serveur + ";Database=postgres"))
             {
                 c.Open();
-                new NpgsqlCommand("DROP DATABASE IF EXISTS ventes_test WITH (FORCE)", c).ExecuteNonQuery();
-                new NpgsqlCommand("CREATE DATABASE ventes_test", c).ExecuteNonQuery();
+                new NpgsqlCommand("DROP DATABASE IF EXISTS " + Nom + " WITH (FORCE)", c).ExecuteNonQuery();
+                new NpgsqlCommand("CREATE DATABASE " + Nom, c).ExecuteNonQuery();
             }
             string dir = new Uri(typeof(BaseVentes).Assembly.CodeBase).LocalPath;
             while (!File.Exists(Path.Combine(dir, "sql", "002_ventes.sql"))) dir = Path.GetDirectoryName(dir);
-            Ctx = new ContexteMetier(Serveur + ";Database=ventes_test");
-            Ctx.Execute(File.ReadAllText(Path.Combine(dir, "sql", "002_ventes.sql")) + Donnees);
+            return Path.Combine(dir, "sql");
         }
 
         public ContexteMetier Ctx { get; }

@@ -31,13 +31,6 @@ namespace AvControl
             Controls.Add(_Tous);
         }
 
-        private class Magasin
-        {
-            public int No;
-            public string Libelle;
-            public override string ToString() { return No + " - " + Libelle; }
-        }
-
         protected override void OnHandleCreated(EventArgs e)
         {
             base.OnHandleCreated(e);
@@ -48,9 +41,7 @@ namespace AvControl
         {
             if (_Genere) return;
             _Genere = true;
-            using (var ctx = new ContexteFrontEnd(null))
-                foreach (var r in ctx.SqlQueryRows("SELECT no_magasin, libelle FROM magasin ORDER BY no_magasin"))
-                    _Liste.Items.Add(new Magasin { No = Convert.ToInt32(r["no_magasin"]), Libelle = (string)r["libelle"] });
+            _Liste.Items.AddRange(Magasin.Lire());
             BrowseGenerated?.Invoke(this, EventArgs.Empty);
         }
 

@@ -30,12 +30,6 @@ namespace AvControl
             Controls.Add(_Tous);
         }
 
-        private class Magasin
-        {
-            public string No, Libelle;
-            public override string ToString() { return No + " - " + Libelle; }
-        }
-
         protected override void OnHandleCreated(EventArgs e)
         {
             base.OnHandleCreated(e);
@@ -46,9 +40,7 @@ namespace AvControl
         {
             if (_Charge) return;
             _Charge = true;
-            using (var ctx = new ContexteFrontEnd(null))
-                foreach (var r in ctx.SqlQueryRows("SELECT no_magasin, libelle FROM magasin ORDER BY no_magasin"))
-                    _Liste.Items.Add(new Magasin { No = Convert.ToString(r["no_magasin"]), Libelle = (string)r["libelle"] });
+            _Liste.Items.AddRange(Magasin.Lire());
             if (_Liste.Items.Count > 0) _Liste.SelectedIndex = 0;
         }
 
@@ -62,8 +54,24 @@ namespace AvControl
         /// <summary>Number of the chosen store ("" if none).</summary>
         public string Choix
         {
-            get { Charge(); return (_Liste.SelectedItem as Magasin)?.No ?? ""; }
-            set { Charge(); _Liste.SelectedItem = _Liste.Items.Cast<Magasin>().FirstOrDefault(m => m.No == value); }
+            get { Charge(); return (_Liste.SelectedItem as Magasin)?.No.ToString() ?? ""; }
+            set { Charge(); _Liste.SelectedItem = _Liste.Items.Cast<Magasin>().FirstOrDefault(m => m.No.ToString() == value); }
+        }
+    }
+
+    /// <summary>A row of magasin, as the store choosers list it.</summary>
+    internal class Magasin
+    {
+        public int No;
+        public string Libelle;
+        public override string ToString() { return No + " - " + Libelle; }
+
+        /// <summary>The stores, by number.</summary>
+        public static Magasin[] Lire()
+        {
+            using (var ctx = new ContexteFrontEnd(null))
+                return ctx.SqlQueryRows("SELECT no_magasin, libelle FROM magasin ORDER BY no_magasin")
+                    .Select(r => new Magasin { No = Convert.ToInt32(r["no_magasin"]), Libelle = (string)r["libelle"] }).ToArray();
         }
     }
 }

@@ -9,7 +9,7 @@ namespace AvTextBox
     // price, quantity, date, in the order a list of order lines adds them.
 
     /// <summary>A unit price (positive), read as {price, ""}.</summary>
-    public class AvRControlMonetaire : AvRControl
+    public class AvRControlMonetaire : AvRControlNumerique
     {
         public SystemeMetrique SystemeMetrique;
         public int Taille = 1;
@@ -19,16 +19,17 @@ namespace AvTextBox
 
         public override Control CreerEditeur(object Valeur)
         {
-            return new TextBox { Text = Convert.ToString(Valeur is object[] v ? v[0] : Valeur), TextAlign = HorizontalAlignment.Right };
+            return base.CreerEditeur(Valeur is object[] v ? v[0] : Valeur);
         }
 
         public override bool Lire(Control Editeur, out object Valeur)
         {
-            bool ok = decimal.TryParse(Editeur.Text.Replace('.', ',').Replace(',', CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator[0]), NumberStyles.Number, CultureInfo.CurrentCulture, out decimal d) && d >= 0;
-            Valeur = ok ? new object[] { d, "" } : null;
-            if (ok) Donnee = Valeur;
+            bool ok = base.Lire(Editeur, out Valeur);
+            if (ok) Donnee = Valeur = new object[] { Valeur, "" };
             return ok;
         }
+
+        protected override bool Accepte(decimal Valeur) { return Valeur >= 0; }
     }
 
     /// <summary>A quantity of sales sizes (whole, positive), read as {quantity, quantity as shown in purchase sizes}.</summary>

@@ -18,7 +18,10 @@ namespace VegaControl
             Color fond = sel ? SystemColors.Highlight : (e.Index % 2 == 0 ? BackColor_ligne1 : BackColor_ligne2);
             Color texte = sel ? SystemColors.HighlightText : (e.Index % 2 == 0 ? ForeColor_ligne1 : ForeColor_ligne2);
             using (var b = new SolidBrush(fond)) e.Graphics.FillRectangle(b, e.Bounds);
-            TextRenderer.DrawText(e.Graphics, GetItemText(Items[e.Index]), Font, e.Bounds, texte, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
+            TextRenderer.DrawText(e.Graphics, TexteLigne(Items[e.Index]), Font, e.Bounds, texte, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
         }
+
+        /// <summary>Text drawn for an item.</summary>
+        protected virtual string TexteLigne(object Item) { return GetItemText(Item); }
     }
 }

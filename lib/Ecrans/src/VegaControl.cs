@@ -109,15 +109,10 @@ namespace VegaControl
     /// their translated description on alternate line colours. SelectedItem is the enum value; the
     /// first value is selected once the enum is set.
     /// </summary>
-    public class AvComboBoxEnum : ComboBox
+    public class AvComboBoxEnum : VComboBox
     {
         private Type _Type;
         private string _Enumeration;
-
-        public Color BackColor_ligne1 { get; set; } = SystemColors.Window;
-        public Color BackColor_ligne2 { get; set; } = SystemColors.Window;
-        public Color ForeColor_ligne1 { get; set; } = SystemColors.WindowText;
-        public Color ForeColor_ligne2 { get; set; } = SystemColors.WindowText;
 
         public event EventHandler DataChanged;
 
@@ -158,15 +153,7 @@ namespace VegaControl
             e.Value = Libelle(e.ListItem);
         }
 
-        protected override void OnDrawItem(DrawItemEventArgs e)
-        {
-            if (e.Index < 0) return;
-            bool sel = (e.State & DrawItemState.Selected) != 0;
-            Color fond = sel ? SystemColors.Highlight : (e.Index % 2 == 0 ? BackColor_ligne1 : BackColor_ligne2);
-            Color texte = sel ? SystemColors.HighlightText : (e.Index % 2 == 0 ? ForeColor_ligne1 : ForeColor_ligne2);
-            using (var b = new SolidBrush(fond)) e.Graphics.FillRectangle(b, e.Bounds);
-            TextRenderer.DrawText(e.Graphics, Libelle(Items[e.Index]), Font, e.Bounds, texte, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
-        }
+        protected override string TexteLigne(object Item) { return Libelle(Item); }
 
         protected override void OnSelectedIndexChanged(EventArgs e)
         {

@@ -17,39 +17,17 @@ using Xunit;
 
 namespace Tests.Clients
 {
-    /// <summary>A database of its own (clients_test_PID, dropped after) with the schema of sql/ and three stores.</summary>
-    public class BaseClients : IDisposable
+    /// <summary>A database of its own (clients_test) with the whole sql/ and three stores.</summary>
+    public class BaseClients
     {
-        public static readonly string Serveur = Environment.GetEnvironmentVariable("BACKOFFICE_PG") ?? "Host=127.0.0.1;Username=backoffice;Password=backoffice";
-        static readonly string Base = "clients_test_" + System.Diagnostics.Process.GetCurrentProcess().Id;
-
-        static void Postgres(string SQL)
-        {
-            NpgsqlConnection.ClearAllPools();
-            using (var c = new NpgsqlConnection(Serveur + ";Database=postgres"))
-            {
-                c.Open();
-                new NpgsqlCommand(SQL, c).ExecuteNonQuery();
-            }
-        }
-
         public BaseClients()
         {
-            Postgres("DROP DATABASE IF EXISTS " + Base + " WITH (FORCE)");
-            Postgres("CREATE DATABASE " + Base);
-            string dir = new Uri(typeof(BaseClients).Assembly.CodeBase).LocalPath;
-            while (!File.Exists(Path.Combine(dir, "sql", "003_clients.sql"))) dir = Path.GetDirectoryName(dir);
-            SGBDM.ListeConnexions = new ListeConnexions(Serveur + ";Database=" + Base);
+            Tests.Ventes.BaseVentes.NouvelleBase("clients_test");
+            SGBDM.ListeConnexions = new ListeConnexions(Tests.Ventes.BaseVentes.Serveur + ";Database=clients_test");
             SGBDM.Replicateur = new RepClient.RepStream();
             typeof(RepClient.RepStream).GetField("_CurrentLicence", BindingFlags.NonPublic | BindingFlags.Instance)
                 .SetValue(SGBDM.Replicateur, IOLicence.IOLicence.CreateLicenceFromString("ID=L-0001;Nom=Magasin"));
-            foreach (var f in Directory.GetFiles(Path.Combine(dir, "sql"), "*.sql").OrderBy(f => f, StringComparer.Ordinal)) Sql(File.ReadAllText(f));
             Sql("INSERT INTO magasin (no_magasin, libelle) VALUES (1, 'Paris'), (2, 'Lyon'), (3, 'Lille');");
-        }
-
-        public void Dispose()
-        {
-            Postgres("DROP DATABASE IF EXISTS " + Base + " WITH (FORCE)");
         }
 
         public static object Sql(string SQL)

@@ -14,19 +14,17 @@ using Xunit;
 namespace Tests.FicheStock
 {
     /// <summary>
-    /// A database of its own (fichestock_test) with sql/003 and 004, two stores, a product of 4 sizes in two
+    /// A database of its own (fichestock_test) with the whole sql/, two stores, a product of 4 sizes in two
     /// variants and one of 2 sizes; orders: 101 season (Paris), 102 restock (Lyon), 103 to check (Paris).
     /// </summary>
     public class BaseFicheStock
     {
-        public static readonly string Serveur = Environment.GetEnvironmentVariable("BACKOFFICE_PG") ?? "Host=127.0.0.1;Username=backoffice;Password=backoffice";
-
         public BaseFicheStock()
         {
-            string sql = Tests.Ventes.BaseVentes.NouvelleBase("fichestock_test");
+            Tests.Ventes.BaseVentes.NouvelleBase("fichestock_test");
             Base();
             using (var c = SGBDM.ListeConnexions.Ouvrir())
-                new NpgsqlCommand(File.ReadAllText(Path.Combine(sql, "003_clients.sql")) + File.ReadAllText(Path.Combine(sql, "004_commandes.sql")) + @"
+                new NpgsqlCommand(@"
 INSERT INTO magasin (no_magasin, libelle) VALUES (1, 'Paris'), (2, 'Lyon');
 INSERT INTO modele (code, libelle) VALUES ('TSHIRT', 'Tee-shirt'), ('CEINT', 'Ceinture');
 INSERT INTO libtaille (no_grille_taille, ordre, libelle) VALUES (1,1,'S'),(1,2,'M'),(1,3,'L'),(1,4,'XL'),(2,1,'85'),(2,2,'95');
@@ -40,7 +38,7 @@ INSERT INTO detcde (no_ligcde, no_libtaille, qt_cde, qt_liv, qt_ann, pa) VALUES
         /// <summary>The program's database, and the user's rights (with or without ViewPrix_Articles).</summary>
         public static void Base(bool Prix = true)
         {
-            SGBDM.ListeConnexions = new RepGestionSQL.ListeConnexions(Serveur + ";Database=fichestock_test");
+            SGBDM.ListeConnexions = new RepGestionSQL.ListeConnexions(Tests.Ventes.BaseVentes.Serveur + ";Database=fichestock_test");
             var droits = new IOLicence.Rights(false);
             droits[IOLicence.CSTRights.ViewPrix_Articles] = Prix;
             SGBDM.Replicateur = new RepClient.RepStream();

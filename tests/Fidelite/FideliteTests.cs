@@ -10,15 +10,14 @@ using TAction = gestion::ralrifen_GestionStock.QueVeuxTu.TAction;
 
 namespace Tests.Fidelite
 {
-    /// <summary>A database of its own (fidelite_test): the sales data of tests/Ventes, with sql/003 and sql/006.</summary>
+    /// <summary>A database of its own (fidelite_test): the whole sql/ and the sales data of tests/Ventes.</summary>
     public class BaseFidelite
     {
         public BaseFidelite()
         {
-            string sql = Tests.Ventes.BaseVentes.NouvelleBase("fidelite_test");
+            Tests.Ventes.BaseVentes.NouvelleBase("fidelite_test");
             Ctx = new ContexteMetier(Tests.Ventes.BaseVentes.Serveur + ";Database=fidelite_test");
-            Ctx.Execute(string.Join("\n", new[] { "002_ventes.sql", "003_clients.sql", "006_fidelite.sql" }.Select(f => File.ReadAllText(Path.Combine(sql, f))))
-                + Tests.Ventes.BaseVentes.Donnees + Donnees);
+            Ctx.Execute(Tests.Ventes.BaseVentes.Donnees + Donnees);
         }
 
         /// <summary>

@@ -13,7 +13,6 @@ namespace Tests.GestionVteBis
     /// <summary>A database of its own (gestvte_test, made once) with sql/*.sql and Donnees.sql; the user works at store 1.</summary>
     public class BaseGestVte
     {
-        public static readonly string Serveur = Environment.GetEnvironmentVariable("BACKOFFICE_PG") ?? "Host=127.0.0.1;Username=backoffice;Password=backoffice";
         public static readonly string Impressions = Path.Combine(Path.GetTempPath(), "gestvte_test_impressions");
 
         static bool _Prete;
@@ -23,17 +22,15 @@ namespace Tests.GestionVteBis
             Connecte();
             if (_Prete) return;
             _Prete = true;
-            NpgsqlConnection.ClearAllPools();
             string sql = Tests.Ventes.BaseVentes.NouvelleBase("gestvte_test");
             Connecte();
-            foreach (var f in Directory.GetFiles(sql, "*.sql").OrderBy(f => f)) Sql(File.ReadAllText(f));
             Sql(File.ReadAllText(Path.Combine(sql, "..", "tests", "GestionVteBis", "Donnees.sql")));
             Environment.SetEnvironmentVariable("BACKOFFICE_IMPRESSIONS", Impressions);
         }
 
         public static void Connecte()
         {
-            SGBDM.ListeConnexions = new RepGestionSQL.ListeConnexions(Serveur + ";Database=gestvte_test");
+            SGBDM.ListeConnexions = new RepGestionSQL.ListeConnexions(Tests.Ventes.BaseVentes.Serveur + ";Database=gestvte_test");
             SGBDM.Replicateur = new RepClient.RepStream();
             typeof(RepClient.RepStream).GetField("_CurrentService", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(SGBDM.Replicateur, new RepClient.RepMessaging.RepServerInfos { NoMagasin = "1" });
             var p = (TemplateObjet.ParamsControl.ParamsValues)Parametre.CurrentUser.Params;

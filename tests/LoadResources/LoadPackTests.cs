@@ -32,8 +32,8 @@ namespace Tests.LoadResources
         [Fact]
         public void L3_ProductVersion()
         {
-            Assert.Equal(typeof(LoadPack).Assembly.GetName().Version, LoadPack.ProductVersion);
-            Assert.Equal(LoadPack.VersionToString(LoadPack.ProductVersion), LoadPack.ProductVersionToString());
+            Assert.Equal("5.0.0.0", LoadPack.ProductVersionToString());
+            Assert.Equal("5.1.C.7", LoadPack.VersionToString(new Version(5, 1, 2, 7)));
         }
     }
 }

@@ -16,7 +16,7 @@ using Xunit;
 namespace Tests.NF525
 {
     /// <summary>
-    /// A database of its own (nf525_test: sql/002_ventes.sql, sql/007_nf525.sql, the store, articles and
+    /// A database of its own (nf525_test: the whole sql/, the store, articles and
     /// payment modes of tests/Ventes) and the stand-in service started on it, its module Ventes loaded.
     /// Web sales are sent to the service for December 2025, January, June and October 2026, as made then.
     /// </summary>
@@ -30,13 +30,12 @@ namespace Tests.NF525
         public BaseNF525()
         {
             string serveur = Tests.Ventes.BaseVentes.Serveur;
-            string sql = Tests.Ventes.BaseVentes.NouvelleBase("nf525_test");
+            Tests.Ventes.BaseVentes.NouvelleBase("nf525_test");
             Ctx = new ContexteMetier(serveur + ";Database=nf525_test");
-            Ctx.Execute(File.ReadAllText(Path.Combine(sql, "002_ventes.sql")) + File.ReadAllText(Path.Combine(sql, "007_nf525.sql"))
-                + Tests.Ventes.BaseVentes.Donnees + " UPDATE code SET type = 1; INSERT INTO societe (date_exercice) VALUES ('2019-12-31');");
+            Ctx.Execute(Tests.Ventes.BaseVentes.Donnees + " UPDATE code SET type = 1; INSERT INTO societe (date_exercice) VALUES ('2019-12-31');");
 
             var b = new NpgsqlConnectionStringBuilder(serveur + ";Database=nf525_test");
-            var reglages = new Reglages { Port = PortLibre(), Annonces = false, BaseParams = string.Format("pgsql://{0}:{1}@{2}:5432/nf525_test", b.Username, b.Password, b.Host) };
+            var reglages = new Reglages { Port = Tests.RepClientTests.ServicesFixture.PortLibre(), Annonces = false, BaseParams = string.Format("pgsql://{0}:{1}@{2}:{3}/nf525_test", b.Username, b.Password, b.Host, b.Port) };
             reglages.WebConnect = new WebConnectConfig { Prefix = "WEB", CodeCaisse = 3, CodeCaissier = 7, NoMagasin = 1 };
             reglages.Utilisateurs.Add(new Utilisateur { Nom = "admin", MotDePasse = "admin", Droits = "*" });
             reglages.Utilisateurs.Add(new Utilisateur { Nom = "caisse", MotDePasse = "caisse", Droits = "ConnectedRepRight, TaskControleVentes" });
@@ -49,15 +48,6 @@ namespace Tests.NF525
             foreach (var v in new[] { "2025-12-12", "2026-01-20", "2026-06-05", "2026-10-02" })
                 Assert.True(Poster(Vente("V" + v, v), out string r) == 200, r);
             Ctx.Execute("UPDATE entvte SET datecreate = date_vte + time '12:00', ouverture = date_vte + time '09:00'");
-        }
-
-        static int PortLibre()
-        {
-            var l = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port > 60000 ? PortLibre() : port;
         }
 
         public static string Vente(string RefExt, string Date) => (@"{ 'RefExt': '" + RefExt + "', 'DateVente': '" + Date + @"T10:00:00',

@@ -40,7 +40,7 @@ namespace Tests.RepClientTests
 		}
 
 		/// <summary>Un port libre dont le port + 10 (API HTTP) l'est aussi.</summary>
-		private static int PortLibre()
+		public static int PortLibre()
 		{
 			while (true)
 			{

@@ -13,7 +13,7 @@ using TAction = gestion::ralrifen_GestionStock.QueVeuxTu.TAction;
 namespace Tests.Ventes
 {
     /// <summary>
-    /// A database of its own (ventes_test) with sql/002_ventes.sql and a store, two articles
+    /// A database of its own (ventes_test) with the whole sql/ and a store, two articles
     /// (VAT 20 % and 5.5 %), a seller and the payment modes es, cc, ch, rf, ru and us (dollars).
     /// </summary>
     public class BaseVentes
@@ -43,14 +43,15 @@ INSERT INTO critcode VALUES (1, 1, 1), (2, 2, 2);";
 
         public BaseVentes()
         {
-            string sql = NouvelleBase("ventes_test");
+            NouvelleBase("ventes_test");
             Ctx = new ContexteMetier(Serveur + ";Database=ventes_test");
-            Ctx.Execute(File.ReadAllText(Path.Combine(sql, "002_ventes.sql")) + Donnees);
+            Ctx.Execute(Donnees);
         }
 
-        /// <summary>Makes the database Nom anew on the server; gives the repository's sql/ folder.</summary>
+        /// <summary>Makes the database Nom anew on the server with every sql/*.sql in name order, as scripts/db.sh does; gives the repository's sql/ folder.</summary>
         public static string NouvelleBase(string Nom)
         {
+            NpgsqlConnection.ClearAllPools();
             using (var c = new NpgsqlConnection(Serveur + ";Database=postgres"))
             {
                 c.Open();
@@ -59,6 +60,12 @@ INSERT INTO critcode VALUES (1, 1, 1), (2, 2, 2);";
             }
             string dir = new Uri(typeof(BaseVentes).Assembly.CodeBase).LocalPath;
             while (!File.Exists(Path.Combine(dir, "sql", "002_ventes.sql"))) dir = Path.GetDirectoryName(dir);
+            using (var c = new NpgsqlConnection(Serveur + ";Database=" + Nom))
+            {
+                c.Open();
+                foreach (var f in Directory.GetFiles(Path.Combine(dir, "sql"), "*.sql").OrderBy(f => f, StringComparer.Ordinal))
+                    new NpgsqlCommand(File.ReadAllText(f), c).ExecuteNonQuery();
+            }
             return Path.Combine(dir, "sql");
         }
 

@@ -46,9 +46,9 @@ namespace Clients.Carte
             MOption.AutoModifValidite = vCheckAutoChange.Checked;
 
             // PluginFID is assigned at the top as well; this branch decides the final value, so
-            // only a loyalty card type keeps the chosen plugin and every other type is saved with
-            // PluginFID.Generic.
-            if(MOption.ActionCarte == TypeCarte.Point) 
+            // only the card types that take a plugin (points cards, and QCODE, which MyQLOOP forces)
+            // keep the chosen plugin and every other type is saved with PluginFID.Generic.
+            if(MOption.ActionCarte == TypeCarte.Point || MOption.ActionCarte == TypeCarte.QCODE) 
             {
                 MOption.PluginFID = (PluginFID)avPlugin.SelectedItem; ;
             } else {

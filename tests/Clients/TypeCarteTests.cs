@@ -149,9 +149,17 @@ namespace Tests.Clients
         {
             var f = Ouvre("");
             Assert.False(Valide(f));
-            Assert.Contains(f.Controls.OfType<AvForm.VCtrlHotSpot>(), h => h.Cible == C<VTextBox>(f, "vLibelle") && !h.Closed);
+            var marque = Assert.Single(f.Controls.OfType<AvForm.VCtrlHotSpot>(), h => h.Cible == C<VTextBox>(f, "vLibelle") && !h.Closed);
 
+            // the name typed after the refusal loses its mark; with no store ticked, the stores' tab comes to the front
             C<VTextBox>(f, "vLibelle").Text = "Progressive";
+            Assert.True(marque.Closed);
+            var magasins = C<AvControl.AvMultiMag>(f, "avMultiMagasin");
+            magasins.IncludeListMags(new System.Collections.Generic.List<int>());
+            Assert.False(Valide(f));
+            Assert.Same(magasins.Parent, ((TabControl)magasins.Parent.Parent).SelectedTab);
+            magasins.SelectTousMagasin();
+
             C<AvComboBoxEnum>(f, "avTypeCarte").SelectedItem = TypeCarte.Point;
             C<AvComboBoxEnum>(f, "avPlugin").SelectedItem = PluginFID.CarteProgressive;
             string message = null;
@@ -190,6 +198,7 @@ namespace Tests.Clients
             Assert.False(C<AvComboBoxEnum>(f, "avTypeCarte").Enabled);
             C<AvComboBoxEnum>(f, "avPlugin").SelectedItem = PluginFID.Generic;
             C<AvComboBoxEnum>(f, "avTypeCarte").SelectedItem = TypeCarte.Point;
+            Assert.DoesNotContain(Declancheur.Aucun, C<AvComboBoxEnum>(f, "avPointDeclancheur").Items.Cast<object>());
 
             C<VCheckBox>(f, "vPointCadeaux").Checked = true;
             Assert.Contains(C<VTabPage>(f, "vPointTabCadeaux"), C<VTabControl>(f, "vPointTabAvantage").TabPages.Cast<TabPage>());
@@ -209,7 +218,7 @@ namespace Tests.Clients
 
             C<VCheckBox>(f, "vCheckFiltre").Checked = true;
             Assert.True(C<ExtractionWindow.FiltreBouton>(f, "filtreBouton1").Enabled);
-            C<ExtractionWindow.FrontEndFilterComponent>(f, "extractComponent1").XMLFilter = FiltreEdition.VersXML(new[] { new[] { "marque.libelle", "=", "Nike" } });
+            C<ExtractionWindow.FrontEndFilterComponent>(f, "extractComponent1").XMLFilter = FiltreEdition.VersXML(new[] { new[] { "marque.libelle", "=", "Zorblatt" } });
             C<AvControl.AvMultiMag>(f, "avMultiMagasin").IncludeListMags(new System.Collections.Generic.List<int> { 2 });
             Assert.True(Valide(f));
 
@@ -218,7 +227,18 @@ namespace Tests.Clients
             Assert.Equal(2L, BaseClients.Sql($"SELECT no_magasin FROM typecarte_magasin WHERE no_typecarte = {no}"));
             var o = MetierTypeCarteClient.LoadFromTypeCarteClient(new ContexteFrontEnd(null), no.ToString(), null).GetOptionCarte();
             Assert.True(o.Filtre);
-            Assert.Equal("marque.libelle = 'Nike'", new FilterComponent { XMLFilter = o.DonneeFiltre }.SQLFilter);
+            Assert.Equal("marque.libelle = 'Zorblatt'", new FilterComponent { XMLFilter = o.DonneeFiltre }.SQLFilter);
+        }
+
+        [Fact]
+        public void MyQLOOPCardTypeIsKept()
+        {
+            var f = Ouvre("");
+            C<VTextBox>(f, "vLibelle").Text = "QCODE";
+            C<AvComboBoxEnum>(f, "avPlugin").SelectedItem = PluginFID.MyQLOOP;
+            Assert.True(Valide(f));
+            var g = Ouvre(BaseClients.Sql("SELECT no_typecarte FROM typecarte WHERE libelle = 'QCODE'"));
+            Assert.Equal(PluginFID.MyQLOOP, C<AvComboBoxEnum>(g, "avPlugin").SelectedItem);
         }
 
         [Fact]

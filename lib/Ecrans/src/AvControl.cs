@@ -9,14 +9,14 @@ using LoadResources;
 namespace AvControl
 {
     /// <summary>
-    /// Choice of several stores among the rows of magasin. The list is read once, when the control is
-    /// shown or first asked, and BrowseGenerated is raised then, for the owner to tick its stores.
+    /// Choice of several stores among the rows of magasin. The list is read once, when its window opens
+    /// (even on a tab not shown), and BrowseGenerated is raised then, for the owner to tick its stores.
     /// </summary>
-    public class AvMultiMag : UserControl
+    public class AvMultiMag : ChoixMagasin
     {
         private readonly CheckedListBox _Liste = new CheckedListBox { Dock = DockStyle.Fill, CheckOnClick = true, IntegralHeight = false };
         private readonly Button _Tous = new Button { Dock = DockStyle.Bottom, Height = 24 };
-        private bool _Genere;
+        private Form _Fenetre;
 
         public event EventHandler BrowseGenerated;
 
@@ -31,36 +31,36 @@ namespace AvControl
             Controls.Add(_Tous);
         }
 
-        protected override void OnHandleCreated(EventArgs e)
+        /// <summary>Once in a window, the list is read when the window loads.</summary>
+        protected override void OnBindingContextChanged(EventArgs e)
         {
-            base.OnHandleCreated(e);
-            Genere();
+            base.OnBindingContextChanged(e);
+            Form f = FindForm();
+            if (f != null && f != _Fenetre) { _Fenetre = f; f.Load += (s, a) => Lire(); }
         }
 
-        private void Genere()
+        protected override void Remplit(object[] Magasins)
         {
-            if (_Genere) return;
-            _Genere = true;
-            _Liste.Items.AddRange(Magasin.Lire());
+            _Liste.Items.AddRange(Magasins);
             BrowseGenerated?.Invoke(this, EventArgs.Empty);
         }
 
         public void SelectTousMagasin()
         {
-            Genere();
+            Lire();
             for (int i = 0; i < _Liste.Items.Count; i++) _Liste.SetItemChecked(i, true);
         }
 
         /// <summary>Ticks the stores given (the others are unticked).</summary>
         public void IncludeListMags(List<int> Magasins)
         {
-            Genere();
+            Lire();
             for (int i = 0; i < _Liste.Items.Count; i++) _Liste.SetItemChecked(i, Magasins.Contains(((Magasin)_Liste.Items[i]).No));
         }
 
         public List<int> GetListMags()
         {
-            Genere();
+            Lire();
             return _Liste.CheckedItems.Cast<Magasin>().Select(m => m.No).ToList();
         }
 
@@ -68,6 +68,7 @@ namespace AvControl
         public void ControlSaisie(bool Erreur)
         {
             _Liste.BackColor = Erreur ? Color.MistyRose : SystemColors.Window;
+            if (Erreur) AvForm.VCtrlHotSpot.MontreOnglets(this);
         }
     }
 

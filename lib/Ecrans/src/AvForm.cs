@@ -27,12 +27,22 @@ namespace AvForm
             ForeColor = Color.White;
             Font = new Font(SystemFonts.DefaultFont, FontStyle.Bold);
             Click += (s, e) => Close();
-            // The mark goes once the user comes back to the control to mend it.
-            Cible.Enter += Entre;
+            MontreOnglets(Cible);
+            // The mark goes once the user changes the control, or comes back to it to mend it (once
+            // the program waits for the user: bringing a tab to the front gives its tab control the focus).
+            Cible.TextChanged += Entre;
+            Application.Idle += Attend;
             Control hote = Cible.Parent ?? Cible;
             Location = hote == Cible ? new Point(0, 0) : new Point(Cible.Left, Math.Min(Cible.Bottom, Math.Max(0, hote.ClientSize.Height - 16)));
             hote.Controls.Add(this);
             BringToFront();
+        }
+
+        /// <summary>Brings to the front the tabs that hold the control, so that its mark is seen.</summary>
+        public static void MontreOnglets(Control Cible)
+        {
+            for (Control c = Cible; c.Parent != null; c = c.Parent)
+                if (c is TabPage p && c.Parent is TabControl t) t.SelectedTab = p;
         }
 
         public static string Message(int Code)
@@ -47,11 +57,19 @@ namespace AvForm
 
         void Entre(object sender, EventArgs e) { Close(); }
 
+        void Attend(object sender, EventArgs e)
+        {
+            Application.Idle -= Attend;
+            if (!Closed) Cible.Enter += Entre;
+        }
+
         public void Close()
         {
             if (Closed) return;
             Closed = true;
+            Application.Idle -= Attend;
             Cible.Enter -= Entre;
+            Cible.TextChanged -= Entre;
             Parent?.Controls.Remove(this);
             Dispose();
         }
@@ -103,6 +121,14 @@ namespace AvForm.VirtualForms
         }
 
         public TemplateRecord.RecordMetier GetContain() { return _Record; }
+
+        /// <summary>Centred on a small owner near the screen's edge, the window is kept on the screen.</summary>
+        protected override void OnShown(EventArgs e)
+        {
+            Rectangle z = Screen.FromControl(this).WorkingArea;
+            Location = new Point(Math.Max(z.Left, Math.Min(Left, z.Right - Width)), Math.Max(z.Top, Math.Min(Top, z.Bottom - Height)));
+            base.OnShown(e);
+        }
 
         protected override void OnFormClosed(FormClosedEventArgs e)
         {

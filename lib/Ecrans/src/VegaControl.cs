@@ -105,9 +105,9 @@ namespace VegaControl
     }
 
     /// <summary>
-    /// Drop-down of the values of an enum named by Enumeration ("Namespace.Type, Assembly"), shown by
-    /// their translated description on alternate line colours. SelectedItem is the enum value; the
-    /// first value is selected once the enum is set.
+    /// Drop-down of the values of an enum named by Enumeration ("Namespace.Type, Assembly") that have a
+    /// description, shown by their translated description on alternate line colours. SelectedItem is
+    /// the enum value; the first value is selected once the enum is set.
     /// </summary>
     public class AvComboBoxEnum : VComboBox
     {
@@ -132,20 +132,26 @@ namespace VegaControl
             }
         }
 
-        /// <summary>Offers only the given values, keeping the selection when it is among them.</summary>
+        /// <summary>Offers only the given values that have a description, keeping the selection when it is among them.</summary>
         public void Filter(System.Collections.IEnumerable Valeurs)
         {
             object sel = SelectedItem;
             Items.Clear();
-            foreach (object v in Valeurs) Items.Add(v);
+            foreach (object v in Valeurs) if (Description(v) != null && !Items.Contains(v)) Items.Add(v);
             SelectedItem = sel != null && Items.Contains(sel) ? sel : (Items.Count > 0 ? Items[0] : null);
         }
 
         public static string Libelle(object Valeur)
         {
-            var f = Valeur.GetType().GetField(Valeur.ToString());
-            var d = f == null ? null : (DescriptionAttribute)Attribute.GetCustomAttribute(f, typeof(DescriptionAttribute));
+            var d = Description(Valeur);
             return LoadPack.Translate(d != null ? d.Description : Valeur.ToString());
+        }
+
+        /// <summary>The description of a member of the value (of any, where two members share it).</summary>
+        static DescriptionAttribute Description(object Valeur)
+        {
+            return Valeur.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).Where(f => Equals(f.GetValue(null), Valeur))
+                .Select(f => (DescriptionAttribute)Attribute.GetCustomAttribute(f, typeof(DescriptionAttribute))).FirstOrDefault(d => d != null);
         }
 
         protected override void OnFormat(ListControlConvertEventArgs e)

@@ -1,11 +1,12 @@
 using System;
+using System.ComponentModel;
 
 namespace TemplateObjet
 {
     /// <summary>Règle d'arrondi : au pas donné (0 : au nombre de décimales), vers le bas, le haut ou au plus près.</summary>
     public class Arrondi
     {
-        public enum TypeArrondi { Proche, Inferieur, Superieur, Aucun /* as the card-type editor (001) writes it: to the decimals */ }
+        public enum TypeArrondi { [Description("Au plus proche")] Proche, [Description("Inférieur")] Inferieur, [Description("Supérieur")] Superieur, [Description("Aucun")] Aucun /* as the card-type editor (001) writes it: to the decimals */ }
         public TypeArrondi Type;
         public decimal Pas;
         public decimal Round(decimal Valeur, int TailleDecimal)

@@ -1016,8 +1016,7 @@ namespace evroBex
                         List<string> libl = new List<string>();
                         libl.Add(data.DataReader.GetString(0).ToUpper());
 
-                        // Joins the four level labels (level 3 appears twice in the query) and
-                        // drops the empty ones.
+                        // Joins the four level labels and drops the empty ones.
                         libl.Add(FormatString.SansChaineVide(new string[] {
                             FormatString.Style(data.DataReader.GetString(3)), FormatString.Style(data.DataReader.GetString(4)), FormatString.Style(data.DataReader.GetString(5)), FormatString.Style(data.DataReader.GetString(6)) }));
                         libl.Add(string.Format("({0})", data.DataReader.GetString(7).ToUpper()));
@@ -1025,10 +1024,9 @@ namespace evroBex
                         ralrifen_Clients.MetierCarteClient.InfoCadeaux i = new ralrifen_Clients.MetierCarteClient.InfoCadeaux();
 
                         i.Libelle = FormatString.SansChaineVide(libl);
-                        // The point cost comes back as text from the formatted constant column and
-                        // is converted here. A product appearing under two selectors with
-                        // different costs lands in two groups.
-                        i.Point = Convert.ToInt32(data.DataReader.GetValue(9)); // an integer column (the selector's points)
+                        // The point cost is the selector's points. A product appearing under two
+                        // selectors with different costs lands in two groups.
+                        i.Point = Convert.ToInt32(data.DataReader.GetValue(9));
                         i.No_CritMod = data.DataReader.GetInt64(10);
                         i.No_LibTaille = data.DataReader.GetInt64(11);
 

@@ -119,7 +119,7 @@ namespace evroBex
             {
                 switch (MetierCarteClient.MetierTypeCarteClient.GetOptionCarte().ActionCarte)
                 {
-                    case TypeCarte.Point: // a points card as the card-type editor (001) saves it (was Permanente)
+                    case TypeCarte.Permanente:
                         return _Totalpoint;
 
                     case TypeCarte.Flottante:

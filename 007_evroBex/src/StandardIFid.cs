@@ -26,6 +26,8 @@ namespace evroBex
             {
                 if (!MetierDebit.IsCarte())
                     return;
+                // A card past its end date, or whose type is not open in the store, earns nothing (as in FidCarteProgressive).
+                if (!MetierDebit.IsCarteValide()) { MetierDebit.AnnuleBonnusCarte(); return; }
                 decimal Montant = 0;
                 int Qte = 0;
                 CalculTotalCarte(MetierDebit, ref Montant, ref Qte, MetierDebit.MetierCarteClient.MetierTypeCarteClient.GetOptionCarte());

@@ -1,16 +1,13 @@
 using RepCommon;
 using System;
-using RepCommon;
 using RepGestionBase;
 using ralrifen_Systeme.Utilitaire.CronTache;
 
 namespace Ventes
 {
-    /// <summary>Arguments de la tâche Grand Total Période.</summary>
+    /// <summary>Arguments de la tâche Grand Total Période (aucun : la clôture signe toujours).</summary>
     public class ArgsGrandTotalPeriode
     {
-        /// <summary>Signe les totaux calculés.</summary>
-        public bool Signe = true;
     }
 
     /// <summary>Arguments de la correction automatique des ventes : la période à reprendre.</summary>

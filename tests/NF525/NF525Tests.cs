@@ -124,7 +124,7 @@ namespace Tests.NF525
         public void E7_ClotureMensuelleEtAnnuelleExportEtArchive()
         {
             Assert.Throws<UnauthorizedAccessException>(() => B.Service.Taches.Lancer("caisse", 1, ""));
-            Assert.False(B.Service.Taches.Lancer("admin", 1, "{ 'Signe': true }").IsError);
+            Assert.False(B.Service.Taches.Lancer("admin", 1, "").IsError);
 
             Assert.Equal("2025121:0550:800|2000:4500:53.00:53.00;2026011:0550:800|2000:4500:53.00:106.00;2026061:0550:800|2000:4500:53.00:159.00;2026101:0550:800|2000:4500:53.00:212.00",
                 B.Sql("SELECT string_agg(code_grandtotalperiode || ':' || montantpartaux || ':' || gt || ':' || gtp, ';' ORDER BY 1) FROM grandtotalperiode WHERE gt <> 0 AND terminer AND signature IS NOT NULL"));

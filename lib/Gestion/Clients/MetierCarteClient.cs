@@ -23,7 +23,9 @@ namespace ralrifen_Clients
         [Description("Carte de fidélité")] Fidelite,
         [Description("Carte à points")] Point,
         [Description("Carte QCODE")] QCODE,
-        ActionCarteFID, Flottante, Permanente
+        ActionCarteFID, Flottante,
+        /// <summary>The sale's name (007) of the points card.</summary>
+        Permanente = Point
     }
 
     public enum PluginFID
@@ -187,7 +189,7 @@ namespace ralrifen_Clients
         /// <summary>Parameters of the store, null when it has none.</summary>
         public static MetierParamCHAuto LoadFromMagasin(ContexteMetier ContexteMetier, long No_Magasin)
         {
-            var xml = ContexteMetier.SQLReader("SELECT optionchauto FROM paramchauto WHERE no_magasin = " + No_Magasin) as string;
+            var xml = ContexteMetier.Execute("SELECT optionchauto FROM paramchauto WHERE no_magasin = @m", new Dictionary<string, object> { { "m", No_Magasin } }) as string;
             return xml == null ? null : new MetierParamCHAuto { OptionChAuto = TOptionChAuto.LoadFromXML(xml) };
         }
     }
@@ -219,6 +221,7 @@ namespace ralrifen_Clients
             // The selectors listed for a card type are the active ones.
             foreach (var r in ContexteMetier.SqlQueryRows("SELECT type, donnee, paramselecteur FROM typecarte_selecteur WHERE no_typecarte = @no ORDER BY rang", p))
                 _Selecteurs.Add(new Selecteur { Quarantaine = TypeQuarantaine.Activer, Type = (TypeSelecteur)Convert.ToInt32(r["type"]), Donnee = Convert.ToDecimal(r["donnee"]), ParamSelecteur = (string)r["paramselecteur"] });
+            _Magasins = ContexteMetier.SqlQueryRows("SELECT no_magasin FROM typecarte_magasin WHERE no_typecarte = @no", p).Select(l => Convert.ToInt32(l["no_magasin"])).ToList();
         }
 
         public TOptionCarte GetOptionCarte() => _Option ?? new TOptionCarte();
@@ -390,6 +393,7 @@ namespace ralrifen_Clients
         {
             _Carte = CarteClient;
             _MetierTypeCarteClient = new MetierTypeCarteClient(ContexteMetier, (long?)_Carte["no_typecarte"]);
+            LoadPointsFlottants(ContexteMetier);
         }
 
         protected override TClassTable[] NewClass(TClassTable Parent, ContexteCMetier ContexteCMetier)
@@ -444,32 +448,47 @@ namespace ralrifen_Clients
         public decimal GetMetaCarteVente() => Val(_Carte, "vente", 0m);
         public DateTime? GetMetaCarteDateValidite() => (DateTime?)_Carte["date_validite"];
 
-        /// <summary>Floating points of the card still valid at the date.</summary>
-        public int GetMetaCartePointFlottantRestant(DateTime Date) => Val(_Carte, "pointflottant", 0);
+        /// <summary>Floating points of the card (cartepointflottant) as (date earned, points).</summary>
+        List<KeyValuePair<DateTime, int>> _PointsFlottants = new List<KeyValuePair<DateTime, int>>();
+
+        void LoadPointsFlottants(ContexteMetier ContexteMetier)
+        {
+            if (GetCarteNoCarte() != null)
+                _PointsFlottants = ContexteMetier.SqlQueryRows("SELECT datecreation, point FROM cartepointflottant WHERE no_carte = @c AND quarantaine = 0", new Dictionary<string, object> { { "c", GetCarteNoCarte().Value } })
+                    .Select(r => new KeyValuePair<DateTime, int>((DateTime)r["datecreation"], Convert.ToInt32(r["point"]))).ToList();
+        }
+
+        /// <summary>Floating points of the card still valid at the date: those earned in the type's last NMoisPointFlottant months (all of them when 0).</summary>
+        public int GetMetaCartePointFlottantRestant(DateTime Date)
+        {
+            int mois = _MetierTypeCarteClient.GetOptionPoint()?.NMoisPointFlottant ?? 0;
+            return _PointsFlottants.Where(p => mois <= 0 || p.Key >= Date.Date.AddMonths(-mois)).Sum(p => p.Value);
+        }
 
         /// <summary>Reads the card's counters again (they may have moved since the card was read).</summary>
         public void LoadMetaCarte(ContexteMetier ContexteMetier, DateTime Date)
         {
             if (GetCarteNoCarte() != null)
-                foreach (var r in ContexteMetier.SqlQueryRows("SELECT n_article, n_passage, n_point, vente, montant_cadeaux, cptbonus, pointflottant, date_validite FROM carte WHERE no_carte = " + GetCarteNoCarte()))
+                foreach (var r in ContexteMetier.SqlQueryRows("SELECT n_article, n_passage, n_point, vente, montant_cadeaux, cptbonus, pointflottant, date_validite FROM carte WHERE no_carte = @c", new Dictionary<string, object> { { "c", GetCarteNoCarte().Value } }))
                     foreach (var c in r) _Carte[c.Key] = c.Value;
+            LoadPointsFlottants(ContexteMetier);
             MiseAJourDate(0, Date);
         }
 
         /// <summary>
-        /// Whether the card's counters apply at that date: a card past its validity date has its
-        /// counters to reset (Reset) and still counts.
+        /// Whether the card's counters apply at that date: false for a card past its end date; a
+        /// card past its validity date has its counters to reset (Reset).
         /// </summary>
         public bool MiseAJourDate(long No_Magasin, DateTime Date)
         {
             Reset = GetMetaCarteDateValidite() != null && GetMetaCarteDateValidite().Value < Date;
-            return true;
+            return _Carte["date_fin"] == null || (DateTime)_Carte["date_fin"] >= Date;
         }
 
-        /// <summary>A card is valid when not in quarantine and not past its end date.</summary>
+        /// <summary>A card is valid when not in quarantine, not past its end date and its type is open in the store.</summary>
         public bool IsCarteValide(long No_Magasin, DateTime Date)
         {
-            return Val(_Carte, "quarantaine", 0) == 0 && (_Carte["date_fin"] == null || (DateTime)_Carte["date_fin"] >= Date);
+            return Val(_Carte, "quarantaine", 0) == 0 && MiseAJourDate(No_Magasin, Date) && _MetierTypeCarteClient.GetSMagasins().Contains((int)No_Magasin);
         }
 
         /// <summary>Cards matching the criteria given (the first one given is used).</summary>
@@ -489,6 +508,7 @@ namespace ralrifen_Clients
                 var m = new MetierCarteClient();
                 m.Load(ContexteMetier, new ChampWhere("carte", "carte.no_carte = " + r["no_carte"]));
                 m._MetierTypeCarteClient = new MetierTypeCarteClient(ContexteMetier, (long?)m._Carte["no_typecarte"]);
+                m.LoadPointsFlottants(ContexteMetier);
                 l.Add(m);
             }
             return l;
@@ -504,8 +524,9 @@ namespace ralrifen_Clients
             AutreCarte = new List<MetierCarteClient>();
             foreach (var c in Cartes)
             {
-                if (!c.IsCarteValide(No_Magasin, Date)) AutreCarte.Add(c);
-                else CarteValide.Add(c);
+                if (c.IsCarteValide(No_Magasin, Date)) CarteValide.Add(c);
+                else if (c.Val(c._Carte, "quarantaine", 0) == 0 && c.MiseAJourDate(No_Magasin, Date)) CarteMagasin.Add(c);
+                else AutreCarte.Add(c);
             }
         }
     }
@@ -557,7 +578,7 @@ namespace ralrifen_Clients
             public static Client GetClient(ContexteMetier ContexteMetier, ralrifen_Systeme.MetaCentral.MetaComportement MetaComportement, string Cle, long? No_Membre)
             {
                 if (No_Membre == null) return null;
-                var r = ContexteMetier.SqlQueryRows("SELECT nom, prenom, mail1, cleext FROM membre WHERE no_membre = " + No_Membre.Value);
+                var r = ContexteMetier.SqlQueryRows("SELECT nom, prenom, mail1, cleext FROM membre WHERE no_membre = @m", new Dictionary<string, object> { { "m", No_Membre.Value } });
                 if (r.Count == 0) return null;
                 return new Client { Cle = Cle ?? (string)r[0]["cleext"] ?? No_Membre.Value.ToString(), Nom = (string)r[0]["nom"], Prenom = (string)r[0]["prenom"], Mail = (string)r[0]["mail1"] };
             }

@@ -115,13 +115,14 @@ namespace ralrifen_GestionStock.Metier.Vente
         }
 
         /// <summary>
-        /// Part of the bon used on what is left to pay: all of it when it fits, else the rest
-        /// (unless a gift cheque may not be split). DejaReg adds up what the bons already took.
+        /// Part of the bon used on what is left to pay: all of it when it fits or exceeds it by
+        /// SeuilRb at most (the difference is given back), else the rest (unless a gift cheque may
+        /// not be split). DejaReg adds up what the bons already took.
         /// </summary>
         public decimal GetMontant(decimal Total, ref decimal DejaReg, decimal ResteADecouper, Arrondi Arrondi, int TailleDecimal, bool ChequeCadeauNonSecable, decimal SeuilRb)
         {
             decimal m = GetBonMontant(Total, Arrondi, TailleDecimal);
-            if (m > ResteADecouper && !(ChequeCadeauNonSecable && GetBonTypeBon() == TType_Bon.ChCadeau))
+            if (m > ResteADecouper + SeuilRb && !(ChequeCadeauNonSecable && GetBonTypeBon() == TType_Bon.ChCadeau))
                 m = Math.Max(ResteADecouper, 0);
             DejaReg += m;
             return m;

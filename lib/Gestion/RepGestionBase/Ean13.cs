@@ -79,7 +79,15 @@ namespace RepGestionBase.Replication
                     ? "SELECT a.pva FROM article AS a WHERE a.no_critmod = @critmod AND a.no_libtaille = @taille AND a.no_magasin = @mag"
                     : "SELECT a.pva FROM article AS a WHERE a.no_critmod = @critmod AND a.no_libtaille = @taille GROUP BY a.pva ORDER BY count(*) DESC, a.pva DESC LIMIT 1";
                 var r = ContexteMetier.SqlQueryRows(sql, p).FirstOrDefault();
-                PVA = r == null ? 0 : Math.Round((decimal)r["pva"], TailleDecimal, MidpointRounding.AwayFromZero);
+                decimal pva = r == null ? 0 : (decimal)r["pva"];
+                // The price most stores give is in the default currency: converted into the store's (parite: units per reference unit).
+                if (!PM && !string.IsNullOrEmpty(No_Monnaies) && No_Monnaies != MonnaieDefaut)
+                {
+                    var parites = ContexteMetier.SqlQueryRows("SELECT no_monnaies, parite FROM monnaies WHERE no_monnaies IN (@de, @vers)", new Dictionary<string, object> { { "de", Convert.ToInt64(MonnaieDefaut) }, { "vers", Convert.ToInt64(No_Monnaies) } })
+                        .ToDictionary(m => Convert.ToInt64(m["no_monnaies"]), m => (decimal)m["parite"]);
+                    pva = pva / parites[Convert.ToInt64(MonnaieDefaut)] * parites[Convert.ToInt64(No_Monnaies)];
+                }
+                PVA = Math.Round(pva, TailleDecimal, MidpointRounding.AwayFromZero);
             }
         }
     }

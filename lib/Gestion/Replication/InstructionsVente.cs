@@ -1,6 +1,5 @@
 using RepCommon;
 using System;
-using RepCommon;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -31,14 +30,28 @@ namespace RepGestionBase.Replication
         }
     }
 
-    /// <summary>Grand total perpétuel des ventes porté sur la vente (NF525).</summary>
+    /// <summary>
+    /// Grand total perpétuel des ventes porté sur la vente, et sa ligne signée de grandticket
+    /// (NF525) que lit l'export d'audit : montants par taux, total du ticket, cumuls réel (gtr) et
+    /// en valeur absolue (gtp) des tickets du NUR, qui est dans les bits bas de sa clé.
+    /// </summary>
     public class InsGrandTicket : Instruction
     {
         readonly MagicField _Cle;
         public InsGrandTicket(MagicField Cle) { _Cle = Cle; }
         public override void Executer(ContexteMetier ContexteMetier)
         {
-            ContexteMetier.Execute("UPDATE ligvte SET grandtotal = (SELECT COALESCE(sum(pvtttc), 0) FROM ligvte WHERE no_ligvte <= @k) WHERE no_ligvte = @k", new Dictionary<string, object> { { "k", Valeur(_Cle.Valeur) } });
+            var p = new Dictionary<string, object> { { "k", Valeur(_Cle.Valeur) }, { "nur", ContexteMetier.NUR } };
+            ContexteMetier.Execute("UPDATE ligvte SET grandtotal = (SELECT COALESCE(sum(pvtttc), 0) FROM ligvte WHERE no_ligvte <= @k) WHERE no_ligvte = @k", p);
+            var taux = ContexteMetier.SqlQueryRows("SELECT taxe1, sum(pvtttc) AS m, sum(abs(pvtttc)) AS a FROM detvte WHERE no_ligvte = @k GROUP BY taxe1 ORDER BY taxe1", p);
+            var prec = ContexteMetier.SqlQueryRows("SELECT gtr, gtp FROM grandticket WHERE no_grandticket & 16383 = @nur ORDER BY no_grandticket DESC LIMIT 1", p).FirstOrDefault();
+            p["mpt"] = string.Join("|", taux.Select(t => Signature.FormatNF525DocumentTaxe((decimal)t["taxe1"]) + ":" + Signature.FormatNF525DocumentDecimal((decimal)t["m"])));
+            p["gt"] = taux.Sum(t => (decimal)t["m"]);
+            p["gtr"] = InsArchive.MaxGTP((prec == null ? 0 : (decimal)prec["gtr"]) + (decimal)p["gt"]);
+            p["gtp"] = InsArchive.MaxGTP((prec == null ? 0 : (decimal)prec["gtp"]) + taux.Sum(t => (decimal)t["a"]));
+            p["h"] = DateTime.UtcNow;
+            var no = ContexteMetier.Execute("INSERT INTO grandticket (no_grandticket, no_ligvte, montantpartaux, gt, gtr, gtp, heurecloture) VALUES ((nextval('grandtotal_seq') << 14) | @nur, @k, @mpt, @gt, @gtr, @gtp, @h) RETURNING no_grandticket", p);
+            new InsSignerVente("grandticket", new MagicField("no_grandticket", no)).Executer(ContexteMetier);
         }
     }
 
@@ -140,9 +153,9 @@ namespace RepGestionBase.Replication
         {
             DateTime debut = _Type == TypeGeneneration.GtMensuel ? _Periode : _Periode.AddMonths(-11);
             var lignes = new List<string>();
-            ContexteMetier.SQLReader(string.Format("SELECT l.no_ligvte, e.date_vte, l.pvtttc, COALESCE(l.signature, '') FROM ligvte AS l JOIN entvte AS e USING(no_entvte) WHERE e.date_vte >= '{0}' AND e.date_vte < '{1}' ORDER BY l.no_ligvte",
-                StringSQL.FormatSQLDate(debut), StringSQL.FormatSQLDate(_Periode.AddMonths(1))),
-                d => lignes.Add(string.Join("\t", d.DataReader.GetInt64(0), d.DataReader.GetDateTime(1).ToString("yyyyMMdd"), d.DataReader.GetDecimal(2).ToString(System.Globalization.CultureInfo.InvariantCulture), d.DataReader.GetString(3))));
+            foreach (var r in ContexteMetier.SqlQueryRows("SELECT l.no_ligvte, e.date_vte, l.pvtttc, COALESCE(l.signature, '') AS signature FROM ligvte AS l JOIN entvte AS e USING(no_entvte) WHERE e.date_vte >= @debut AND e.date_vte < @fin ORDER BY l.no_ligvte",
+                new Dictionary<string, object> { { "debut", debut }, { "fin", _Periode.AddMonths(1) } }))
+                lignes.Add(string.Join("\t", Convert.ToInt64(r["no_ligvte"]), ((DateTime)r["date_vte"]).ToString("yyyyMMdd"), ((decimal)r["pvtttc"]).ToString(System.Globalization.CultureInfo.InvariantCulture), (string)r["signature"]));
             Directory.CreateDirectory(Dossier);
             File.WriteAllLines(Path.Combine(Dossier, string.Format("{0}_{1:yyyyMM}_{2}.txt", _Type, _Periode, _Location)), Sceller(lignes));
         }

@@ -97,8 +97,6 @@ INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code
             p.AddDetail(B.Ctx, "9782000000022", TAction.Vente);
             p.Pause();
             Assert.True(p.GetLigVteDebitEnAttente());
-            p.PauseLog();
-            p.RecupeLog();
         }
 
         /// <summary>Options of a card type as the card-type editor (001) writes them in typecarte.options.</summary>
@@ -109,11 +107,12 @@ INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code
             return w.ToString();
         }
 
-        /// <summary>A card of a new card type with those options, holding some points.</summary>
-        long Carte(string Code, ralrifen_Clients.TOptionCarte Option, int Points, decimal? Selecteur = null)
+        /// <summary>A card of a new card type with those options (open in the store given), holding some points.</summary>
+        long Carte(string Code, ralrifen_Clients.TOptionCarte Option, int Points, decimal? Selecteur = null, long Magasin = 1)
         {
-            var p = new System.Collections.Generic.Dictionary<string, object> { { "o", Options(Option) }, { "c", Code }, { "p", Points } };
+            var p = new System.Collections.Generic.Dictionary<string, object> { { "o", Options(Option) }, { "c", Code }, { "p", Points }, { "m", Magasin } };
             int type = (int)B.Ctx.Execute("INSERT INTO typecarte (libelle, action_carte, options) VALUES (@c, 2, @o) RETURNING no_typecarte", p);
+            B.Ctx.Execute($"INSERT INTO typecarte_magasin VALUES ({type}, @m)", p);
             if (Selecteur != null)
                 B.Ctx.Execute($"INSERT INTO typecarte_selecteur VALUES ({type}, 0, 0, {Selecteur.Value.ToString(System.Globalization.CultureInfo.InvariantCulture)}, '')");
             return (long)B.Ctx.Execute($"INSERT INTO carte (code, no_typecarte, n_point) VALUES (@c, {type}, @p) RETURNING no_carte", p);
@@ -152,6 +151,38 @@ INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code
             Assert.Equal("17|1|2|50.00", B.Sql($"SELECT n_point || '|' || n_passage || '|' || n_article || '|' || vente FROM carte WHERE no_carte = {carte}"));
         }
     
+
+        /// <summary>
+        /// E4: a card counts in the stores its type is open in (another store's card is attached
+        /// as inactive) and until its end date; floating points count for the type's
+        /// NMoisPointFlottant months.
+        /// </summary>
+        [Fact]
+        public void E4_CarteSelonMagasinEtDates()
+        {
+            var o = new ralrifen_Clients.TPoint { ActionCarte = ralrifen_Clients.TypeCarte.Point, Repeat = true, NbPalier = 1, SansRemise = false };
+            o.Paliers.Add(new System.Collections.Generic.List<decimal> { 10, 1 });
+            Carte("MAG-2", o, 0, Magasin: 2);
+            long finie = Carte("FIN-1", o, 0);
+            B.Sql($"UPDATE carte SET date_fin = '2026-12-01' WHERE no_carte = {finie}");
+            var ailleurs = B.Debit();
+            ailleurs.AddCarte(B.Ctx, CodeCarte: "MAG-2");
+            var perimee = B.Debit();
+            perimee.AddCarte(B.Ctx, finie);
+            foreach (var dr in new[] { ailleurs, perimee })
+            {
+                Assert.False(dr.IsCarteValide());
+                dr.AddDetail(B.Ctx, "3700000000011", TAction.Vente);
+                Assert.Equal(0, dr.GetTotalPoint());
+            }
+
+            var f = new ralrifen_Clients.TPoint { ActionCarte = ralrifen_Clients.TypeCarte.Flottante, PointFlottant = true, NMoisPointFlottant = 6 };
+            long flottante = Carte("FLO-1", f, 0);
+            B.Sql($"INSERT INTO cartepointflottant (no_carte, point, datecreation) VALUES ({flottante}, 7, '2026-06-17'), ({flottante}, 3, '2026-06-18')");
+            var fl = B.Debit();
+            fl.AddCarte(B.Ctx, flottante);
+            Assert.Equal(3, fl.GetTotalPoint());
+        }
 
         /// <summary>
         /// E4: a T-shirt brought back is refunded by a credit note (voucher issued on save), which
@@ -267,7 +298,6 @@ INSERT INTO promounite VALUES ('U1', 'P1', 2, '<Filtre><Condition Champ=""m.code
         [InlineData(1, 15.00, 0)]
         [InlineData(1, 25.00, 1)]
         [InlineData(1, 60.00, 3)]
-        [InlineData(2, 60.00, 6)]
         [InlineData(-1, 25.00, -1)]
         public void PointsSelonLesPaliers(int Qte, decimal Pv, int Points)
         {

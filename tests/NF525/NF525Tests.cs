@@ -118,7 +118,7 @@ namespace Tests.NF525
         /// <summary>
         /// E7: the Grand Total task, refused to a user without its right, closes for admin each past month
         /// (totals by VAT rate, perpetual totals chained, signed, archived) and the fiscal years one by one;
-        /// the audit export lists them and an archive checks until it is altered.
+        /// the audit export lists them and the tickets, and an archive checks until it is altered.
         /// </summary>
         [Fact]
         public void E7_ClotureMensuelleEtAnnuelleExportEtArchive()
@@ -136,6 +136,11 @@ namespace Tests.NF525
             var l = File.ReadAllLines(audit);
             Assert.Equal(11, l.Count(x => x.Contains(",periodemensuel,")));
             Assert.Contains(l, x => x.StartsWith("2025121,periodeexercice,2025,0550:800|2000:4500,"));
+            // Every saved ticket is listed with its amounts by rate, its total and the running totals, signed.
+            var tickets = l.Where(x => x.Contains(",grandticket,")).ToList();
+            Assert.Equal(B.Sql("SELECT count(*) FROM ligvte"), (long)tickets.Count);
+            Assert.Matches(",grandticket,[0-9]+,0550:800[|]2000:4500,5300,5300,5300,[0-9]{14},[0-9]{14},", tickets[0]);
+            Assert.Contains(",0550:800|2000:4500,5300,10600,10600,", tickets[1]);
 
             string archive = Path.Combine(B.Service.DossierFichiers, "archives", "GtMensuel_202601_2026011.txt");
             Assert.True(MetierGrandTotalPeriode.VerificationGrandTotalPeriode(archive));

@@ -25,7 +25,7 @@ namespace ralrifen_Clients
         [Description("Carte QCODE")] QCODE,
         ActionCarteFID, Flottante,
         /// <summary>The sale's name (007) of the points card.</summary>
-        Permanente = Point
+        [Description("Carte à points")] Permanente = Point
     }
 
     public enum PluginFID

@@ -40,7 +40,7 @@ namespace evroBex
                                                                                          string Mail = null)
         {
             ClearClient();
-            List<MetierCarteClient> ListCarte = null;
+            List<MetierCarteClient> ListCarte = new List<MetierCarteClient>(); // no criterion given: no card
             if (No_Membre != null)
             {
                 ListCarte = MetierCarteClient.LoadFromCarteClient(ContexteMetier, No_Membre: No_Membre);

@@ -40,7 +40,7 @@ namespace evroBex
                                                                                          string Mail = null)
         {
             ClearClient();
-            List<MetierCarteClient> ListCarte = null;
+            List<MetierCarteClient> ListCarte = new List<MetierCarteClient>(); // no criterion given: no card
             if (No_Membre != null)
             {
                 ListCarte = MetierCarteClient.LoadFromCarteClient(ContexteMetier, No_Membre: No_Membre);
@@ -119,7 +119,7 @@ namespace evroBex
             {
                 switch (MetierCarteClient.MetierTypeCarteClient.GetOptionCarte().ActionCarte)
                 {
-                    case TypeCarte.Point: // a points card as the card-type editor (001) saves it (was Permanente)
+                    case TypeCarte.Permanente:
                         return _Totalpoint;
 
                     case TypeCarte.Flottante:

@@ -1,9 +1,5 @@
--- Customer card types (001 ParamTypeCarteModif): the card type, its stores and gift selectors, with
--- the stores (as 002_ventes.sql makes them, when it has not) and print layouts they are chosen from.
-CREATE TABLE IF NOT EXISTS magasin (
-  no_magasin bigserial PRIMARY KEY,
-  libelle varchar(100) NOT NULL
-);
+-- Customer card types (001 ParamTypeCarteModif): the card type, its stores (magasin, 002) and gift
+-- selectors, with the print layouts they are chosen from.
 CREATE TABLE IF NOT EXISTS customreport (
   uid varchar(64) PRIMARY KEY,
   libelle varchar(100) NOT NULL

@@ -1,31 +1,10 @@
--- Supplier orders shown by the stock card's "Commandes" tab (002 Commande): products (modele) and
--- their variants (critmod), size grids (libtaille), availability per size (dispo), collections,
--- order headers (entcde), lines (ligcde) and quantities per size (detcde). Needs magasin (003).
+-- Supplier orders shown by the stock card's "Commandes" tab (002 Commande) on the products (modele),
+-- variants (critmod), size grids (libtaille) and stores (magasin) of 002: availability per size (dispo),
+-- collections, order headers (entcde), lines (ligcde) and quantities per size (detcde).
 ALTER TABLE magasin ADD COLUMN IF NOT EXISTS devise varchar(3) NOT NULL DEFAULT 'EUR';
 CREATE TABLE IF NOT EXISTS collection (
   no_collection serial PRIMARY KEY,
   libelle varchar(100) NOT NULL
-);
-CREATE TABLE IF NOT EXISTS modele (
-  no_modele serial PRIMARY KEY,
-  code varchar(30) NOT NULL UNIQUE,
-  libelle varchar(100) NOT NULL
-);
-CREATE TABLE IF NOT EXISTS libtaille (
-  no_libtaille serial PRIMARY KEY,
-  no_grille_taille integer NOT NULL,
-  ordre integer NOT NULL,
-  libelle varchar(20) NOT NULL,
-  UNIQUE (no_grille_taille, ordre)
-);
-CREATE TABLE IF NOT EXISTS critmod (
-  no_critmod serial PRIMARY KEY,
-  no_modele integer NOT NULL REFERENCES modele,
-  code varchar(30) NOT NULL,
-  libelle varchar(100) NOT NULL,
-  no_grille_taille integer NOT NULL,
-  no_collection integer REFERENCES collection,
-  t_dispo boolean NOT NULL DEFAULT false
 );
 CREATE TABLE IF NOT EXISTS dispo (
   no_critmod integer NOT NULL REFERENCES critmod,

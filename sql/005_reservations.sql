@@ -4,18 +4,10 @@
 ALTER TABLE magasin ADD COLUMN IF NOT EXISTS no_pays integer NOT NULL DEFAULT 1;
 ALTER TABLE monnaies ADD COLUMN IF NOT EXISTS code varchar(3) NOT NULL DEFAULT '', ADD COLUMN IF NOT EXISTS symbole varchar(5) NOT NULL DEFAULT '';
 ALTER TABLE marque ADD COLUMN IF NOT EXISTS nom varchar(100) NOT NULL DEFAULT '';
--- Products (modele), their variants (critmod), sizes (libtaille) and collections are those of 002/004;
--- reservations also read the product's classification, units and sizes of sale/purchase.
-ALTER TABLE modele ADD COLUMN IF NOT EXISTS code_modele varchar(30) NOT NULL DEFAULT '';
-ALTER TABLE modele ADD COLUMN IF NOT EXISTS no_categorie1 integer, ADD COLUMN IF NOT EXISTS no_categorie2 integer,
-  ADD COLUMN IF NOT EXISTS no_categorie3 integer, ADD COLUMN IF NOT EXISTS no_categorie4 integer,
-  ADD COLUMN IF NOT EXISTS no_marque integer, ADD COLUMN IF NOT EXISTS no_sous_famille integer,
-  ADD COLUMN IF NOT EXISTS no_groupe_taxe integer NOT NULL DEFAULT 1, ADD COLUMN IF NOT EXISTS unite integer NOT NULL DEFAULT 0,
-  ADD COLUMN IF NOT EXISTS tailleenvente integer NOT NULL DEFAULT 1, ADD COLUMN IF NOT EXISTS tailleenachat integer NOT NULL DEFAULT 1,
-  ADD COLUMN IF NOT EXISTS coderef integer;
-ALTER TABLE critmod ADD COLUMN IF NOT EXISTS no_niveau1 integer, ADD COLUMN IF NOT EXISTS no_niveau2 integer,
-  ADD COLUMN IF NOT EXISTS no_niveau3 integer, ADD COLUMN IF NOT EXISTS no_niveau4 integer,
-  ADD COLUMN IF NOT EXISTS pm boolean NOT NULL DEFAULT false, ADD COLUMN IF NOT EXISTS coderef integer;
+-- Products (modele), their variants (critmod) and sizes (libtaille) are those of 002, collections of 004;
+-- reservations also read the product's size of purchase and reference codes.
+ALTER TABLE modele ADD COLUMN IF NOT EXISTS tailleenachat integer NOT NULL DEFAULT 1, ADD COLUMN IF NOT EXISTS coderef integer;
+ALTER TABLE critmod ADD COLUMN IF NOT EXISTS pm boolean NOT NULL DEFAULT false, ADD COLUMN IF NOT EXISTS coderef integer;
 -- Units of an article held by customer reservations.
 ALTER TABLE article ADD COLUMN IF NOT EXISTS qrev integer NOT NULL DEFAULT 0;
 -- A tax of a group in a country (ordre 1: first tax, 10: second), its rates over periods.

@@ -6,7 +6,7 @@ namespace FicheStock
     /// <summary>The product a stock card shows, as its tabs are told of it (EvEventInfo).</summary>
     public class InfoModele
     {
-        public int NoModele;
+        public long NoModele;
         public string Code = "", Libelle = "";
     }
 

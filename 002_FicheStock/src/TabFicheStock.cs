@@ -71,7 +71,7 @@ namespace FicheStock
         /// <summary>The numbers of the variants of the product shown.</summary>
         public List<int> GetNoCritmods() { return _NoCritmods; }
 
-        /// <summary>Shows the product of that code; false (and a message) when there is none or it has no variant.</summary>
+        /// <summary>Shows the product of that code; false (and a message, the card emptied) when there is none or it has no variant.</summary>
         public bool ChargeProduit(string Code)
         {
             _Code.Text = Code;
@@ -79,13 +79,17 @@ namespace FicheStock
             using (var ctx = new ContexteFrontEnd(null))
                 r = ctx.SqlQueryRows("SELECT no_modele, code, libelle FROM modele WHERE code = @code", new Dictionary<string, object> { { "code", (Code ?? "").Trim() } });
             _Message.Text = "";
+            _NoCritmods = new List<int>();
+            BrowseCritmod.Items.Clear();
+            foreach (var t in _Tabs) t.Visible = false;
             if (r.Count == 0)
             {
                 _Message.Text = LoadPack.Translate("Produit inconnu");
                 return false;
             }
-            var info = new InfoModele { NoModele = (int)r[0]["no_modele"], Code = (string)r[0]["code"], Libelle = (string)r[0]["libelle"] };
-            BrowseCritmod.SqlAddWhere = "c.no_modele = " + info.NoModele;
+            var info = new InfoModele { NoModele = (long)r[0]["no_modele"], Code = (string)r[0]["code"], Libelle = (string)r[0]["libelle"] };
+            BrowseCritmod.SqlAddWhere = "c.no_modele = @no_modele";
+            BrowseCritmod.SqlParametres["no_modele"] = info.NoModele;
             BrowseCritmod.GeneListe();
             _NoCritmods = BrowseCritmod.Items.Select(i => Convert.ToInt32(i.Tag)).ToList();
             if (_NoCritmods.Count == 0)
@@ -93,6 +97,7 @@ namespace FicheStock
                 _Message.Text = LoadPack.Translate("Produit sans variante");
                 return false;
             }
+            foreach (var t in _Tabs) t.Visible = true;
             ContextChanged();
             EvEventInfo?.Invoke(this, new EventInfoArgs { InfoCurrentModele = info });
             return true;

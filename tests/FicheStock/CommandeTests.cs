@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests.FicheStock
 {
     /// <summary>
-    /// A database of its own (fichestock_test) with sql/003 and 004, two stores, a product of 4 sizes in two
+    /// A database of its own (fichestock_test) with every sql/*.sql in name order, two stores, a product of 4 sizes in two
     /// variants and one of 2 sizes; orders: 101 season (Paris), 102 restock (Lyon), 103 to check (Paris).
     /// </summary>
     public class BaseFicheStock
@@ -26,7 +26,7 @@ namespace Tests.FicheStock
             string sql = Tests.Ventes.BaseVentes.NouvelleBase("fichestock_test");
             Base();
             using (var c = SGBDM.ListeConnexions.Ouvrir())
-                new NpgsqlCommand(File.ReadAllText(Path.Combine(sql, "003_clients.sql")) + File.ReadAllText(Path.Combine(sql, "004_commandes.sql")) + @"
+                new NpgsqlCommand(string.Concat(Directory.GetFiles(sql, "*.sql").OrderBy(f => f, StringComparer.Ordinal).Select(File.ReadAllText)) + @"
 INSERT INTO magasin (no_magasin, libelle) VALUES (1, 'Paris'), (2, 'Lyon');
 INSERT INTO modele (code, libelle) VALUES ('TSHIRT', 'Tee-shirt'), ('CEINT', 'Ceinture');
 INSERT INTO libtaille (no_grille_taille, ordre, libelle) VALUES (1,1,'S'),(1,2,'M'),(1,3,'L'),(1,4,'XL'),(2,1,'85'),(2,2,'95');
@@ -124,6 +124,11 @@ INSERT INTO detcde (no_ligcde, no_libtaille, qt_cde, qt_liv, qt_ann, pa) VALUES
             Assert.True(fiche.ChargeProduit("CEINT"));
             Assert.Equal(new[] { "Total|10|9|0|6|3", "Total saison|10|9|0|6|3", "Total réassort|||||" }, Lignes(totaux, 1));
             Assert.Equal("95", totaux.Columns.Last().Text);
+
+            // An unknown code empties the card: neither the variants nor the orders of the last product stay.
+            Assert.False(fiche.ChargeProduit("INCONNU"));
+            Assert.Empty(fiche.BrowseCritmod.Items);
+            Assert.False(cde.Visible);
         }
 
         [Fact]

@@ -151,7 +151,7 @@ namespace Browse
                     break;
                 case FormatHeaderType.Marque: Colonne.Text = LoadPack.Translate("Marque"); break;
                 case FormatHeaderType.Collection: Colonne.Text = LoadPack.Translate("Collection"); break;
-                default: Colonne.Text = LoadPack.StringFormat("Catégorie {0}", (int)Type); break;
+                default: Colonne.Text = LoadPack.StringFormat("Catégorie {0}", Type - FormatHeaderType.Cat1 + 1); break;
             }
         }
     }
@@ -202,6 +202,8 @@ namespace Browse
         public string SqlAddColSelect { get; set; } = "";
         public string SqlAddTable { get; set; } = "";
         public string SqlAddWhere { get; set; } = "";
+        /// <summary>The values of the @names of the SQL texts.</summary>
+        public Dictionary<string, object> SqlParametres { get; } = new Dictionary<string, object>();
         public string SqlAddOrder { get; set; } = "";
         public string SqlChampDeReference { get; set; } = "";
         public string SQLLien { get; set; } = "";
@@ -250,9 +252,11 @@ namespace Browse
             }
         }
 
-        private static IDataReader Lire(Npgsql.NpgsqlConnection cn, string SQL)
+        private IDataReader Lire(Npgsql.NpgsqlConnection cn, string SQL)
         {
-            return new Npgsql.NpgsqlCommand(SQL, cn).ExecuteReader();
+            var cmd = new Npgsql.NpgsqlCommand(SQL, cn);
+            foreach (var p in SqlParametres) cmd.Parameters.AddWithValue(p.Key, p.Value);
+            return cmd.ExecuteReader();
         }
 
         private static object Valeur(IDataReader r, int i) { return r.IsDBNull(i) ? null : r.GetValue(i); }

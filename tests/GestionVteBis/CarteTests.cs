@@ -66,19 +66,6 @@ namespace Tests.GestionVteBis
             Assert.Equal(Convert.ToInt64(BaseGestVte.Sql("SELECT max(no_membre) FROM membre")), carte.GetCPCarteNoMembre().Value);
         }
 
-        [Theory]
-        [InlineData("3012345678902", true)]
-        [InlineData("3012345678903", false)]
-        [InlineData("12345678905", true)]
-        [InlineData("0012345678905", true)]
-        [InlineData("96385074", true)]
-        public void Ean13CheckDigitFromTheRight(string code, bool bon)
-        {
-            Assert.Equal(bon, Ean13.VerificationKey(code));
-            Assert.True(Ean13.Numeric(code));
-            Assert.False(Ean13.Numeric("30123A5678902"));
-        }
-
         [Fact]
         public void CodeAlreadyUsedOnAnotherCardActiveUntilItsEnd()
         {

@@ -74,12 +74,15 @@ namespace Tests.GestionVteBis
             Cellule(m, 2, "bPv", ed => ed.Text = "45");
             Cellule(m, 0, "bDate", ed => { ((DateTimePicker)ed).Value = new DateTime(2027, 3, 15); ((DateTimePicker)ed).Checked = true; });
             Assert.Equal(2 * 19.90m + 14.90m + 45m, (decimal)((object[])((BListViewItem)Grille(m).GetType().GetProperty("donneeTotal").GetValue(Grille(m))).data[F<BColumnHeader>(m, "bPvt").Index].donnee)[0]);
+            F<VegaControl.VTextBox>(m, "vInfo").Text = "Livrer samedi";
+            Assert.Equal("Catégorie 1", F<BColumnHeader>(m, "bCat1").Text);
             Grille(m).Selected = 1;
             Repondre(DialogResult.Yes);
             Clic(m, "vSupprimer");
             Valide(m);
             string resa = Derniere();
             Assert.Equal("10/1 2 19.9000 2027-03-15; 20/2 1 45.0000 -", BaseGestVte.Sql("SELECT string_agg(l.no_critmod || '/' || d.no_libtaille || ' ' || d.qte_cde || ' ' || d.pvuttc || ' ' || COALESCE(d.date_pre::text, '-'), '; ' ORDER BY l.no_critmod) FROM si_ligcdecli l JOIN si_detcdecli d USING (no_si_ligcdecli) WHERE d.qte_annul < d.qte_cde AND l.no_si_entcdecli = " + resa));
+            Assert.Equal("Livrer samedi", BaseGestVte.Sql("SELECT texte FROM si_entcdecli WHERE no_si_entcdecli = " + resa));
 
             m = Ouvre(liste, resa);
             Assert.False(F<ControlCode>(m, "controlCode1").Enabled);

@@ -190,7 +190,7 @@ namespace piu_iCatalog.GestionCdes
             if (Client.NoMembre != No_Membre) Client = new InfosClient { NoMembre = No_Membre };
             _No_Adresses = No_Adresses;
             this.DateCde = DateCde;
-            Texte = Texte ?? "";
+            this.Texte = Texte ?? "";
             this.Date_Annulation = Date_Annulation;
             _No_Profil = No_Profil;
         }

@@ -122,6 +122,11 @@ INSERT INTO detcde (no_ligcde, no_libtaille, qt_cde, qt_liv, qt_ann, pa) VALUES
             Assert.True(fiche.ChargeProduit("CEINT"));
             Assert.Equal(new[] { "Total|10|9|0|6|3", "Total saison|10|9|0|6|3", "Total réassort|||||" }, Lignes(totaux, 1));
             Assert.Equal("95", totaux.Columns.Last().Text);
+
+            // An unknown code empties the card: neither the variants nor the orders of the last product stay.
+            Assert.False(fiche.ChargeProduit("INCONNU"));
+            Assert.Empty(fiche.BrowseCritmod.Items);
+            Assert.False(cde.Visible);
         }
 
         [Fact]

@@ -82,6 +82,8 @@ namespace evroBex
         /// <summary>Day of a store's till at a date, read when it exists, new otherwise.</summary>
         public static MetierJourneeVente AutoCreateVente(ContexteMetier ContexteMetier, DateTime DateVente, long No_Magasin, short Caisse, bool VteExterieur = true, bool Importation = false)
         {
+            // A date in a closed period (before the user's LimitDate) is raised to the limit.
+            if (DateVente < ContexteMetier.UserParams.LimitDate) DateVente = ContexteMetier.UserParams.LimitDate;
             var jr = new MetierJourneeVente { VteExterieur = VteExterieur, Importation = Importation };
             jr.Load(ContexteMetier, new ChampWhere("entvte", string.Format("entvte.no_magasin = {0} AND entvte.caisse = {1} AND entvte.date_vte = '{2}'", No_Magasin, Caisse, StringSQL.FormatSQLDate(DateVente))));
             if (jr.IsCreation())

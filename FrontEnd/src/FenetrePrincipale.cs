@@ -17,7 +17,6 @@ namespace FrontEnd
 			("Types de carte", () => new Clients.Carte.ListeTypeCarte()),
 			("Fiche stock", () => Fenetre("Fiche stock", new FicheStock.TabFicheStock())),
 			("Réservations", () => new GestionVteBis.Reservation.ListeReservation()),
-			// 006 réservations : ajoutez ici vos lignes.
 		};
 
 		/// <summary>A window holding a screen that is a control (the stock card).</summary>
@@ -57,6 +56,8 @@ namespace FrontEnd
 			Load += (s, e) =>
 			{
 				Lien(_Replicateur);
+				if (Program.ServicePlusRecent)
+					Avis(LoadPack.StringFormat("Le service est en version {0}, plus récente que ce programme ({1}) : aucune mise à jour n'attend dans maj/.", _Replicateur.CurrentService.ProductRevision, LoadPack.ProductVersionToString()));
 				_Replicateur.MessageNotification += Notification;
 				_Replicateur.LinkStatusChange += LienChange;
 			};
@@ -69,12 +70,12 @@ namespace FrontEnd
 
 		private void Notification(RepStream Source, RepStream.MessageNotificationEventArgs Args)
 		{
-			BeginInvoke((Action)(() => Avis(Args.Message)));
+			if (!IsDisposed && IsHandleCreated) BeginInvoke((Action)(() => Avis(Args.Message)));
 		}
 
 		private void LienChange(RepStream Source)
 		{
-			BeginInvoke((Action)(() => Lien(Source)));
+			if (!IsDisposed && IsHandleCreated) BeginInvoke((Action)(() => Lien(Source)));
 		}
 
 		private void Avis(string Message)

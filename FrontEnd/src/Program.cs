@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using System.Windows.Forms;
@@ -8,9 +11,9 @@ using LoadResources;
 using NetworkLayer.Utilitaires;
 using Npgsql;
 using RepClient;
+using RepClient.Utilitaires;
 using RepGestionSQL;
 using TemplateObjet;
-using TemplateObjet.ParamsControl;
 
 namespace FrontEnd
 {
@@ -24,6 +27,7 @@ namespace FrontEnd
 		public static int Main(string[] args)
 		{
 			Application.EnableVisualStyles();
+			Application.ThreadException += (s, e) => MessageBox.Show(e.Exception.Message, LoadPack.Translate("Erreur"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 			Thread.CurrentThread.CurrentCulture = Thread.CurrentThread.CurrentUICulture = LoadPack.CurrentCulture;
 			RepStream Replicateur;
 			try
@@ -59,9 +63,12 @@ namespace FrontEnd
 		/// </summary>
 		public static RepStream Connexion(Dictionary<string, string> a)
 		{
-			RepStream.InstallCertificatesValidation();
+			string reglages = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "BackOffice");
+			Directory.CreateDirectory(reglages);
+			RepStream.InstallCertificatesValidation(Path.Combine(reglages, "server-keys.xml"));
 			var Replicateur = new RepStream();
 			Replicateur.CertificateApprove += ApprouverCertificat;
+			Replicateur.UpdateNeeded += MiseAJour;
 			Replicateur.Open(new ProgressTraitment((object)null), a["host"], a["user"], a["pass"], new OpenConfig(), Convert.ToInt32(a["port"]));
 			try
 			{
@@ -73,7 +80,13 @@ namespace FrontEnd
 				Connexions.Ouvrir().Dispose();
 				SGBDM.ListeConnexions = Connexions;
 				SGBDM.Replicateur = Replicateur;
-				Parametre.CurrentUser.Params = new ParamsValues { Username = Replicateur.CurrentUser.Name, No_Magasin = Replicateur.CurrentService.NoMagasin };
+				using (var ctx = new RepGestionBase.ContexteMetier(Connexions.ConnectionString))
+				{
+					var p = (ralrifen_Systeme.MetierParametre)ctx.UserParams;
+					p.Username = Replicateur.CurrentUser.Name;
+					p.No_Magasin = Replicateur.CurrentService.NoMagasin;
+					Parametre.CurrentUser.Params = p;
+				}
 				return Replicateur;
 			}
 			catch
@@ -81,6 +94,45 @@ namespace FrontEnd
 				Replicateur.Close();
 				throw;
 			}
+		}
+
+		/// <summary>The service is newer than the program (set at login when no patch waits): the main window says so.</summary>
+		public static bool ServicePlusRecent;
+
+		/// <summary>The service is newer: with patches waiting in maj/, update.exe applies them and restarts the program logged in; this program ends.</summary>
+		static void MiseAJour(RepStream Source, RepStream.UpdateNeededEventArgs Args)
+		{
+			var si = LanceurMiseAJour(AppDomain.CurrentDomain.BaseDirectory, Source.Host, Source.Port, Args.User, Args.Password);
+			if (si == null)
+			{
+				ServicePlusRecent = true;
+				return;
+			}
+			Process.Start(si);
+			Environment.Exit(0);
+		}
+
+		/// <summary>
+		/// The start of update.exe (beside the program, in Dossier) for the patch folders of Dossier/maj, in name order, with its
+		/// parameters in an arguments file (FrontEnd mode: it waits for this process and restarts it logged in); null when no patch waits.
+		/// </summary>
+		public static ProcessStartInfo LanceurMiseAJour(string Dossier, string Host, int Port, string User, string Password)
+		{
+			string maj = Path.Combine(Dossier, "maj");
+			var patches = Directory.Exists(maj) ? Directory.GetDirectories(maj).OrderBy(d => d, StringComparer.Ordinal).ToList() : new List<string>();
+			if (patches.Count == 0) return null;
+			var p = new UpdateParams
+			{
+				ExeMode = UpdateParams.ExecutingMethod.FrontEnd, ExeFullFile = typeof(Program).Assembly.Location, Host = Host, Port = Port, User = User, Password = Password,
+				ProcessId = Process.GetCurrentProcess().Id, WorkingDir = Dossier, Patches = patches
+			};
+			var si = new ProcessStartInfo(Path.Combine(Dossier, "update.exe"), "argfile \"" + p.SaveIntoArgsFile() + "\"");
+			if (Environment.OSVersion.Platform == PlatformID.Unix)
+			{
+				si.Arguments = "\"" + si.FileName + "\" " + si.Arguments;
+				si.FileName = "mono";
+			}
+			return si;
 		}
 
 		/// <summary>A service away from this machine: its certificate is approved once it is in the trusted file, or when the user accepts it (it is then added).</summary>

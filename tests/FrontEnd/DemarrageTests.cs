@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using FrontEnd;
 using LienSGBDM;
 using logger;
@@ -29,11 +31,32 @@ namespace Tests.FrontEndTests
 			try
 			{
 				Assert.Same(rs, SGBDM.Replicateur);
-				Assert.Equal("caisse", ((TemplateObjet.ParamsControl.ParamsValues)Parametre.CurrentUser.Params).Username);
+				Assert.Equal("caisse", Parametre.CurrentUser.Params.Username);
 				using (var ctx = new ContexteFrontEnd(null))
 					Assert.Equal("backoffice", ctx.SqlQueryRows("SELECT current_database() AS base")[0]["base"]);
 			}
 			finally { rs.Close(); }
+		}
+
+		/// <summary>
+		/// U4 from the program: a newer service with no patch waiting lets the program go on (the window says so); with patch
+		/// folders in maj/, update.exe beside the program is handed them in name order, in FrontEnd mode, with the login.
+		/// </summary>
+		[Fact]
+		public void U4_MiseAJourAuDemarrage()
+		{
+			Program.Connexion(Program.Arguments(new[] { "host=127.0.0.1", "port=" + _F.Recent.Reglages.Port, "user=caisse", "pass=caisse" })).Close();
+			Assert.True(Program.ServicePlusRecent);
+
+			string dossier = Path.Combine(Path.GetTempPath(), "frontend-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+			Assert.Null(Program.LanceurMiseAJour(dossier, "hote", 3600, "caisse", "secret"));
+			foreach (string p in new[] { "20261218b", "20261218a" }) Directory.CreateDirectory(Path.Combine(dossier, "maj", p));
+			string[] a = Program.LanceurMiseAJour(dossier, "hote", 3600, "caisse", "secret").Arguments.Split('"');
+			Assert.Equal(dossier + "update.exe", a[1]);
+			var u = RepClient.Utilitaires.UpdateParams.ReadFromArgsFile(a[3]);
+			Assert.Equal(RepClient.Utilitaires.UpdateParams.ExecutingMethod.FrontEnd, u.ExeMode);
+			Assert.Equal(new[] { dossier + "maj/20261218a", dossier + "maj/20261218b" }, u.Patches);
+			Assert.Equal("hote:3600 caisse/secret " + dossier, u.Host + ":" + u.Port + " " + u.User + "/" + u.Password + " " + u.WorkingDir);
 		}
 	}
 }

@@ -118,7 +118,7 @@ namespace Tests.NF525
         /// <summary>
         /// E7: the Grand Total task, refused to a user without its right, closes for admin each past month
         /// (totals by VAT rate, perpetual totals chained, signed, archived) and the fiscal years one by one;
-        /// the audit export lists them and an archive checks until it is altered.
+        /// the audit export lists them and an archive checks until it is altered; a web sale then dated in a closed month goes to the limit the closing set.
         /// </summary>
         [Fact]
         public void E7_ClotureMensuelleEtAnnuelleExportEtArchive()
@@ -141,6 +141,10 @@ namespace Tests.NF525
             Assert.True(MetierGrandTotalPeriode.VerificationGrandTotalPeriode(archive));
             File.WriteAllText(archive, File.ReadAllText(archive).Replace("\t53.00\t", "\t35.00\t"));
             Assert.False(MetierGrandTotalPeriode.VerificationGrandTotalPeriode(archive));
+
+            // The closing's limit is read back by the service's next context: a web sale dated in a closed month goes to the limit.
+            Assert.Equal(200, B.Poster(BaseNF525.Vente("H3", "2026-06-10"), out string r));
+            Assert.Equal(new DateTime(2026, 11, 1), B.Sql("SELECT date_vte FROM entvte JOIN ligvte USING (no_entvte) WHERE tag = 'WEB-H3'"));
         }
 
         /// <summary>

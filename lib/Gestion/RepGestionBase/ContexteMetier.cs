@@ -29,7 +29,8 @@ namespace RepGestionBase
         {
             _Connexion = new NpgsqlConnection(ConnectionString);
             _Connexion.Open();
-            this.UserParams = UserParams ?? new ralrifen_Systeme.MetierParametre();
+            // Without params, the settings saved in table parametre (none in a database whose schema is not loaded yet).
+            this.UserParams = UserParams ?? (Colonnes("parametre").Count > 0 ? ralrifen_Systeme.MetierParametre.LoadFromParametre(this, 1) : new ralrifen_Systeme.MetierParametre());
             Logs = logger.ULog.ThreadLog;
             Parametre.CurrentUser.Params = this.UserParams;
         }

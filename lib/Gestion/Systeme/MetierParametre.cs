@@ -31,9 +31,10 @@ namespace ralrifen_Systeme
         public bool GetBool(string Nom) => Valeurs.TryGetValue(Nom, out var v) && (v == "1" || v.Equals("true", StringComparison.OrdinalIgnoreCase));
         public DateTime GetDateTime(string Nom) => Valeurs.TryGetValue(Nom, out var v) ? DateTime.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : DateTime.MinValue;
 
-        /// <summary>Repousse la date limite de saisie et l'enregistre.</summary>
+        /// <summary>Repousse la date limite de saisie et l'enregistre (une date plus tôt, d'un exercice clôturé après ses mois, la laisse).</summary>
         public void SetDateLimite(ContexteMetier ContexteMetier, DateTime Date)
         {
+            if (Date <= LimitDate) return;
             LimitDate = Date;
             Valeurs["DateLimite"] = Date.ToString("yyyy-MM-dd");
             ContexteMetier.Execute("INSERT INTO parametre (nom, valeur) VALUES ('DateLimite', @v) ON CONFLICT (nom) DO UPDATE SET valeur = @v", new Dictionary<string, object> { { "v", Valeurs["DateLimite"] } });

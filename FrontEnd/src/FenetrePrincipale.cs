@@ -57,7 +57,7 @@ namespace FrontEnd
 			{
 				Lien(_Replicateur);
 				if (Program.ServicePlusRecent)
-					Avis(LoadPack.StringFormat("Le service est en version {0}, plus récente que ce programme ({1}) : aucune mise à jour n'attend dans maj/.", _Replicateur.CurrentService.ProductRevision, LoadPack.ProductVersionToString()));
+					Avis(LoadPack.StringFormat("Le service ({0}) est plus récent que ce programme ({1}) : pas de mise à jour en attente.", _Replicateur.CurrentService.ProductRevision, LoadPack.ProductVersionToString()));
 				_Replicateur.MessageNotification += Notification;
 				_Replicateur.LinkStatusChange += LienChange;
 			};

@@ -33,9 +33,7 @@ namespace Tests.GestionVteBis
             SGBDM.ListeConnexions = new RepGestionSQL.ListeConnexions(Tests.Ventes.BaseVentes.Serveur + ";Database=gestvte_test");
             SGBDM.Replicateur = new RepClient.RepStream();
             typeof(RepClient.RepStream).GetField("_CurrentService", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(SGBDM.Replicateur, new RepClient.RepMessaging.RepServerInfos { NoMagasin = "1" });
-            var p = (TemplateObjet.ParamsControl.ParamsValues)Parametre.CurrentUser.Params;
-            p.No_Magasin = "1";
-            p.Username = "test";
+            Parametre.CurrentUser.Params = new TemplateObjet.ParamsControl.ParamsValues { No_Magasin = "1", Username = "test" };
         }
 
         public static object Sql(string SQL)

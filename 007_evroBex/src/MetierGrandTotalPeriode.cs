@@ -555,7 +555,7 @@ namespace evroBex
                 }
 
                 // prochain is the first day of the month after the reference year's fiscal-end
-                // month. For example, a 2019 code with moiref 12 gives 2020-01-01.
+                // month. For example, with moiref 12: 2020-01-01 with no finished row, 2021-01-01 after a 2019 code.
                 DateTime prochain = new DateTime(Convert.ToInt32(yearRef), moiref.Value, 1);
                 prochain = prochain.AddMonths(1);
 

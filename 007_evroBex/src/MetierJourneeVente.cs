@@ -83,7 +83,8 @@ namespace evroBex
         public static MetierJourneeVente AutoCreateVente(ContexteMetier ContexteMetier, DateTime DateVente, long No_Magasin, short Caisse, bool VteExterieur = true, bool Importation = false)
         {
             var jr = new MetierJourneeVente { VteExterieur = VteExterieur, Importation = Importation };
-            jr.Load(ContexteMetier, new ChampWhere("entvte", string.Format("entvte.no_magasin = {0} AND entvte.caisse = {1} AND entvte.date_vte = '{2}'", No_Magasin, Caisse, StringSQL.FormatSQLDate(DateVente))));
+            jr.Load(ContexteMetier, new ChampWhere("entvte", "entvte.no_magasin = @m AND entvte.caisse = @c AND entvte.date_vte = @d",
+                Parametres: new Dictionary<string, object> { { "m", No_Magasin }, { "c", (int)Caisse }, { "d", DateVente.Date } }));
             if (jr.IsCreation())
             {
                 jr._EntVte["no_magasin"] = No_Magasin;
@@ -99,7 +100,7 @@ namespace evroBex
         public static MetierJourneeVente LoadLigVte(ContexteMetier ContexteMetier, long No_LigVte, bool VteExterieur = true, bool Importation = true)
         {
             var jr = new MetierJourneeVente { VteExterieur = VteExterieur, Importation = Importation };
-            jr.Load(ContexteMetier, new ChampWhere("entvte", string.Format("entvte.no_entvte = (SELECT no_entvte FROM ligvte WHERE no_ligvte = {0})", No_LigVte)));
+            jr.Load(ContexteMetier, new ChampWhere("entvte", "entvte.no_entvte = (SELECT no_entvte FROM ligvte WHERE no_ligvte = @no)", Parametres: new Dictionary<string, object> { { "no", No_LigVte } }));
             jr.Preparer(ContexteMetier);
             return jr;
         }
@@ -108,7 +109,7 @@ namespace evroBex
         public static MetierJourneeVente LoadEntVte(ContexteMetier ContexteMetier, long No_EntVte, bool VteExterieur, bool Importation)
         {
             var jr = new MetierJourneeVente { VteExterieur = VteExterieur, Importation = Importation };
-            jr.Load(ContexteMetier, new ChampWhere("entvte", "entvte.no_entvte = " + No_EntVte));
+            jr.Load(ContexteMetier, new ChampWhere("entvte", "entvte.no_entvte = @no", Parametres: new Dictionary<string, object> { { "no", No_EntVte } }));
             jr.Preparer(ContexteMetier);
             return jr;
         }
@@ -127,13 +128,13 @@ namespace evroBex
             foreach (var no in ContexteMetier.SqlQueryListInt64("SELECT no_groupe_taxe FROM taxe"))
             {
                 var t = new TClassTable(new TRefTable("taxe", TypeRW.Read));
-                t.Read(ContexteMetier, new ChampWhere("taxe", "taxe.no_groupe_taxe = " + no));
+                t.Read(ContexteMetier, new ChampWhere("taxe", "taxe.no_groupe_taxe = @no", Parametres: new Dictionary<string, object> { { "no", no } }));
                 _Taxes[no] = t;
             }
             foreach (var no in ContexteMetier.SqlQueryListInt64("SELECT no_reglement FROM reglement WHERE quarantaine = 0 ORDER BY no_reglement"))
             {
                 var t = new TClassTable(new Ref_Reglement());
-                t.Read(ContexteMetier, new ChampWhere("reglement", "reglement.no_reglement = " + no));
+                t.Read(ContexteMetier, new ChampWhere("reglement", "reglement.no_reglement = @no", Parametres: new Dictionary<string, object> { { "no", no } }));
                 _Reglements.Add(new Reglement(t));
             }
             _MetierParamCHAuto = MetierParamCHAuto.LoadFromMagasin(ContexteMetier, GetEntVteNoMagasin());
@@ -170,7 +171,7 @@ namespace evroBex
         public MetierDebit LoadAnnulationDebit(ContexteMetier ContexteMetier, long No_LigVte)
         {
             var dr = new MetierDebit(this);
-            dr.Load(ContexteMetier, new ChampWhere("ligvte", "ligvte.no_ligvte = " + No_LigVte));
+            dr.Load(ContexteMetier, new ChampWhere("ligvte", "ligvte.no_ligvte = @no", Parametres: new Dictionary<string, object> { { "no", No_LigVte } }));
             return dr;
         }
 
@@ -186,7 +187,7 @@ namespace evroBex
         public int Cloture(ContexteMetier ContexteMetier)
         {
             if (GetEntVteNoEntVte() != null)
-                foreach (long no in ContexteMetier.SqlQueryListInt64("SELECT no_ligvte FROM ligvte WHERE no_entvte = " + GetEntVteNoEntVte()))
+                foreach (long no in ContexteMetier.SqlQueryListInt64("SELECT no_ligvte FROM ligvte WHERE no_entvte = @no", new Dictionary<string, object> { { "no", GetEntVteNoEntVte() } }))
                     if (!MetierDebit.LoadLigVte(ContexteMetier, no).IsEquilibrer())
                         return 2;
             _EntVte["findejournee"] = true;

@@ -14,7 +14,7 @@ namespace ralrifen_GestionStock.Metier.StockMagasin
 
         public static MetierMagasin LoadFromMagasin(ContexteMetier ContexteMetier, long No_Magasin)
         {
-            var r = ContexteMetier.SqlQueryRows("SELECT * FROM magasin WHERE no_magasin = " + No_Magasin);
+            var r = ContexteMetier.SqlQueryRows("SELECT * FROM magasin WHERE no_magasin = @no", new Dictionary<string, object> { { "no", No_Magasin } });
             if (r.Count == 0) throw new UEG_Exception(RALRIFENContexutel.Saisi_Code_Vide);
             return new MetierMagasin(r[0]);
         }

@@ -37,13 +37,17 @@ namespace InfosReaders
         }
 
         /// <summary>Reads the product numbered No_CritMod (No_Article: "null" when none is named).</summary>
-        public static InfosProduit CreateFromNo(TemplateObjet.Traitment Traitment, ListeConnexions Connexions, string No_Article, string No_CritMod)
+        public static InfosProduit CreateFromNo(TemplateObjet.Traitment Traitment, ListeConnexions Connexions, string No_Article, string No_CritMod) =>
+            Lire(Connexions, SQL + "WHERE c.no_critmod = @no", No_CritMod, "Produit {0} introuvable", FromRow);
+
+        /// <summary>Made from the row numbered No (@no of the SQL); the message Introuvable when there is none.</summary>
+        internal static T Lire<T>(ListeConnexions Connexions, string Sql, string No, string Introuvable, Func<Dictionary<string, object>, T> Creer)
         {
             using (var ctx = new ContexteMetier(Connexions.ConnectionString))
             {
-                var r = ctx.SqlQueryRows(SQL + "WHERE c.no_critmod = @no", new Dictionary<string, object> { { "no", Convert.ToInt32(No_CritMod) } }).FirstOrDefault();
-                if (r == null) throw new Exception(LoadResources.LoadPack.StringFormat("Produit {0} introuvable", No_CritMod));
-                return FromRow(r);
+                var r = ctx.SqlQueryRows(Sql, new Dictionary<string, object> { { "no", Convert.ToInt32(No) } }).FirstOrDefault();
+                if (r == null) throw new Exception(LoadResources.LoadPack.StringFormat(Introuvable, No));
+                return Creer(r);
             }
         }
     }
@@ -56,32 +60,20 @@ namespace InfosReaders
         public string NoLibTaille = "";
         public string Libelle = "";
 
-        public static InfosTaille CreateFromNo(TemplateObjet.Traitment Traitment, ListeConnexions Connexions, string No_LibTaille)
-        {
-            using (var ctx = new ContexteMetier(Connexions.ConnectionString))
-            {
-                var r = ctx.SqlQueryRows("SELECT no_libtaille, libelle FROM libtaille WHERE no_libtaille = @no", new Dictionary<string, object> { { "no", Convert.ToInt32(No_LibTaille) } }).FirstOrDefault();
-                if (r == null) throw new Exception(LoadResources.LoadPack.StringFormat("Taille {0} introuvable", No_LibTaille));
-                return new InfosTaille { NoLibTaille = Convert.ToString(r["no_libtaille"]), Libelle = (string)r["libelle"] };
-            }
-        }
+        public static InfosTaille CreateFromNo(TemplateObjet.Traitment Traitment, ListeConnexions Connexions, string No_LibTaille) =>
+            InfosProduit.Lire(Connexions, "SELECT no_libtaille, libelle FROM libtaille WHERE no_libtaille = @no", No_LibTaille, "Taille {0} introuvable",
+                r => new InfosTaille { NoLibTaille = Convert.ToString(r["no_libtaille"]), Libelle = (string)r["libelle"] });
     }
 
     /// <summary>A store.</summary>
     public class InfosMagasin
     {
+        public static InfosMagasin CreateFromNo(TemplateObjet.Traitment Traitment, ListeConnexions Connexions, string No_Magasin) =>
+            InfosProduit.Lire(Connexions, "SELECT no_magasin, libelle FROM magasin WHERE no_magasin = @no", No_Magasin, "Magasin {0} introuvable",
+                r => new InfosMagasin { NoMagasin = Convert.ToString(r["no_magasin"]), Libelle = (string)r["libelle"] });
+
         public string NoMagasin = "";
         public string Libelle = "";
-
-        public static InfosMagasin CreateFromNo(TemplateObjet.Traitment Traitment, ListeConnexions Connexions, string No_Magasin)
-        {
-            using (var ctx = new ContexteMetier(Connexions.ConnectionString))
-            {
-                var r = ctx.SqlQueryRows("SELECT no_magasin, libelle FROM magasin WHERE no_magasin = @no", new Dictionary<string, object> { { "no", Convert.ToInt32(No_Magasin) } }).FirstOrDefault();
-                if (r == null) throw new Exception(LoadResources.LoadPack.StringFormat("Magasin {0} introuvable", No_Magasin));
-                return new InfosMagasin { NoMagasin = Convert.ToString(r["no_magasin"]), Libelle = (string)r["libelle"] };
-            }
-        }
     }
 
     /// <summary>A client (membre).</summary>

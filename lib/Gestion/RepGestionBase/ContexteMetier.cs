@@ -79,9 +79,9 @@ namespace RepGestionBase
         }
 
         /// <summary>Calls the delegate for each row read.</summary>
-        public void SQLReader(string sql, Action<SQLReaderResult> Lecture)
+        public void SQLReader(string sql, Action<SQLReaderResult> Lecture, IDictionary<string, object> Parametres = null)
         {
-            using (var cmd = Commande(sql))
+            using (var cmd = Commande(sql, Parametres))
             using (var rd = cmd.ExecuteReader())
             {
                 var res = new SQLReaderResult(new LecteurDonnees(rd));
@@ -90,10 +90,10 @@ namespace RepGestionBase
             }
         }
 
-        public List<long> SqlQueryListInt64(string sql)
+        public List<long> SqlQueryListInt64(string sql, IDictionary<string, object> Parametres = null)
         {
             var l = new List<long>();
-            SQLReader(sql, d => { if (!d.DataReader.IsDBNull(0)) l.Add(Convert.ToInt64(d.DataReader.GetValue(0))); });
+            SQLReader(sql, d => { if (!d.DataReader.IsDBNull(0)) l.Add(Convert.ToInt64(d.DataReader.GetValue(0))); }, Parametres);
             return l;
         }
 

@@ -1,6 +1,5 @@
 using RepCommon;
 using System;
-using RepCommon;
 using System.Collections.Generic;
 using System.Linq;
 using RepGestionBase;
@@ -44,8 +43,8 @@ namespace RepMetier
         public static ListeBons LoadFromMembre(ContexteMetier ContexteMetier, List<long> No_Membres, DateTime Date, long No_Monnaies)
         {
             var l = new ListeBons(Date);
-            l.AddRange(ContexteMetier.SqlQueryListInt64(string.Format("SELECT no_bon FROM bon WHERE no_membre IN ({0}) AND quarantaine = 0 AND (date_validite IS NULL OR date_validite >= '{1}') AND (no_monnaies IS NULL OR no_monnaies = {2}) ORDER BY no_bon",
-                StringSQL.GenerationIN(No_Membres), StringSQL.FormatSQLDate(Date), No_Monnaies)));
+            l.AddRange(ContexteMetier.SqlQueryListInt64("SELECT no_bon FROM bon WHERE no_membre = ANY(@m) AND quarantaine = 0 AND (date_validite IS NULL OR date_validite >= @d) AND (no_monnaies IS NULL OR no_monnaies = @mo) ORDER BY no_bon",
+                new Dictionary<string, object> { { "m", No_Membres.ToArray() }, { "d", Date.Date }, { "mo", No_Monnaies } }));
             return l;
         }
     }
@@ -58,8 +57,8 @@ namespace RepMetier
         public static EnComptes LoadFromMembre(ContexteMetier ContexteMetier, List<long> No_Membres, DateTime Date)
         {
             var c = new EnComptes(Date);
-            ContexteMetier.SQLReader(string.Format("SELECT no_membre, sum(montant) FROM compteclient WHERE no_membre IN ({0}) AND date_mvt <= '{1}' GROUP BY no_membre", StringSQL.GenerationIN(No_Membres), StringSQL.FormatSQLDate(Date)),
-                d => c[d.DataReader.GetInt64(0)] = d.DataReader.GetDecimal(1));
+            ContexteMetier.SQLReader("SELECT no_membre, sum(montant) FROM compteclient WHERE no_membre = ANY(@m) AND date_mvt <= @d GROUP BY no_membre",
+                d => c[d.DataReader.GetInt64(0)] = d.DataReader.GetDecimal(1), new Dictionary<string, object> { { "m", No_Membres.ToArray() }, { "d", Date.Date } });
             return c;
         }
     }
@@ -76,7 +75,7 @@ namespace RepMetier
         public static MetierFacture ModifyFromNoLigVte(ContexteMetier ContexteMetier, string No_LigVte)
         {
             var f = new MetierFacture();
-            f.Load(ContexteMetier, new ChampWhere("facture", "facture.no_ligvte = " + Convert.ToInt64(No_LigVte)));
+            f.Load(ContexteMetier, new ChampWhere("facture", "facture.no_ligvte = @no", Parametres: new Dictionary<string, object> { { "no", Convert.ToInt64(No_LigVte) } }));
             return f;
         }
         public long? GetFactureNoLastFacture() => (long?)_Facture["no_lastfacture"];

@@ -39,8 +39,9 @@ namespace RepMetier
 
         public static MetierCPParam LoadFromCPParam(ContexteMetier ContexteMetier, long No_CP_Param)
         {
-            var r = ContexteMetier.SqlQueryRows("SELECT * FROM cp_param WHERE no_cp_param = " + No_CP_Param);
-            return r.Count == 0 ? null : new MetierCPParam(r[0], ContexteMetier.SqlQueryListInt64("SELECT no_magasin FROM cp_magasin WHERE no_cp_param = " + No_CP_Param));
+            var p = new Dictionary<string, object> { { "no", No_CP_Param } };
+            var r = ContexteMetier.SqlQueryRows("SELECT * FROM cp_param WHERE no_cp_param = @no", p);
+            return r.Count == 0 ? null : new MetierCPParam(r[0], ContexteMetier.SqlQueryListInt64("SELECT no_magasin FROM cp_magasin WHERE no_cp_param = @no", p));
         }
     }
 
@@ -86,16 +87,16 @@ namespace RepMetier
             return c;
         }
 
-        static MetierCPCarte Charger(ContexteMetier ContexteMetier, string Condition)
+        static MetierCPCarte Charger(ContexteMetier ContexteMetier, string Condition, IDictionary<string, object> Parametres)
         {
             var c = new MetierCPCarte();
-            c.Load(ContexteMetier, new ChampWhere("cp_carte", Condition));
+            c.Load(ContexteMetier, new ChampWhere("cp_carte", Condition, Parametres: Parametres));
             if (c.IsCreation()) return null;
             if (c._CPCarte["no_cp_param"] != null) c._MetierCPParam = MetierCPParam.LoadFromCPParam(ContexteMetier, Convert.ToInt64(c._CPCarte["no_cp_param"]));
             return c;
         }
 
-        public static MetierCPCarte LoadFromCPCarte(ContexteMetier ContexteMetier, long No_CP_Carte) => Charger(ContexteMetier, "cp_carte.no_cp_carte = " + No_CP_Carte);
+        public static MetierCPCarte LoadFromCPCarte(ContexteMetier ContexteMetier, long No_CP_Carte) => Charger(ContexteMetier, "cp_carte.no_cp_carte = @no", new Dictionary<string, object> { { "no", No_CP_Carte } });
         public static MetierCPCarte LoadFromCPCarte(ContexteMetier ContexteMetier, string Code)
         {
             var no = ContexteMetier.Execute("SELECT no_cp_carte FROM cp_carte WHERE code = @c LIMIT 1", new Dictionary<string, object> { { "c", Code ?? "" } });

@@ -129,7 +129,7 @@ namespace RepMetier
         /// <summary>Reads this row with a condition on its alias, then the rows joined to it.</summary>
         public bool Read(ContexteMetier ContexteMetier, ChampWhere Where)
         {
-            var l = ContexteMetier.SqlQueryRows("SELECT " + Ref.Alias + ".* FROM " + Ref.Table + " AS " + Ref.Alias + " WHERE " + Where.Condition + " LIMIT 1");
+            var l = ContexteMetier.SqlQueryRows("SELECT " + Ref.Alias + ".* FROM " + Ref.Table + " AS " + Ref.Alias + " WHERE " + Where.Condition + " LIMIT 1", Where.Parametres);
             if (l.Count == 0) return false;
             Charger(ContexteMetier, l[0]);
             return true;
@@ -143,7 +143,7 @@ namespace RepMetier
             {
                 var cle = this["no_" + t.Ref.Alias] ?? this[t.Ref.ClePrimaire];
                 if (cle != null)
-                    t.Read(ContexteMetier, new ChampWhere(t.Ref.Alias, t.Ref.Alias + "." + t.Ref.ClePrimaire + " = " + Convert.ToInt64(cle)));
+                    t.Read(ContexteMetier, new ChampWhere(t.Ref.Alias, t.Ref.Alias + "." + t.Ref.ClePrimaire + " = @k", Parametres: new Dictionary<string, object> { { "k", Convert.ToInt64(cle) } }));
             }
             foreach (var l in _Listes.Values)
                 l.Charger(ContexteMetier, this);
@@ -263,8 +263,9 @@ namespace RepGestionBase
     /// <summary>Condition of a read, on the alias of the table read.</summary>
     public class ChampWhere
     {
-        public ChampWhere(string Alias, string Condition, string OrderBy = "", string Limite = "") { this.Alias = Alias; this.Condition = Condition; }
+        public ChampWhere(string Alias, string Condition, string OrderBy = "", string Limite = "", IDictionary<string, object> Parametres = null) { this.Alias = Alias; this.Condition = Condition; this.Parametres = Parametres; }
         public string Alias { get; }
         public string Condition { get; }
+        public IDictionary<string, object> Parametres { get; }
     }
 }

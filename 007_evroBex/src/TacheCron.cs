@@ -46,7 +46,7 @@ namespace evroBex
             var a = Args as Ventes.ArgsMajVente ?? new Ventes.ArgsMajVente();
             var debut = a.DateDebut ?? DateTime.Today.AddDays(-1);
             var fin = a.DateFin ?? DateTime.Today;
-            foreach (long no in ContexteReplicateur.SqlQueryListInt64(string.Format("SELECT l.no_ligvte FROM ligvte AS l JOIN entvte AS e USING(no_entvte) WHERE e.date_vte BETWEEN '{0}' AND '{1}'", StringSQL.FormatSQLDate(debut), StringSQL.FormatSQLDate(fin))))
+            foreach (long no in ContexteReplicateur.SqlQueryListInt64("SELECT l.no_ligvte FROM ligvte AS l JOIN entvte AS e USING(no_entvte) WHERE e.date_vte BETWEEN @debut AND @fin", new System.Collections.Generic.Dictionary<string, object> { { "debut", debut.Date }, { "fin", fin.Date } }))
             {
                 var dv = MetierDebit.LoadLigVte(ContexteReplicateur, no);
                 if (!dv.IsEquilibrer())

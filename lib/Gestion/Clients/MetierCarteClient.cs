@@ -506,7 +506,7 @@ namespace ralrifen_Clients
             foreach (var r in ContexteMetier.SqlQueryRows("SELECT c.no_carte FROM carte AS c LEFT JOIN membre AS m USING(no_membre) WHERE c.quarantaine = 0 AND " + where + " ORDER BY c.no_carte", p))
             {
                 var m = new MetierCarteClient();
-                m.Load(ContexteMetier, new ChampWhere("carte", "carte.no_carte = " + r["no_carte"]));
+                m.Load(ContexteMetier, new ChampWhere("carte", "carte.no_carte = @k", Parametres: new Dictionary<string, object> { { "k", Convert.ToInt64(r["no_carte"]) } }));
                 m._MetierTypeCarteClient = new MetierTypeCarteClient(ContexteMetier, (long?)m._Carte["no_typecarte"]);
                 m.LoadPointsFlottants(ContexteMetier);
                 l.Add(m);
@@ -550,10 +550,10 @@ namespace ralrifen_Clients
             var c = new MetierClient();
             if (!string.IsNullOrEmpty(Cle))
                 foreach (var r in ContexteMetier.SqlQueryRows("SELECT no_membre FROM membre WHERE cleext = @v LIMIT 1", new Dictionary<string, object> { { "v", Cle } }))
-                    c.Load(ContexteMetier, new ChampWhere("membre", "membre.no_membre = " + Convert.ToInt64(r["no_membre"])));
+                    c.Load(ContexteMetier, new ChampWhere("membre", "membre.no_membre = @k", Parametres: new Dictionary<string, object> { { "k", Convert.ToInt64(r["no_membre"]) } }));
             if (c.IsCreation() && !string.IsNullOrEmpty(Mail))
                 foreach (var r in ContexteMetier.SqlQueryRows("SELECT no_membre FROM membre WHERE mail1 = @v LIMIT 1", new Dictionary<string, object> { { "v", Mail } }))
-                    c.Load(ContexteMetier, new ChampWhere("membre", "membre.no_membre = " + Convert.ToInt64(r["no_membre"])));
+                    c.Load(ContexteMetier, new ChampWhere("membre", "membre.no_membre = @k", Parametres: new Dictionary<string, object> { { "k", Convert.ToInt64(r["no_membre"]) } }));
             if (c.IsCreation())
             {
                 if (!Creer) return null;

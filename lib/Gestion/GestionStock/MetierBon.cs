@@ -45,7 +45,7 @@ namespace ralrifen_GestionStock.Metier.Vente
         {
             if (No_Bon == null) return null;
             var b = new MetierBon();
-            b.Load(ContexteMetier, new ChampWhere("bon", "bon.no_bon = " + No_Bon));
+            b.Load(ContexteMetier, new ChampWhere("bon", "bon.no_bon = @k", Parametres: new Dictionary<string, object> { { "k", No_Bon.Value } }));
             return b.IsCreation() ? null : b;
         }
 
@@ -156,7 +156,7 @@ namespace ralrifen_GestionStock.Metier.Vente
         public static MetierSuiviService LoadFromSuiviService(ContexteMetier ContexteMetier, long No_TS_Suivis)
         {
             var s = new MetierSuiviService();
-            s.Load(ContexteMetier, new ChampWhere("ts_suivis", "ts_suivis.no_ts_suivis = " + No_TS_Suivis));
+            s.Load(ContexteMetier, new ChampWhere("ts_suivis", "ts_suivis.no_ts_suivis = @k", Parametres: new Dictionary<string, object> { { "k", No_TS_Suivis } }));
             return s;
         }
         public long? GetTSSuivieNoTSSuivis() => (long?)_Suivi["no_ts_suivis"];

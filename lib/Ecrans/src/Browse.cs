@@ -59,10 +59,10 @@ namespace Browse
     {
         public bool AutoGt { get; set; }
         /// <summary>Summed over the records of a row and in the total line.</summary>
-        public bool AutoTotal { get; set; }
+        public new bool AutoTotal { get; set; }
         public string ChampSQL { get; set; } = "";
         public int ImageIndex { get; set; } = -1;
-        public string InfoToolTip { get; set; } = "";
+        public new string InfoToolTip { get; set; } = "";
         /// <summary>A cell equal to the one above it is left blank.</summary>
         public bool VideSiDouble { get; set; }
         public bool NonVisible { get; set; }
@@ -70,7 +70,7 @@ namespace Browse
         internal FormatHeaderType? Format;
         internal string[] ChampsFormat;
 
-        public int Index { get { return ListView == null ? -1 : ListView.Columns.IndexOf(this); } }
+        public new int Index { get { return ListView == null ? -1 : ListView.Columns.IndexOf(this); } }
 
         /// <summary>The SQL expressions read for the column.</summary>
         internal string[] Champs
@@ -195,7 +195,7 @@ namespace Browse
         public bool SupportLocalization { get; set; }
         public bool UneLigneSur_2 { get; set; }
         public ImageList SmallImageList { get; set; }
-        public List<BStyle> StyleCase { get; } = new List<BStyle>();
+        public new List<BStyle> StyleCase { get; } = new List<BStyle>();
         public int DistanceAvecleBord { get; set; } = 1;
         public int HauteurScrollBarH { get { return SystemInformation.HorizontalScrollBarHeight; } }
 

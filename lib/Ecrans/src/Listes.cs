@@ -414,7 +414,7 @@ namespace Listes
 
         public string TypeFormSaisie { get; set; }
         public bool ActiveLecture { get; set; }
-        public bool FenetrePop { get; set; }
+        public new bool FenetrePop { get; set; }
         public byte SelectNiveauTree { get; set; }
         public Button BSelect { get; set; }
         public Button BClone { get; set; }

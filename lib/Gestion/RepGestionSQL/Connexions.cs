@@ -48,7 +48,7 @@ namespace RepGestionSQL
         }
 
         /// <summary>Stops the reading when the work it serves was cancelled.</summary>
-        public void CancelCheck()
+        public override void CancelCheck()
         {
             _Source?.CancelCheck();
         }

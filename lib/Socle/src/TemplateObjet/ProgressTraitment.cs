@@ -49,7 +49,7 @@ namespace TemplateObjet
 			_Canceled.Set();
 		}
 
-		public void CancelCheck()
+		public override void CancelCheck()
 		{
 			if (IsCanceled) throw new CancelException();
 		}

@@ -50,8 +50,8 @@ namespace logger
 
 		private bool LoadFile(int FilePos)
 		{
+			if (FilePos != _FilePos) _LinePos = -1;   // le même fichier relu garde sa ligne courante
 			_FilePos = FilePos;
-			_LinePos = -1;
 			if (FilePos >= _Indexes.Count) { _Lines = new string[0]; return false; }
 			using (var s = new FileStream(_System.FileName(_NUR, _Indexes[FilePos]), FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
 			using (var rd = new StreamReader(s))
@@ -67,8 +67,10 @@ namespace logger
 		public bool ReadNext()
 		{
 			if (_FilePos < 0 && !LoadFile(0)) return false;
+			// au bout du dernier fichier, il est relu : les lignes écrites depuis suivent
+			if (_LinePos + 1 >= _Lines.Length && _FilePos == _Indexes.Count - 1) LoadFile(_FilePos);
 			while (_LinePos + 1 >= _Lines.Length)
-				if (!LoadFile(_FilePos + 1)) { CurrentParsedLine = null; return false; }
+				if (_FilePos + 1 >= _Indexes.Count || !LoadFile(_FilePos + 1)) { CurrentParsedLine = null; return false; }
 			var line = new ULogParsedLine(_Lines[++_LinePos], 1.0);
 			if (_To.HasValue && line.Date > _To.Value) { _LinePos--; CurrentParsedLine = null; return false; }
 			CurrentParsedLine = line;

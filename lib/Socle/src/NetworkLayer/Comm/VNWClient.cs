@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using NetworkLayer.Stats;
 using NetworkLayer.Utilitaires;
@@ -24,7 +25,7 @@ namespace NetworkLayer.Comm
 		private readonly Dictionary<string, List<NetworkNoticeHandler>> _Interceptors = new Dictionary<string, List<NetworkNoticeHandler>>();
 		private readonly object _WriteLock = new object();
 		private DateTime _LastReceived = DateTime.UtcNow;
-		private int _ClosedRaised = 1;
+		private StrongBox<int> _ClosedRaised = new StrongBox<int>(1);   // propre à chaque lien : 1 une fois Closed levé
 
 		public VNWCapabilities EndPointCaps { get; private set; } = new VNWCapabilities();
 		public VNWLinkDuplexStats Stats { get; set; } = new VNWLinkDuplexStats();
@@ -36,7 +37,7 @@ namespace NetworkLayer.Comm
 
 		public bool IsConnected
 		{
-			get { var t = _Tcp; return t != null && t.Connected && _ClosedRaised == 0; }
+			get { var t = _Tcp; return t != null && t.Connected && _ClosedRaised.Value == 0; }
 		}
 
 		/// <summary>Temps écoulé depuis le dernier paquet reçu.</summary>
@@ -76,8 +77,8 @@ namespace NetworkLayer.Comm
 			EndPointCaps = new VNWCapabilities();
 			_Answers = new BlockingCollection<VNWPacket>();
 			_LastReceived = DateTime.UtcNow;
-			_ClosedRaised = 0;
-			ListenThread = new Thread(Listen) { IsBackground = true, Name = "VNWClient " + Host + ":" + Port };
+			var stream = _Stream; var answers = _Answers; var closed = _ClosedRaised = new StrongBox<int>(0);
+			ListenThread = new Thread(() => Listen(stream, answers, closed)) { IsBackground = true, Name = "VNWClient " + Host + ":" + Port };
 			ListenThread.Start();
 		}
 
@@ -120,10 +121,8 @@ namespace NetworkLayer.Comm
 			throw new TimeoutException();
 		}
 
-		private void Listen()
+		private void Listen(NetworkStream stream, BlockingCollection<VNWPacket> answers, StrongBox<int> closed)
 		{
-			var stream = _Stream;
-			var answers = _Answers;
 			try
 			{
 				VNWPacket p;
@@ -135,9 +134,12 @@ namespace NetworkLayer.Comm
 					else answers.Add(p);
 				}
 			}
-			catch (Exception) { }
+			catch (Exception e)
+			{
+				if (closed.Value == 0) logger.ULog.AppLog.Warning(e, "Lien {0} coupé", RemoteEndPoint);
+			}
 			answers.CompleteAdding();
-			RaiseClosed();
+			RaiseClosed(closed);
 		}
 
 		private void DispatchNotice(string Head, string Msg)
@@ -160,9 +162,9 @@ namespace NetworkLayer.Comm
 			}
 		}
 
-		private void RaiseClosed()
+		private void RaiseClosed(StrongBox<int> closed)
 		{
-			if (Interlocked.Exchange(ref _ClosedRaised, 1) == 0 && Closed != null) Closed(this, EventArgs.Empty);
+			if (Interlocked.Exchange(ref closed.Value, 1) == 0 && Closed != null) Closed(this, EventArgs.Empty);
 		}
 
 		public void Close()
@@ -172,7 +174,7 @@ namespace NetworkLayer.Comm
 			{
 				try { tcp.Close(); } catch { }
 				_Answers.CompleteAdding();
-				RaiseClosed();
+				RaiseClosed(_ClosedRaised);
 			}
 		}
 	}

@@ -52,13 +52,13 @@ namespace NetworkLayer.Utilitaires
 		}
 
 		/// <summary>
-		/// Télécharge Url dans OutPath (un fichier temporaire si null). Avec Resume, un fichier déjà en partie là
-		/// est complété (en-tête Range) ; une coupure est reprise jusqu'à MaxRetries fois.
+		/// Télécharge Url dans OutPath (un fichier temporaire si null), qui est remplacé. Avec Resume, une coupure
+		/// est reprise (en-tête Range) là où ce téléchargement en était, jusqu'à MaxRetries fois.
 		/// </summary>
 		public DownloadedFile Download(ProgressTraitment Traitment, string Url, string OutPath, bool Resume, int MaxRetries)
 		{
 			if (OutPath == null) OutPath = Path.GetTempFileName();
-			else if (!Resume && File.Exists(OutPath)) File.Delete(OutPath);
+			else if (File.Exists(OutPath)) File.Delete(OutPath);
 			while (true)
 			{
 				Traitment.CancelCheck();

@@ -86,35 +86,35 @@ namespace RepClient
                     // If no client can be had, the lines stay queued for a later pass.
                     if (hc == null)
                         break;
-                        try
+                    try
+                    {
+                        HttpWebRequest postRequest = hc.GetWebRequest("/core/api/Logs.Propagate", null);
+                        postRequest.Method = "POST";
+                        using (StreamWriter strWriter = new StreamWriter(postRequest.GetRequestStream()))
                         {
-                            HttpWebRequest postRequest = hc.GetWebRequest("/core/api/Logs.Propagate", null);
-                            postRequest.Method = "POST";
-                            using (StreamWriter strWriter = new StreamWriter(postRequest.GetRequestStream()))
+                            string nextLogLine = null;
+                            do
                             {
-                                string nextLogLine = null;
-                                do
-                                {
-                                    lock (_LogsToSend)
-                                        nextLogLine = _LogsToSend.Count > 0 ? _LogsToSend.Dequeue() : null;
+                                lock (_LogsToSend)
+                                    nextLogLine = _LogsToSend.Count > 0 ? _LogsToSend.Dequeue() : null;
 
-                                    if (nextLogLine != null)
-                                    strWriter.WriteLine(nextLogLine);
-                                }
-                                while(nextLogLine != null);
+                                if (nextLogLine != null)
+                                strWriter.WriteLine(nextLogLine);
                             }
+                            while(nextLogLine != null);
+                        }
 
-                            // The response has to be obtained for the POST to complete; its body
-                            // is ignored.
-                            using (WebResponse reponse = postRequest.GetResponse())
-                                ;
-                        }
-                        catch (WebException)
-                        {
-                            // Lines already dequeued into the failed request are not put back.
-                            _HttpClient = null;
-                            throw;
-                        }
+                        // The response has to be obtained for the POST to complete; its body
+                        // is ignored.
+                        using (WebResponse reponse = postRequest.GetResponse())
+                            ;
+                    }
+                    catch (WebException)
+                    {
+                        // Lines already dequeued into the failed request are not put back.
+                        _HttpClient = null;
+                        throw;
+                    }
                 }
             }
         }

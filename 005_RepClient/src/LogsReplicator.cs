@@ -207,7 +207,7 @@ namespace RepClient
 
                                         _Traitment.Logs.DoStep("envoi des journaux ({0}/{1})", idx2Position.Key, logReader.CurrentPosition);
 
-                                        HttpWebRequest postRequest = connection.GetWebRequest(string.Format("/core/api/Logs.Propagate"), null);
+                                        HttpWebRequest postRequest = connection.GetWebRequest(string.Format("/core/api/Logs.Propagate?NUR={0}", idx2Position.Key), null);
                                         postRequest.Method = "POST";
                                         using (StreamWriter strWriter = new StreamWriter(postRequest.GetRequestStream()))
                                         {

@@ -99,14 +99,14 @@ namespace Replicateur
 						using (var rd = new StreamReader(rq.InputStream, Encoding.UTF8))
 						{
 							string lignes = rd.ReadToEnd();
-							lock (this) File.AppendAllText(JournauxRecus, lignes);
+							lock (this) File.AppendAllText(JournauxRecus(rq.QueryString["NUR"]), lignes);
 						}
 						Texte(rp, 200, "true");
 						return;
 					case "/core/api/Logs.RetrievePosition":
 						string derniere = "";
 						lock (this)
-							if (File.Exists(JournauxRecus)) derniere = File.ReadLines(JournauxRecus).LastOrDefault(l => l != "") ?? "";
+							if (File.Exists(JournauxRecus(rq.QueryString["NUR"]))) derniere = File.ReadLines(JournauxRecus(rq.QueryString["NUR"])).LastOrDefault(l => l != "") ?? "";
 						Texte(rp, 200, derniere);
 						return;
 					case "/api/Files/Media/Photo":
@@ -125,10 +125,10 @@ namespace Replicateur
 			}
 		}
 
-		/// <summary>Lignes reçues par Logs.Propagate ; la dernière est la position rendue par Logs.RetrievePosition.</summary>
-		public string JournauxRecus
+		/// <summary>Lignes de la piste NUR reçues par Logs.Propagate (recus.NUR.log ; recus.log pour celles du poste, sans piste) ; la dernière est la position de la piste rendue par Logs.RetrievePosition.</summary>
+		public string JournauxRecus(string NUR)
 		{
-			get { return Path.Combine(_Service.DossierFichiers, "journaux", "recus.log"); }
+			return Path.Combine(_Service.DossierFichiers, "journaux", NUR == null ? "recus.log" : "recus." + int.Parse(NUR) + ".log");
 		}
 
 		internal static void Texte(HttpListenerResponse Rp, int Code, string Texte)

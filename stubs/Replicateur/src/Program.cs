@@ -21,6 +21,8 @@ namespace Replicateur
 			string fichier = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "replicateur.xml"));
 			var reglages = Reglages.LoadFromXmlFile(fichier);
 			if (reglages == null) { Console.Error.WriteLine("Réglages illisibles : " + fichier); return 1; }
+			// XmlSerializer fait une liste vide d'un <NoMagasins> absent : absent, la vente web admet tout magasin (null)
+			if (System.Xml.Linq.XDocument.Load(fichier).Root.Element("WebConnect")?.Element("NoMagasins") == null) reglages.WebConnect.NoMagasins = null;
 			string dossier = Path.GetDirectoryName(fichier);
 			ULog.AppLog = new ULog(new ULogSystem(Path.Combine(dossier, "journaux")), 0, "app");
 			using (var service = new Service(reglages, dossier))

@@ -11,7 +11,7 @@ namespace Replicateur
 	/// <summary>
 	/// POST /api/WebConnect/Vente : une vente du web (JSON de MetierDebit.WebConnectVenteUpdateable) passée à
 	/// CreateMetierDebit avec la configuration WebConnect des réglages, enregistrée ; la réponse est la
-	/// requête avec les clés de la vente (NoTicket, CodeDebit). Une vente refusée rend 400 et son message.
+	/// requête avec les clés de la vente (NoTicket, CodeTicket, CodeDebit). Une vente refusée rend 400 et son message.
 	/// </summary>
 	internal static class WebConnectVente
 	{
@@ -35,6 +35,7 @@ namespace Replicateur
 			}
 			vente.NoTicket = dv.GetLigVteNoLigVte().Value;
 			vente.CodeDebit = dv.GetLigVteNDebit()?.ToString();
+			vente.CodeTicket = Signature.FormatNF525DocumentTicket(vente.NoTicket);
 			Service.Logs.Info("Vente web {0} : ticket {1}", vente.RefExt, vente.NoTicket);
 			ApiHttp.Texte(Rp, 200, JsonConvert.SerializeObject(vente));
 		}

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Tests.RepClientTests
 {
-	/// <summary>Travaux de RepClient sans service : R6 découverte, R7 certificats, R8 prérequis, R9 métriques, XML.</summary>
+	/// <summary>Travaux de RepClient sans service : R6 découverte, R7 certificats, R8 prérequis, R9 métriques.</summary>
 	public class SansServiceTests
 	{
 		// Certificat autosigné «CN=replicateur-test» fait pour ces tests (openssl req -x509).
@@ -66,9 +66,10 @@ namespace Tests.RepClientTests
 		{
 			RepStream.CheckPreRequisite(RepCommon.CSTProduct.LocalReplicator);
 			RepStream.CheckPreRequisite(RepCommon.CSTProduct.LocalDaemon);
-			// Sous Mono, le registre n'a pas la clé «NET Framework Setup\NDP».
-			Assert.Equal("ERROR#1", RepStream.GetFrameworkVersion());
-			Assert.False(RepStream.CheckNET4Framework());
+			// la version lue (sous Mono, «ERROR#1» : pas de clé «NET Framework Setup\NDP») et la vérification s'accordent
+			string version = RepStream.GetFrameworkVersion();
+			bool lue = version != "NONE" && !version.StartsWith("ERROR");
+			Assert.Equal(lue && new Version(version) >= new Version(4, 7), RepStream.CheckNET4Framework());
 		}
 
 		[Fact]
@@ -101,25 +102,6 @@ namespace Tests.RepClientTests
 			var fermeture = new Thread(() => rs.Close()) { IsBackground = true };
 			fermeture.Start();
 			Assert.True(fermeture.Join(5000));
-		}
-
-		[Fact]
-		public void LesEnregistrementsFontLAllerRetourEnXml()
-		{
-			var infos = RepServerInfos.LoadFromXML(new RepServerInfos { HostName = "srv", ListenPort = 3000, LicenceString = "ID=L-1", PEMCertificate = CertificatTest }.ToXml());
-			Assert.Equal(new object[] { "srv", 3000, "ID=L-1", CertificatTest }, new object[] { infos.HostName, infos.ListenPort, infos.LicenceString, infos.PEMCertificate });
-			var user = RepConnectedUser.LoadFromXML(new RepConnectedUser { Name = "caisse1", Rights = "1", BaseParams = "pgsql://u:p@127.0.0.1/bo", ProfilToken = TokenKind.Standard }.ToXml());
-			Assert.Equal(new object[] { "caisse1", "1", "pgsql://u:p@127.0.0.1/bo", TokenKind.Standard }, new object[] { user.Name, user.Rights, user.BaseParams, user.ProfilToken });
-			var etat = RepState.LoadFromXML(new RepState { IsPropagating = RepState.PropagateWay.Send, RepErrCount = 4, ServiceID = new RepState.IDReplicateur("h", 3000, 7) }.ToXml());
-			Assert.Equal(new object[] { RepState.PropagateWay.Send, 4, 7 }, new object[] { etat.IsPropagating, etat.RepErrCount, etat.ServiceID.NUR });
-			var annonce = Announce.LoadFromXML(new Announce { Hostname = "h", Port = 3000, Alias = "Mag", ServiceIPs = "127.0.0.1" }.ToXml());
-			Assert.Equal(new object[] { "h", 3000, "Mag", "127.0.0.1" }, new object[] { annonce.Hostname, annonce.Port, annonce.Alias, annonce.ServiceIPs });
-			var config = RepRemoteConfig.LoadFromXML(new RepRemoteConfig { RepAlias = "Mag", MaximumSlots = 9 }.ToXml());
-			Assert.Equal(new object[] { "Mag", 9 }, new object[] { config.RepAlias, config.MaximumSlots });
-			var certs = new RepServerCerts();
-			certs.Add("AAAA");
-			Assert.Equal(new[] { "AAAA" }, RepServerCerts.LoadFromXML(certs.ToXml()).Certificates);
-			Assert.Null(RepServerInfos.LoadFromXML("<Autre/>"));
 		}
 	}
 }

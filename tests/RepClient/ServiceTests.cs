@@ -139,12 +139,14 @@ namespace Tests.RepClientTests
 				Assert.Equal(42, new NpgsqlCommand("select n from " + table, cn).ExecuteScalar());
 				new NpgsqlCommand("drop table " + table, cn).ExecuteNonQuery();
 
-				var long_ = new RepQueuedWork { Libelle = "long" };
+				var long_ = new RepQueuedWork { Libelle = "long " + table };
 				long_.Requetes.Add("select pg_sleep(60)");
 				var abandon = new ProgressTraitment(null);
-				ThreadPool.QueueUserWorkItem(_ => { Thread.Sleep(1000); abandon.SystemCancel(); });
+				Func<NpgsqlConnection, object> etat = c => { var q = new NpgsqlCommand("select etat from rep_file_travaux where libelle = @l", c); q.Parameters.AddWithValue("l", long_.Libelle); return q.ExecuteScalar(); };
+				// annulé une fois le travail reçu par le service (sa ligne dans la file), non au bout d'un temps fixé
+				ThreadPool.QueueUserWorkItem(_ => { using (var c = new NpgsqlConnection(_F.Courant.ChaineConnexion())) { c.Open(); while (etat(c) == null) Thread.Sleep(50); } abandon.SystemCancel(); });
 				Assert.Throws<CancelException>(() => rs.EnqueueWork(abandon, long_));
-				Assert.Equal("annulé", new NpgsqlCommand("select etat from rep_file_travaux where libelle = 'long' order by id desc limit 1", cn).ExecuteScalar());
+				Assert.Equal("annulé", etat(cn));
 			}
 			rs.Close();
 		}
@@ -164,6 +166,9 @@ namespace Tests.RepClientTests
 			File.WriteAllBytes(copie, contenu.Take(1000).ToArray());
 			Assert.Equal(contenu.Length, rs.DownloadFile(t, "essai/fichier.bin", copie).Length);
 			Assert.Equal(contenu, File.ReadAllBytes(copie));
+			File.WriteAllBytes(copie, new byte[contenu.Length]); // une copie périmée de même taille n'est pas prise pour complète
+			rs.DownloadFile(t, "essai/fichier.bin", copie);
+			Assert.Equal(contenu, File.ReadAllBytes(copie));
 			rs.DeleteFile(t, "essai/fichier.bin");
 			Assert.False(File.Exists(Path.Combine(_F.Recent.DossierFichiers, "essai", "fichier.bin")));
 
@@ -178,7 +183,7 @@ namespace Tests.RepClientTests
 		[Fact]
 		public void R5_JournauxEnvoyesEtRejouesDepuisLaPositionDuService()
 		{
-			string recus = Path.Combine(_F.Recent.DossierFichiers, "journaux", "recus.log");
+			string recus = Path.Combine(_F.Recent.DossierFichiers, "journaux", "recus.3.log");
 			Directory.CreateDirectory(Path.GetDirectoryName(recus));
 			var systeme = new ULogSystem(Path.Combine(Path.GetTempPath(), "journaux-" + Guid.NewGuid().ToString("N")));
 			var lignes = Enumerable.Range(1, 4).Select(i => string.Format("2026-01-0{0} 10:00:00.000|INFO|essai|ligne {0}", i)).ToArray();
@@ -192,11 +197,14 @@ namespace Tests.RepClientTests
 				rs.StartReplicateLogs();
 				for (int i = 0; i < 150 && !File.ReadAllText(recus).Contains("ligne 4"); i++) Thread.Sleep(200);
 				Assert.Equal(new[] { lignes[1], lignes[2], lignes[3] }, File.ReadAllLines(recus));
+				systeme.Write(3, "2026-01-05 10:00:00.000|INFO|essai|ligne 5"); // écrite après le premier envoi
+				for (int i = 0; i < 150 && !File.ReadAllText(recus).Contains("ligne 5"); i++) Thread.Sleep(200);
+				Assert.EndsWith("ligne 5", File.ReadAllLines(recus).Last());
 
 				rs.StartLogsPipeline();
 				rs.QueueLogs("ligne du poste");
 				rs.FlushLogs();
-				Assert.Equal("ligne du poste", File.ReadAllLines(recus).Last());
+				Assert.Equal("ligne du poste", File.ReadAllLines(Path.Combine(_F.Recent.DossierFichiers, "journaux", "recus.log")).Last());
 			}
 			finally
 			{
@@ -209,6 +217,13 @@ namespace Tests.RepClientTests
 		public void R10_FermetureEtDeconnexion()
 		{
 			var rs = _F.Ouvrir(_F.Courant);
+			// fermée puis rouverte aussitôt, la session tient (l'écoute de l'ancien lien ne ferme pas le nouveau)
+			for (int i = 0; i < 5; i++)
+			{
+				rs.Close();
+				rs.Open(new ProgressTraitment(null), "127.0.0.1", "admin", "admin", new OpenConfig(), _F.Courant.Reglages.Port);
+				Assert.Equal(RepProtocol.UnknowedCmd, rs.Send(new ProgressTraitment(null), "inconnue").AnswerCode);
+			}
 			var etats = new ConcurrentQueue<RepClient.Constantes.RepLinkStatus>();
 			rs.LinkStatusChange += r => etats.Enqueue(r.LinkState);
 			rs.Close();

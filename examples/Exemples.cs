@@ -83,7 +83,7 @@ namespace Exemples
 			rs.StartLogsPipeline();
 			rs.QueueLogs("ligne envoyée par le pipeline");
 			rs.FlushLogs();
-			Console.WriteLine("Pipeline, dernière ligne du service : " + rs.WebAPI.GetString(t, "Logs.RetrievePosition?NUR=1"));
+			Console.WriteLine("Pipeline, dernière ligne du service : " + rs.WebAPI.GetString(t, "Logs.RetrievePosition"));
 
 			var envoi = new ManualResetEvent(false);
 			new MetricsManager(null, (m, donnees, etag) =>

@@ -16,4 +16,7 @@ service=$!
 trap 'kill $service 2>/dev/null' EXIT
 for i in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/"$port") 2>/dev/null && break; sleep 0.2; done
 user=${1:-admin}; pass=${2:-admin}; shift $(( $# < 2 ? $# : 2 ))
+# No X input method: with one, Mono's key lookup (Xutf8LookupString) crashed the program on the keys that
+# windows send themselves (e.g. «Créer» in Réservations), under Xvfb + openbox with LANG=C.UTF-8.
+export MONO_WINFORMS_XIM_STYLE=disabled
 mono bin/FrontEnd/FrontEnd.exe "host=127.0.0.1" "port=$port" "user=$user" "pass=$pass" "$@"

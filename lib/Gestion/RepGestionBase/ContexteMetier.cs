@@ -29,8 +29,8 @@ namespace RepGestionBase
         {
             _Connexion = new NpgsqlConnection(ConnectionString);
             _Connexion.Open();
-            // Without params, the settings saved in table parametre (none in a database whose schema is not loaded yet).
-            this.UserParams = UserParams ?? (Colonnes("parametre").Count > 0 ? ralrifen_Systeme.MetierParametre.LoadFromParametre(this, 1) : new ralrifen_Systeme.MetierParametre());
+            // Without params, the settings saved in table parametre.
+            this.UserParams = UserParams ?? ralrifen_Systeme.MetierParametre.LoadFromParametre(this, 1);
             Logs = logger.ULog.ThreadLog;
             Parametre.CurrentUser.Params = this.UserParams;
         }

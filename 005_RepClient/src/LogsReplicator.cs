@@ -182,7 +182,8 @@ namespace RepClient
                                                 // The reply is the last line the supervisor holds.
                                                 // The reader jumps to its date, then moves on until
                                                 // it passes that date or finds the identical line,
-                                                // so a line is not sent twice.
+                                                // so a line is not sent twice; a line past that date
+                                                // is placed before, so the send loop sends it.
                                                 ULogParsedLine derniereLigne = new ULogParsedLine(result2, 1.0);
                                                 logReader = LogReader.CreateForNUR(_Traitment.Logs.LogSystem, idx2Position.Key, 0, derniereLigne.Date, null);
                                                 logReader.JumpToDateTime(derniereLigne.Date);
@@ -194,6 +195,8 @@ namespace RepClient
                                                         if (!logReader.ReadNext())
                                                             break;
                                                     }
+                                                if (logReader.CurrentParsedLine != null && logReader.CurrentParsedLine.OriginalLine != derniereLigne.OriginalLine)
+                                                    logReader = LogReader.CreateForNUR(_Traitment.Logs.LogSystem, idx2Position.Key, 0, logReader.CurrentParsedLine.Date, null);
                                             }
 
                                             idx2Position.Value.LogReader = logReader;

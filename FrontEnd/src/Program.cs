@@ -8,6 +8,7 @@ using System.Threading;
 using System.Windows.Forms;
 using LienSGBDM;
 using LoadResources;
+using logger;
 using NetworkLayer.Utilitaires;
 using Npgsql;
 using RepClient;
@@ -63,15 +64,15 @@ namespace FrontEnd
 		/// </summary>
 		public static RepStream Connexion(Dictionary<string, string> a)
 		{
-			string reglages = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "BackOffice");
-			Directory.CreateDirectory(reglages);
-			RepStream.InstallCertificatesValidation(Path.Combine(reglages, "server-keys.xml"));
+			Directory.CreateDirectory(Reglages);
+			RepStream.InstallCertificatesValidation(Path.Combine(Reglages, "server-keys.xml"));
 			var Replicateur = new RepStream();
 			Replicateur.CertificateApprove += ApprouverCertificat;
 			Replicateur.UpdateNeeded += MiseAJour;
 			Replicateur.Open(new ProgressTraitment((object)null), a["host"], a["user"], a["pass"], new OpenConfig(), Convert.ToInt32(a["port"]));
 			try
 			{
+				if (Replicateur.CurrentUser == null) throw new UEG_Exception(CodeExceptionUEG.BadServicePassword);
 				var url = VNWURL.FromString(Replicateur.CurrentUser.BaseParams);
 				var Connexions = new ListeConnexions(new NpgsqlConnectionStringBuilder
 				{
@@ -96,13 +97,16 @@ namespace FrontEnd
 			}
 		}
 
+		/// <summary>The program's settings folder: trusted certificates, column widths, patches waiting (maj/).</summary>
+		public static readonly string Reglages = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "BackOffice");
+
 		/// <summary>The service is newer than the program (set at login when no patch waits): the main window says so.</summary>
 		public static bool ServicePlusRecent;
 
-		/// <summary>The service is newer: with patches waiting in maj/, update.exe applies them and restarts the program logged in; this program ends.</summary>
+		/// <summary>The service is newer: with patches waiting in the settings' maj/, update.exe applies them and restarts the program logged in; this program ends.</summary>
 		static void MiseAJour(RepStream Source, RepStream.UpdateNeededEventArgs Args)
 		{
-			var si = LanceurMiseAJour(AppDomain.CurrentDomain.BaseDirectory, Source.Host, Source.Port, Args.User, Args.Password);
+			var si = LanceurMiseAJour(AppDomain.CurrentDomain.BaseDirectory, Path.Combine(Reglages, "maj"), Source.Host, Source.Port, Args.User, Args.Password);
 			if (si == null)
 			{
 				ServicePlusRecent = true;
@@ -113,12 +117,12 @@ namespace FrontEnd
 		}
 
 		/// <summary>
-		/// The start of update.exe (beside the program, in Dossier) for the patch folders of Dossier/maj, in name order, with its
+		/// The start of update.exe (beside the program, in Dossier) for the patch folders of maj, in name order, with its
 		/// parameters in an arguments file (FrontEnd mode: it waits for this process and restarts it logged in); null when no patch waits.
+		/// maj lies outside Dossier: update.exe deletes the DLLs under Dossier that its patch does not hold, the later patches' too.
 		/// </summary>
-		public static ProcessStartInfo LanceurMiseAJour(string Dossier, string Host, int Port, string User, string Password)
+		public static ProcessStartInfo LanceurMiseAJour(string Dossier, string maj, string Host, int Port, string User, string Password)
 		{
-			string maj = Path.Combine(Dossier, "maj");
 			var patches = Directory.Exists(maj) ? Directory.GetDirectories(maj).OrderBy(d => d, StringComparer.Ordinal).ToList() : new List<string>();
 			if (patches.Count == 0) return null;
 			var p = new UpdateParams

@@ -25,6 +25,8 @@ namespace Tests.FrontEndTests
 			var args = new[] { "host=127.0.0.1", "port=" + _F.Courant.Reglages.Port, "user=caisse", "pass=faux" };
 			var refus = Assert.Throws<UEG_Exception>(() => Program.Connexion(Program.Arguments(args)));
 			Assert.Equal((int)CodeExceptionUEG.BadServicePassword, refus.Code);
+			refus = Assert.Throws<UEG_Exception>(() => Program.Connexion(Program.Arguments(new[] { args[0], args[1], "user=" })));
+			Assert.Equal((int)CodeExceptionUEG.BadServicePassword, refus.Code);
 
 			args[3] = "pass=caisse";
 			var rs = Program.Connexion(Program.Arguments(args));
@@ -40,7 +42,8 @@ namespace Tests.FrontEndTests
 
 		/// <summary>
 		/// U4 from the program: a newer service with no patch waiting lets the program go on (the window says so); with patch
-		/// folders in maj/, update.exe beside the program is handed them in name order, in FrontEnd mode, with the login.
+		/// folders in the settings' maj/ (not the program's folder, whose DLLs update.exe purges), update.exe beside the program
+		/// is handed them in name order, in FrontEnd mode, with the login.
 		/// </summary>
 		[Fact]
 		public void U4_MiseAJourAuDemarrage()
@@ -49,13 +52,15 @@ namespace Tests.FrontEndTests
 			Assert.True(Program.ServicePlusRecent);
 
 			string dossier = Path.Combine(Path.GetTempPath(), "frontend-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
-			Assert.Null(Program.LanceurMiseAJour(dossier, "hote", 3600, "caisse", "secret"));
-			foreach (string p in new[] { "20261218b", "20261218a" }) Directory.CreateDirectory(Path.Combine(dossier, "maj", p));
-			string[] a = Program.LanceurMiseAJour(dossier, "hote", 3600, "caisse", "secret").Arguments.Split('"');
+			string maj = Path.Combine(Path.GetTempPath(), "reglages-" + Guid.NewGuid().ToString("N"), "maj");
+			Directory.CreateDirectory(Path.Combine(dossier, "maj", "20261217"));
+			Assert.Null(Program.LanceurMiseAJour(dossier, maj, "hote", 3600, "caisse", "secret"));
+			foreach (string p in new[] { "20261218b", "20261218a" }) Directory.CreateDirectory(Path.Combine(maj, p));
+			string[] a = Program.LanceurMiseAJour(dossier, maj, "hote", 3600, "caisse", "secret").Arguments.Split('"');
 			Assert.Equal(dossier + "update.exe", a[1]);
 			var u = RepClient.Utilitaires.UpdateParams.ReadFromArgsFile(a[3]);
 			Assert.Equal(RepClient.Utilitaires.UpdateParams.ExecutingMethod.FrontEnd, u.ExeMode);
-			Assert.Equal(new[] { dossier + "maj/20261218a", dossier + "maj/20261218b" }, u.Patches);
+			Assert.Equal(new[] { maj + "/20261218a", maj + "/20261218b" }, u.Patches);
 			Assert.Equal("hote:3600 caisse/secret " + dossier, u.Host + ":" + u.Port + " " + u.User + "/" + u.Password + " " + u.WorkingDir);
 		}
 	}

@@ -48,6 +48,7 @@ namespace Tests.GestionVteBis
             Assert.Equal("Attention", refus[0]);
             Application.DoEvents();
             Assert.True(f.Visible);
+            Assert.Equal(DialogResult.Cancel, f.DialogResult);
 
             Clic(f, "vCreer");
             var fen = Application.OpenForms.OfType<AvForm.VirtualForms.VirtualRecordForm>().Single(x => x.Visible && x.GetContain() is global::Clients.ClientsModif);
@@ -57,6 +58,12 @@ namespace Tests.GestionVteBis
             Assert.True(F<Button>(f, "vModifier").Enabled);
 
             F<TextBox>(f, "vTextBox1").Text = "3760000000024";
+            refus = Repondre(DialogResult.No);
+            Clic(f, "vOk");
+            Attendre(() => refus.Count == 1);
+            Application.DoEvents();
+            Assert.True(f.Visible);
+            Assert.Equal(DialogResult.Cancel, f.DialogResult);
             Repondre(DialogResult.Yes);
             Clic(f, "vOk");
             Attendre(() => f.IsDisposed);

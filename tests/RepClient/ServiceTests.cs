@@ -187,8 +187,11 @@ namespace Tests.RepClientTests
 			Directory.CreateDirectory(Path.GetDirectoryName(recus));
 			var systeme = new ULogSystem(Path.Combine(Path.GetTempPath(), "journaux-" + Guid.NewGuid().ToString("N")));
 			var lignes = Enumerable.Range(1, 4).Select(i => string.Format("2026-01-0{0} 10:00:00.000|INFO|essai|ligne {0}", i)).ToArray();
-			foreach (string l in lignes) systeme.Write(3, l);
+			foreach (string l in lignes) { systeme.Write(3, l); systeme.Write(4, l); }
 			File.WriteAllText(recus, lignes[1] + Environment.NewLine);
+			// la dernière ligne de la piste 4 sur le service n'est pas dans le journal local : la suivante part quand même
+			string recus4 = recus.Replace(".3.", ".4."), autre = "2026-01-02 12:00:00.000|INFO|essai|autre";
+			File.WriteAllText(recus4, autre + Environment.NewLine);
 			var appLog = ULog.AppLog;
 			ULog.AppLog = new ULog(systeme, 0, "app");
 			var rs = _F.Ouvrir(_F.Recent);
@@ -197,6 +200,8 @@ namespace Tests.RepClientTests
 				rs.StartReplicateLogs();
 				for (int i = 0; i < 150 && !File.ReadAllText(recus).Contains("ligne 4"); i++) Thread.Sleep(200);
 				Assert.Equal(new[] { lignes[1], lignes[2], lignes[3] }, File.ReadAllLines(recus));
+				for (int i = 0; i < 50 && !File.ReadAllText(recus4).Contains("ligne 4"); i++) Thread.Sleep(200);
+				Assert.Equal(new[] { autre, lignes[2], lignes[3] }, File.ReadAllLines(recus4));
 				systeme.Write(3, "2026-01-05 10:00:00.000|INFO|essai|ligne 5"); // écrite après le premier envoi
 				for (int i = 0; i < 150 && !File.ReadAllText(recus).Contains("ligne 5"); i++) Thread.Sleep(200);
 				Assert.EndsWith("ligne 5", File.ReadAllLines(recus).Last());

@@ -158,7 +158,7 @@ namespace GestionVteBis.Cartepaiement
         		return;
         	}
         	// From here DialogResult is OK before the barcode lookup runs. The form only closes
-        	// through the Close() calls below, so answering No keeps it open with OK already set.
+        	// through the Close() calls below; a refused code sets it back to Cancel.
         	this.DialogResult = DialogResult.OK;
         	if (this._OptionCP.DemanderDateDeb)
         	{
@@ -192,6 +192,7 @@ namespace GestionVteBis.Cartepaiement
             	             if (testvalider && testcode)
             	             {
             	             	MessageBox.Show(this.FindForm(),LoadPack.Translate("Le code est déjà utilisé sur une autre carte et la carte est toujous valide\nVous ne pouvez pas l'utiliser!"),LoadPack.Translate("Attention"));
+            	             	DialogResult = DialogResult.Cancel;
             	             }
             	             else if (testcode)
             	             {
@@ -201,6 +202,7 @@ namespace GestionVteBis.Cartepaiement
             	             	{
             	             		Close();	
             	             	}
+            	             	else DialogResult = DialogResult.Cancel;
             	             }
             	             else
             	             {

@@ -117,13 +117,13 @@ namespace FrontEnd
 		}
 
 		/// <summary>
-		/// The start of update.exe (beside the program, in Dossier) for the patch folders of maj, in name order, with its
+		/// The start of update.exe (beside the program, in Dossier) for the patch folders of Maj, in name order, with its
 		/// parameters in an arguments file (FrontEnd mode: it waits for this process and restarts it logged in); null when no patch waits.
-		/// maj lies outside Dossier: update.exe deletes the DLLs under Dossier that its patch does not hold, the later patches' too.
+		/// Maj lies outside Dossier: update.exe deletes the DLLs under Dossier that its patch does not hold, the later patches' too.
 		/// </summary>
-		public static ProcessStartInfo LanceurMiseAJour(string Dossier, string maj, string Host, int Port, string User, string Password)
+		public static ProcessStartInfo LanceurMiseAJour(string Dossier, string Maj, string Host, int Port, string User, string Password)
 		{
-			var patches = Directory.Exists(maj) ? Directory.GetDirectories(maj).OrderBy(d => d, StringComparer.Ordinal).ToList() : new List<string>();
+			var patches = Directory.Exists(Maj) ? Directory.GetDirectories(Maj).OrderBy(d => d, StringComparer.Ordinal).ToList() : new List<string>();
 			if (patches.Count == 0) return null;
 			var p = new UpdateParams
 			{

@@ -70,6 +70,7 @@ namespace Clients.Carte
 				vCheckResetPoint.Checked = false;
 				vPanelPointVente.Visible = false;
 				vCheckVenteEnPoint.Checked = false;
+				vPointCalcul.TabPages.Remove(vTabGP);
 				// With MyQLOOP, only these four triggers remain selectable. The else branch
 				// restores every Declancheur value.
 				avPointDeclancheur.Filter(new object[] { Declancheur.CodeAffranchissement, Declancheur.RetourVente, Declancheur.SurMontant, Declancheur.Facture });

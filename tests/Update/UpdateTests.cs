@@ -94,13 +94,15 @@ namespace Tests.Update
             string z1 = NewDir(root, "zone1"), z2 = NewDir(root, "zone2");
             string conf = Path.Combine(root, "rep.conf");
             File.WriteAllText(conf, "<Conf><Zone><ZonePath>" + z1 + "</ZonePath></Zone><Zone><ZonePath>" + z2 + "/</ZonePath></Zone></Conf>");
-            string patch = NewDir(root, "patch", "a.txt", "new", "var/zone.cfg", "cfg");
+            string patch = NewDir(root, "patch", "a.txt", "new", "var/zone.cfg", "cfg", "var/sous/zone.cfg", "sous", "update-polaris.txt", "journal");
 
             Assert.Equal(0, Run(work, conf, patch));
 
             Assert.Equal("cfg", File.ReadAllText(z1 + "/zone.cfg"));
             Assert.Equal("cfg", File.ReadAllText(z2 + "/zone.cfg"));
+            Assert.Equal("sous", File.ReadAllText(z2 + "/sous/zone.cfg"));
             Assert.False(File.Exists(work + "/var/zone.cfg"));
+            Assert.False(File.Exists(work + "/update-polaris.txt"));
         }
     }
 }

@@ -627,12 +627,14 @@ namespace update
 
                             List<string> nouvelLst = new List<string>();
                             nouvelLst.AddRange(Directory.GetFiles(vars[0], "*.*", SearchOption.AllDirectories));
-                            // Remove compares full paths, so this bare name only matches an entry
-                            // equal to it exactly.
-                            nouvelLst.Remove("update-polaris.txt");
+                            nouvelLst.RemoveAll(f => Path.GetFileName(f) == "update-polaris.txt");
 
                             foreach (string F in nouvelLst)
-                                File.Copy(F, F.Replace(vars[0], vname), true);
+                            {
+                                string dest = F.Replace(vars[0], vname);
+                                Directory.CreateDirectory(Path.GetDirectoryName(dest));
+                                File.Copy(F, dest, true);
+                            }
                         }
                     }
                     Directory.Delete(vars[0], true);
@@ -641,7 +643,7 @@ namespace update
                 List<string> Lst = new List<string>();
 
                 Lst.AddRange(Directory.GetFiles(Rep, "*.*", SearchOption.AllDirectories));
-                    Lst.Remove("update-polaris.txt");
+                    Lst.RemoveAll(f => Path.GetFileName(f) == "update-polaris.txt");
 
                 Logs("Création point de restauration...");
 

@@ -368,7 +368,7 @@ namespace LoadResources
         /// </summary>
         public static void SaveImage(Image img, System.Drawing.Imaging.ImageFormat ImageOrigine, Stream outputStream, System.Drawing.Imaging.ImageFormat exportFormat)
         {
-            if (exportFormat == System.Drawing.Imaging.ImageFormat.Jpeg)
+            if (System.Drawing.Imaging.ImageFormat.Jpeg.Equals(exportFormat))
             {
                 HiResSaveImg(img, ImageOrigine, outputStream, exportFormat);
             }
@@ -391,10 +391,10 @@ namespace LoadResources
             Guid exportFmtGuid = exportFormat.Guid;
             // If the source is not JPEG, GIF, PNG or icon, the output is forced to PNG whatever
             // format was asked for.
-            if (ImageOrigine != System.Drawing.Imaging.ImageFormat.Jpeg
-                && ImageOrigine != System.Drawing.Imaging.ImageFormat.Gif
-                && ImageOrigine != System.Drawing.Imaging.ImageFormat.Png
-                && ImageOrigine != System.Drawing.Imaging.ImageFormat.Icon)
+            if (!System.Drawing.Imaging.ImageFormat.Jpeg.Equals(ImageOrigine)
+                && !System.Drawing.Imaging.ImageFormat.Gif.Equals(ImageOrigine)
+                && !System.Drawing.Imaging.ImageFormat.Png.Equals(ImageOrigine)
+                && !System.Drawing.Imaging.ImageFormat.Icon.Equals(ImageOrigine))
             {
                 exportFormat = System.Drawing.Imaging.ImageFormat.Png;
                 exportFmtGuid = exportFormat.Guid;
@@ -410,20 +410,22 @@ namespace LoadResources
             {
                 // Every format other than GIF, PNG and icon, BMP included, is written with the
                 // JPEG codec at quality 100.
-                EncoderParameters myEncoderParameters = new EncoderParameters(1);
-                myEncoderParameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 100L);
-
-                Guid jpegCodec = System.Drawing.Imaging.ImageFormat.Jpeg.Guid;
-                ImageCodecInfo jgpEncoder = null;
-                // The codec is chosen by matching the JPEG format GUID in the decoder list.
-                foreach (ImageCodecInfo codec in ImageCodecInfo.GetImageDecoders())
+                using (EncoderParameters myEncoderParameters = new EncoderParameters(1))
                 {
-                    if (codec.FormatID == jpegCodec)
+                    myEncoderParameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 100L);
+
+                    Guid jpegCodec = System.Drawing.Imaging.ImageFormat.Jpeg.Guid;
+                    ImageCodecInfo jgpEncoder = null;
+                    // The codec is chosen by matching the JPEG format GUID in the decoder list.
+                    foreach (ImageCodecInfo codec in ImageCodecInfo.GetImageDecoders())
                     {
-                        jgpEncoder = codec;
+                        if (codec.FormatID == jpegCodec)
+                        {
+                            jgpEncoder = codec;
+                        }
                     }
+                    img.Save(outputStream, jgpEncoder, myEncoderParameters);
                 }
-                img.Save(outputStream, jgpEncoder, myEncoderParameters);
             }
         }
 
@@ -450,8 +452,8 @@ namespace LoadResources
                     if (Img.Width > MaxSize)
                     {
                         NewWidth = MaxSize;
-                        // The truncating cast can give a height of 0 for very wide images.
-                        NewHeight = (int)(MaxSize / ImgRatio);
+                        // The height is truncated but kept at one pixel at least.
+                        NewHeight = Math.Max(1, (int)(MaxSize / ImgRatio));
                     }
                     else
                     {
@@ -463,7 +465,7 @@ namespace LoadResources
                     if (Img.Height > MaxSize)
                     {
                         NewHeight = MaxSize;
-                        NewWidth = (int)(NewHeight * ImgRatio);
+                        NewWidth = Math.Max(1, (int)(NewHeight * ImgRatio));
                     }
                     else
                     {
@@ -760,6 +762,7 @@ namespace LoadResources
                         LocVal /= CVal;
                         if ((LocVal / CVal) > 1)
                         {
+                            LocVal /= CVal;
                             return string.Format(Culture, "{0:F2} t", LocVal) + LocSuffix;
                         }
                         else

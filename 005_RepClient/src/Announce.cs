@@ -67,8 +67,8 @@ namespace RepClient
             {
                 _ServiceIPs = value;
                 // Clearing the cache makes the next GetHostsList rebuild the list from the new
-                // value; any other path that changes Port or _SenderIP leaves the cached string as
-                // it was.
+                // value; Update also clears it when the port changes, while other paths that change
+                // Port or _SenderIP leave the cached string as it was.
                 _CacheHostsLists = null;
             }
         }
@@ -175,6 +175,8 @@ namespace RepClient
         {
             this.LicenceName = OtherAnnounce.LicenceName;
             this.Alias = OtherAnnounce.Alias;
+            if (this.Port != OtherAnnounce.Port)
+                _CacheHostsLists = null;
             this.Port = OtherAnnounce.Port;
 
             // Hostname, sender and service list are copied only when the other announce did not
@@ -184,6 +186,8 @@ namespace RepClient
             {
                 this.Hostname = OtherAnnounce.Hostname;
                 this._SenderIP = OtherAnnounce._SenderIP;
+                this._SentInIPv6 = OtherAnnounce._SentInIPv6;
+                this._IsLoopBack = OtherAnnounce._IsLoopBack;
                 // Going through the property setter also drops the cached hosts list.
                 ServiceIPs = OtherAnnounce.ServiceIPs;
             }
@@ -197,7 +201,9 @@ namespace RepClient
         /// </summary>
         private int MeilleureIP(VNWURL A, VNWURL B)
         {
-            IPAddress[] IPsA = Dns.GetHostAddresses(A.Host), IPsB = Dns.GetHostAddresses(B.Host);
+            IPAddress[] IPsA, IPsB;
+            try { IPsA = Dns.GetHostAddresses(A.Host); } catch { IPsA = new IPAddress[0]; }
+            try { IPsB = Dns.GetHostAddresses(B.Host); } catch { IPsB = new IPAddress[0]; }
 
             if (IPsA.Length == 0 || IPsB.Length == 0)
             {

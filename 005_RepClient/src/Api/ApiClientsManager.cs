@@ -53,6 +53,9 @@ namespace RepClient.Api
                     baseURL = baseURL.Substring(0, baseURL.Length - 1);
 
                 _BaseURL = baseURL;
+
+                foreach (var c in _Clients)
+                    c.Value.Init(new Uri(_BaseURL + c.Value.GetRootPath()));
             }
             else
                 _BaseURL = "";

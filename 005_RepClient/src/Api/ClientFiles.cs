@@ -83,6 +83,7 @@ namespace RepClient.Api
 					Secret = secret,
 					SharedKey = Convert.FromBase64String(sharedKey)
 				};
+				this._AuthInfo = null;
 			} else {
 				this._AuthRequestInfo = null;
 				// The header value is "uid/secret"; for example uid "A1" and secret "s" give

@@ -91,7 +91,7 @@ namespace Exemples
 				donnees.ForEach(d => Console.WriteLine("Métrique {0} = {1} (lot {2})", d.Code, d.Value, etag));
 				envoi.Set();
 				return 60000;
-			}, 1).AddMandatory("exemple", 1);
+			}, 0).AddMandatory("exemple", 1);
 			envoi.WaitOne();
 			rs.Close();
 		}

@@ -82,9 +82,8 @@ namespace Tests.RepClientTests
 				lots.Add(etag + ":" + string.Join(",", data.ConvertAll(d => d.Code + "=" + d.Value)));
 				if (Interlocked.Increment(ref appels) == 1) throw new IOException("collecteur injoignable");
 				return 60000;
-			}, 1);
-			manager.AddMandatory("ventes", 12);
-			manager.AddMandatory("caisses", 3);
+			}, 0);
+			manager.AddMandatory(new[] { new MetricData { Code = "ventes", Value = "12" }, new MetricData { Code = "caisses", Value = "3" } });
 			manager.AddStats("optionnelle", 1);
 			string premier, second;
 			Assert.True(lots.TryTake(out premier, 5000));

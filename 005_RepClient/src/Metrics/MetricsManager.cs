@@ -72,7 +72,7 @@ namespace RepClient.Metrics
         {
             if (retentionTime > 0)
             {
-                _RetentionTime = retentionTime * MAX_METRICS_IN_ONE_MSG;
+                _RetentionTime = (int)TimeSpan.FromMinutes(retentionTime).TotalMilliseconds;
             }
         }
 

@@ -165,9 +165,10 @@ namespace RepClient
                 for (int port = _AnnouncePortBase; port < _AnnouncePortBase + _AnnouncePortRange; port++)
                 {
 
+                    Socket sock = null;
                     try
                     {
-                        Socket sock = new Socket (Family, SocketType.Dgram, ProtocolType.Udp);
+                        sock = new Socket (Family, SocketType.Dgram, ProtocolType.Udp);
                         sock.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, false); // Mono partage sinon le port entre annonceurs
 
                         switch (Family)
@@ -191,6 +192,8 @@ namespace RepClient
                     }
                     catch
                     {
+                        if (sock != null)
+                            sock.Close();
                         continue;
                     }
                     break;

@@ -147,6 +147,7 @@ namespace RepClient
             // rest is lowercased, and its data becomes the error text.
             if (Packets.Length == 1 && Packets[0].Type == VNWTypePacket.Query)
             {
+                bSensible = (Packets[0].Properties & VNWProperties.Sensible) > 0;
                 Notice = Packets[0].Query.Substring(1).ToLower();
                 StrErr = Packets[0].Data;
                 return;

@@ -183,7 +183,7 @@ namespace RepClient.RepMessaging
 
             public override int GetHashCode()
             {
-                return base.GetHashCode();
+                return NUR.GetHashCode();
             }
         }
     }

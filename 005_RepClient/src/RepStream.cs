@@ -74,7 +74,7 @@ namespace RepClient
 							return FreeMessage;
 						case TypedMessages.PlanifedClose:
 						case TypedMessages.Resync:
-							return string.Format(EnumDescription.ReturnDescription(TypeMessage), DateTime.Now.AddSeconds(Seconds));
+							return string.Format(EnumDescription.ReturnDescription(TypeMessage), _ScheduledDate);
 						default:
 							return EnumDescription.ReturnDescription(TypeMessage);
 					}
@@ -82,6 +82,7 @@ namespace RepClient
 			}
 
 			public string FreeMessage = "";
+			private DateTime _ScheduledDate = DateTime.Now;
 
 			internal MessageNotificationEventArgs(String FreeMsg)
 			{
@@ -96,6 +97,7 @@ namespace RepClient
 			{
 				this.TypeMessage = TypeMessage;
 				this.Seconds = Seconds;
+				_ScheduledDate = DateTime.Now.AddSeconds(Seconds);
 			}
 		}
 
@@ -566,7 +568,11 @@ namespace RepClient
 
 		~RepStream()
 		{
-			Close();
+			try
+			{
+				Close();
+			}
+			catch { }
 		}
 
 		public void StartLogsPipeline()
@@ -644,6 +650,7 @@ namespace RepClient
 					{
 						String LogMsg = "Erreur à la lecture du fichier de certificats autorisés !";
 						logger.ULog.ThreadLog.Warning(Exp, LogMsg, new object[0]);
+						return;
 					}
 				}
 				if (The_Certificates == null) The_Certificates = new RepServerCerts();
@@ -670,8 +677,15 @@ namespace RepClient
 
 		void LoadUserInfos()
 		{
-			LoadUserInfoThread(new TemplateObjet.ProgressTraitment(null));
-			if (LinkStatusChange != null) LinkStatusChange(this);
+			try
+			{
+				LoadUserInfoThread(new TemplateObjet.ProgressTraitment(null));
+				if (LinkStatusChange != null) LinkStatusChange(this);
+			}
+			catch (Exception Exp)
+			{
+				ULog.ThreadLog.Error(Exp);
+			}
 		}
 
 		void LoadUserInfoThread(TemplateObjet.ProgressTraitment LoadingTraitment)
@@ -970,6 +984,7 @@ namespace RepClient
 			if (Value != "")
 			{
 				Send(Traitment, "options " + Value.Substring(1));
+				_RepLink.EndPointCaps.ProtocolFlags = flags;
 			}
 		}
 
@@ -1634,7 +1649,7 @@ namespace RepClient
 										if (clientKey != null)
 										{
 											String v = RepStream._GetInstallFlag(clientKey);
-											result.Add(v + " Client");
+											if (v != null) result.Add(v + " Client");
 										}
 									}
 								}
@@ -1763,7 +1778,7 @@ namespace RepClient
 			{
 				return httpClient.Download(downloadTraitment,serverFilePath, outPath,resume,maxRetries);
 			}
-			return httpClient.Download(downloadTraitment, "/core/api/Files.Download?file=" + System.Web.HttpUtility.UrlPathEncode( serverFilePath), outPath,resume,maxRetries);
+			return httpClient.Download(downloadTraitment, "/core/api/Files.Download?file=" + Uri.EscapeDataString(serverFilePath), outPath,resume,maxRetries);
 		}
 
 		public String UploadFile(TemplateObjet.ProgressTraitment uploadTraitment, String sourceFilename, String serverFilePath = null, Boolean resume = true,Int32 maxRetries=10)
@@ -1780,7 +1795,7 @@ namespace RepClient
 			if (httpClient == null) throw new FileNotFoundException("Non connecté !");
 			if (serverFilePath == null || serverFilePath == "") throw new FileNotFoundException("Aucun nom de fichier fourni !");
 			serverFilePath = CompatibilityFilename(serverFilePath);
-			httpClient.DownloadString(string.Format("/core/api/Files.Delete?file={0}", serverFilePath));
+			httpClient.DownloadString(string.Format("/core/api/Files.Delete?file={0}", Uri.EscapeDataString(serverFilePath)));
 		}
 
 		public String UploadFile(TemplateObjet.ProgressTraitment uploadTraitment, Stream sourceStream, String serverFilePath=null,Boolean resume=true,Int32 maxRetries=10)
@@ -1806,7 +1821,7 @@ namespace RepClient
 					{
 						try
 						{
-							long.TryParse(httpClient.DownloadString(string.Format("/core/api/Files.FileSize?file={0}&zeroIfNotFound=true", serverFilePath)), out resumePos);
+							long.TryParse(httpClient.DownloadString(string.Format("/core/api/Files.FileSize?file={0}&zeroIfNotFound=true", Uri.EscapeDataString(serverFilePath))), out resumePos);
 						}
 						catch (WebException w)
 						{
@@ -1818,7 +1833,8 @@ namespace RepClient
 						}
 						sourceStream.Seek(baseStreamPosition + resumePos, SeekOrigin.Begin);
 					}
-					result = httpClient.Upload(uploadTraitment, string.Format("/core/api/Files.Upload?file={0}&startAt={1}&expectedSize={2}", serverFilePath, resumePos, streamLength), sourceStream, streamLength - resumePos, true, "application/binary");
+					else if (sourceStream.CanSeek) sourceStream.Seek(baseStreamPosition, SeekOrigin.Begin);
+					result = httpClient.Upload(uploadTraitment, string.Format("/core/api/Files.Upload?file={0}&startAt={1}&expectedSize={2}", Uri.EscapeDataString(serverFilePath), resumePos, streamLength), sourceStream, streamLength - resumePos, true, "application/binary");
 					break;
 				}
 				catch(WebException w){

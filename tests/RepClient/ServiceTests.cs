@@ -171,6 +171,11 @@ namespace Tests.RepClientTests
 			Assert.Equal(contenu, File.ReadAllBytes(copie));
 			rs.DeleteFile(t, "essai/fichier.bin");
 			Assert.False(File.Exists(Path.Combine(_F.Recent.DossierFichiers, "essai", "fichier.bin")));
+			// un nom avec espace, « & » et « # » va entier dans l'adresse
+			Assert.Equal("essai/a & b#1.bin", rs.UploadFile(t, new MemoryStream(contenu), "essai/a & b#1.bin", false));
+			Assert.Equal(contenu.Length, rs.DownloadFile(t, "essai/a & b#1.bin", copie).Length);
+			rs.DeleteFile(t, "essai/a & b#1.bin");
+			Assert.False(File.Exists(Path.Combine(_F.Recent.DossierFichiers, "essai", "a & b#1.bin")));
 
 			Directory.CreateDirectory(Path.Combine(_F.Recent.DossierFichiers, "photos"));
 			File.WriteAllBytes(Path.Combine(_F.Recent.DossierFichiers, "photos", "7.jpg"), new byte[] { 0xFF, 0xD8, 0xFF });

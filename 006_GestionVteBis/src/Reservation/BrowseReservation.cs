@@ -250,6 +250,11 @@ namespace GestionVteBis.Reservation
 						{
 							this._GenerationListDonnee();
 						}
+						else
+						{
+							foreach (string k in listcritmod)
+								this._DicModele.Remove(k);
+						}
 					};
 
 				Traitment.BeginExecute(this.FindForm());

@@ -140,7 +140,7 @@ namespace GestionVteBis.Reservation
         private string _AfficherPv(TemplateObjet.ParamsControl.IParamsValues UserParams, IDonneeTransform IDonneeTransform, object[] Reader)
         {
             int nbDecimal = Parametre.CurrentUser.Params.LocalComportement.TailleDecimal;
-            decimal Value = Convert.ToDecimal(Reader[0]);
+            decimal Value = (Reader[0] == null || Reader[0] == DBNull.Value) ? 0 : Convert.ToDecimal(Reader[0]);
             ///recuperer le nombre de décimal maximum actuel pour afficher corectement le prix 
             ///Exemple : si le maximum actuel est 2 alors je dois afficher 2 décimals pour les pv de 16.990 au lieu de 16.99
             decimal RoundDiv = (decimal)Math.Pow(10, nbDecimal);
@@ -279,7 +279,7 @@ namespace GestionVteBis.Reservation
             if (this.avDateNull1.IsUsed && this.avDateNull1.Date == DateTime.MinValue)
             {
                 Cancel = true;
-                new AvForm.VCtrlHotSpot(this.avDateNull1);
+                _VCtrlHotSpot = new AvForm.VCtrlHotSpot(this.avDateNull1);
             }
             if (this.browseReservation1.Items.Count == 0)
             {

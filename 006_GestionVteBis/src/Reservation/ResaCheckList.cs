@@ -242,6 +242,15 @@ namespace GestionVteBis.Reservation
 
             }).OnEnd((Traitment prg, Exception e, ref bool cancel) =>
             {
+                if (e != null)
+                {
+                    MessageBox.Show(e.Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    cancel = true;
+                    this.DialogResult = DialogResult.Cancel;
+                    Close();
+                    return;
+                }
+
                 // An empty queue means every unit is already settled; the form closes with OK and
                 // never shows the list.
                 if (this._TODO.Count == 0)
@@ -340,6 +349,15 @@ namespace GestionVteBis.Reservation
 
             }).OnEnd((Traitment prg, Exception e, ref bool cancel) =>
             {
+                if (e != null)
+                {
+                    MessageBox.Show(e.Message, LoadPack.Translate("Fin de la gestion de la réservation"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    cancel = true;
+                    this.DialogResult = DialogResult.Cancel;
+                    Close();
+                    return;
+                }
+
                 StringBuilder sb = new StringBuilder();
 
                 if (confirme)

@@ -223,7 +223,7 @@ namespace evroBex
 							{
 								// For an article line, the excl.-tax unit price is only ever
 								// raised, and it is set from the total when none is known yet.
-								if (PvUHT == 0 || Math.Abs(value / QT_Vte) > PV) PvUHT = Math.Abs(value / QT_Vte);
+								if (PvUHT == 0 || Math.Abs(value / QT_Vte) > PvUHT) PvUHT = Math.Abs(value / QT_Vte);
 							}
 							if (IsCritMod && PV == 0) PvUHT = Math.Abs(value / QT_Vte);
 
@@ -580,7 +580,8 @@ namespace evroBex
 					var metiercpcarte = MetierCPCarte.LoadFromCPCarte(ContexteMetier, No_Cp_Carte.Value);
 					//vérifie que la carte n'existe pas d'une mauvaise base
 					long critMod = GetNoCritMod().Value;
-					if (this._MetierDebit.MetierJourneeVente._DicCritModParam[critMod].IsMagasin(this._MetierDebit.MetierJourneeVente.GetEntVteNoMagasin()))
+					if (this._MetierDebit.MetierJourneeVente._DicCritModParam.ContainsKey(critMod) &&
+						this._MetierDebit.MetierJourneeVente._DicCritModParam[critMod].IsMagasin(this._MetierDebit.MetierJourneeVente.GetEntVteNoMagasin()))
 					{
 						return CPCarteInitModReg(metiercpcarte);
 					}

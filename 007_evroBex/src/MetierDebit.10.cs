@@ -66,6 +66,7 @@ namespace evroBex
             {
                 add
                 {
+                    evrg = (EventHandler)_ModReg["evrg"];
                     evrg += value;
                     _ModReg["evrg"] = evrg;
                 }
@@ -73,6 +74,7 @@ namespace evroBex
                 {
                     evrg = (EventHandler)_ModReg["evrg"];
                     evrg -= value;
+                    _ModReg["evrg"] = evrg;
                 }
             }
 
@@ -95,7 +97,7 @@ namespace evroBex
             #region data
             public long? No_ModReg
             {
-                get { return (long)_ModReg["no_modreg"]; }
+                get { return (long?)_ModReg["no_modreg"]; }
             }
 
             public long No_Reglement
@@ -204,10 +206,10 @@ namespace evroBex
                 }
                 internal set
                 {
-                    // A card that already has a number is linked with TypeRW.Creation, and one
-                    // without a number with TypeRW.Update. The object is also cached for the
+                    // A card without a number is linked with TypeRW.Creation, and one that
+                    // already has a number with TypeRW.Update. The object is also cached for the
                     // getter.
-                    bool IsInsertion = value.GetCPCarteNoCPCarte().HasValue;
+                    bool IsInsertion = !value.GetCPCarteNoCPCarte().HasValue;
                     _ModReg.GetTable("cp_carte").LienTClassTable(value, 0, IsInsertion ? TypeRW.Creation : TypeRW.Update);
                     _ModReg["metiercpcarte"] = value;
                 }

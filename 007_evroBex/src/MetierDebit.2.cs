@@ -65,7 +65,7 @@ namespace evroBex
                 ListCarte.Add(MetierCarteClient.LoadFromCarteClient(ContexteMetier, No_Carte.Value));
             }
 
-            if (ListCarte.Count > 0)
+            if (ListCarte != null && ListCarte.Count > 0)
             {
                 // The detail load is keyed on the first card only; any further cards are returned
                 // to the caller but their vouchers and credits are not read here.
@@ -700,7 +700,7 @@ namespace evroBex
                 detV.PVS = 0;
             }
 
-            ligvte["code"] = Code.Trim();
+            ligvte["code"] = Code?.Trim();
             ligvte["pvs_p"] = QUESJECHERCHE;
             ligvte["pvs_a"] = QUESJECHERCHEp;
             // A price given by the caller overrides the catalogue price, in pre-tax or

@@ -351,7 +351,7 @@ namespace evroBex
 						_LigVte["no_ligvteann"] = null;
 						_LigVte["no_ligvtemodif"] = _LigVte["autoannule_no_ligvte"];
 						MetierDebit annul = Annulation(e.ContexteMetier, (Int64?)_LigVte["autoannule_no_ligvte"], (string)_LigVte["annulationlibelle"]);
-						if ((bool)annul._LigVte["modeecole"] != e.ContexteMetier.ModeEcoleCaisse)
+						if (annul != null && (bool)annul._LigVte["modeecole"] != e.ContexteMetier.ModeEcoleCaisse)
 							throw new UEG_Exception(150995097);
 						if (annul != null)
 							annul.Sauvegarde(e.ContexteMetier, false);

@@ -620,7 +620,7 @@ namespace evroBex
                         rTemp.Add(qdroit);
                 }
 
-                if (detVte.GetQuarantaine() == TypeQuarantaine.Aucune)
+                if (detVte.GetQuarantaine() != TypeQuarantaine.Aucune)
                 {
                     var qdroit = new QDroit(CSTRights.VENTE_QUARANTAINE, CSTRights.VENTE_QUARANTAINE_EDIT);
                     if (!rTemp.Contains(qdroit))

@@ -616,7 +616,12 @@ namespace evroBex
         /// </summary>
         internal Vendeur _GetVendeur(ContexteMetier ContexteMetier, long No_Vendeur)
         {
-            if (_MetierJourneeVente._DicVendeur.ContainsKey(No_Vendeur) == false)
+            bool connu;
+            lock (_MetierJourneeVente._DicVendeur)
+            {
+                connu = _MetierJourneeVente._DicVendeur.ContainsKey(No_Vendeur);
+            }
+            if (connu == false)
             {
                 // Reader columns in order: code_user as Int32, then nom and prenom as strings,
                 // then no_vendeur and no_rev_user as Int64. The Vendeur constructor takes them in
@@ -647,7 +652,10 @@ namespace evroBex
                             }
                         });
             }                                                                     
-            return _MetierJourneeVente._DicVendeur[No_Vendeur];
+            lock (_MetierJourneeVente._DicVendeur)
+            {
+                return _MetierJourneeVente._DicVendeur[No_Vendeur];
+            }
         }
 
         /// <summary>
@@ -665,7 +673,11 @@ namespace evroBex
         
             TClassTable CaissierTable = _LigVte.GetTable("rev_caissier");
 
-            Vendeur Vendeur = _MetierJourneeVente._DicVendeur[No_Vendeur];
+            Vendeur Vendeur;
+            lock (_MetierJourneeVente._DicVendeur)
+            {
+                Vendeur = _MetierJourneeVente._DicVendeur[No_Vendeur];
+            }
 
             CaissierTable["no_rev_user"] = Vendeur.No_Rev_User;
             CaissierTable["code_user"] = Vendeur.Code_Vendeur;
@@ -687,7 +699,7 @@ namespace evroBex
                                 (string)CaissierTable["nom"],
                                 (string)CaissierTable["prenom"],
                                 (long)_LigVte["no_vendeur"],
-                                (long)_LigVte["no_rev_user"]);
+                                (long)CaissierTable["no_rev_user"]);
         }
         #endregion
 

@@ -575,11 +575,11 @@ namespace evroBex
 
         public object GetVariableLocal(string nom)
         {
-            return _LigVte["nom"];
+            return _LigVte[nom];
         }
         public void SetVariableLocal(string nom, object obj)
         {
-            _LigVte["nom"] = obj;
+            _LigVte[nom] = obj;
         }
 
         public long? GetLigVteCompteCarte()

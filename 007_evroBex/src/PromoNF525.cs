@@ -197,13 +197,12 @@ namespace evroBex
                     }
                     key = "A" + detVte.GetNoCritMod().Value.ToString();
                 }
-                // Once a key has been matched, later lines with the same key reuse its unit list
-                // and are not matched again.
+                // Every line is matched, so later lines with the same key may add units to the
+                // key's unit list.
                 if (_GVentes.ContainsKey(key))
                 {
                     _GVentes[key].AddDetVte(detVte);
                 }
-                else
                 {
                     foreach (PGroup pGroup in _PGroups.Values)
                     {
@@ -247,7 +246,10 @@ namespace evroBex
                                     var gVente = new GVente(key);
                                     _GVentes.Add(key, gVente);
                                 }
-                                _GVentes[key].PUnites.Add(pUnite);
+                                if (!_GVentes[key].PUnites.Contains(pUnite))
+                                {
+                                    _GVentes[key].PUnites.Add(pUnite);
+                                }
                                 _GVentes[key].AddDetVte(detVte);
                             }
                         }
@@ -822,12 +824,14 @@ namespace evroBex
             }
 
             /// <summary>
-            /// The cheapest price is reset on every call, so after several calls it only reflects
-            /// the last batch, while the total keeps summing every batch.
+            /// The cheapest price and the total both cover every batch added.
             /// </summary>
             public void AddIndice(PossibleGroup.Indice[] Indices)
             {
-                _MoinsChere = decimal.MaxValue;
+                if (this.Indices.Count == 0)
+                {
+                    _MoinsChere = decimal.MaxValue;
+                }
                 this.Indices.AddRange(Indices);
                 foreach (PossibleGroup.Indice indice in Indices)
                 {

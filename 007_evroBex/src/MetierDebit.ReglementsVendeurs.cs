@@ -639,15 +639,12 @@ namespace evroBex
                             
                             lock (_MetierJourneeVente._DicVendeur)
                             {
-                                lock (_MetierJourneeVente._DicVendeur)
+                                // Checked again under the lock, because another caller may
+                                // have added the same seller between the first check and this
+                                // load; Add throws on a duplicate key.
+                                if (_MetierJourneeVente._DicVendeur.ContainsKey(No_Vendeur) == false)
                                 {
-                                    // Checked again under the lock, because another caller may
-                                    // have added the same seller between the first check and this
-                                    // load; Add throws on a duplicate key.
-                                    if (_MetierJourneeVente._DicVendeur.ContainsKey(No_Vendeur) == false)
-                                    {
-                                        _MetierJourneeVente._DicVendeur.Add(No_Vendeur, vendeur);
-                                    }
+                                    _MetierJourneeVente._DicVendeur.Add(No_Vendeur, vendeur);
                                 }
                             }
                         });

@@ -415,16 +415,16 @@ namespace LoadResources
                     myEncoderParameters.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 100L);
 
                     Guid jpegCodec = System.Drawing.Imaging.ImageFormat.Jpeg.Guid;
-                    ImageCodecInfo jgpEncoder = null;
+                    ImageCodecInfo jpegEncoder = null;
                     // The codec is chosen by matching the JPEG format GUID in the decoder list.
                     foreach (ImageCodecInfo codec in ImageCodecInfo.GetImageDecoders())
                     {
                         if (codec.FormatID == jpegCodec)
                         {
-                            jgpEncoder = codec;
+                            jpegEncoder = codec;
                         }
                     }
-                    img.Save(outputStream, jgpEncoder, myEncoderParameters);
+                    img.Save(outputStream, jpegEncoder, myEncoderParameters);
                 }
             }
         }

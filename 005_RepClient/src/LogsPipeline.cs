@@ -86,6 +86,7 @@ namespace RepClient
                     // If no client can be had, the lines stay queued for a later pass.
                     if (hc == null)
                         break;
+                    List<string> envoyees = new List<string>();
                     try
                     {
                         HttpWebRequest postRequest = hc.GetWebRequest("/core/api/Logs.Propagate", null);
@@ -99,7 +100,10 @@ namespace RepClient
                                     nextLogLine = _LogsToSend.Count > 0 ? _LogsToSend.Dequeue() : null;
 
                                 if (nextLogLine != null)
-                                strWriter.WriteLine(nextLogLine);
+                                {
+                                    strWriter.WriteLine(nextLogLine);
+                                    envoyees.Add(nextLogLine);
+                                }
                             }
                             while(nextLogLine != null);
                         }
@@ -111,7 +115,14 @@ namespace RepClient
                     }
                     catch (WebException)
                     {
-                        // Lines already dequeued into the failed request are not put back.
+                        // Lines already dequeued into the failed request go back to the head of
+                        // the queue, ahead of any queued since, so the next pass resends them.
+                        lock (_LogsToSend)
+                        {
+                            envoyees.AddRange(_LogsToSend);
+                            _LogsToSend.Clear();
+                            envoyees.ForEach(_LogsToSend.Enqueue);
+                        }
                         _HttpClient = null;
                         throw;
                     }

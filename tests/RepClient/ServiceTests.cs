@@ -214,7 +214,17 @@ namespace Tests.RepClientTests
 				rs.StartLogsPipeline();
 				rs.QueueLogs("ligne du poste");
 				rs.FlushLogs();
-				Assert.Equal("ligne du poste", File.ReadAllLines(Path.Combine(_F.Recent.DossierFichiers, "journaux", "recus.log")).Last());
+				string recusPoste = Path.Combine(_F.Recent.DossierFichiers, "journaux", "recus.log");
+				Assert.Equal("ligne du poste", File.ReadAllLines(recusPoste).Last());
+				// le service ne peut pas écrire son journal un moment : la ligne refusée repart à l'envoi suivant
+				File.Move(recusPoste, recusPoste + ".bak");
+				Directory.CreateDirectory(recusPoste);
+				rs.QueueLogs("ligne refusée puis renvoyée");
+				try { rs.FlushLogs(); } catch (WebException) { }
+				Directory.Delete(recusPoste);
+				File.Move(recusPoste + ".bak", recusPoste);
+				rs.FlushLogs();
+				Assert.Equal("ligne refusée puis renvoyée", File.ReadAllLines(recusPoste).Last());
 			}
 			finally
 			{

@@ -71,6 +71,20 @@ namespace Tests.GestionVteBis
             Assert.Equal(DialogResult.OK, f.DialogResult);
             Assert.Equal("3760000000024|abc|30|" + DateTime.Today.ToShortDateString(), string.Join("|", carte.GetCodeCode(), carte.GetCPCartePW(), carte.GetCPCarteValeur(), carte.GetCPCarteDateDepart().Value.ToShortDateString()));
             Assert.Equal(Convert.ToInt64(BaseGestVte.Sql("SELECT max(no_membre) FROM membre")), carte.GetCPCarteNoMembre().Value);
+
+            // start date not asked: the card's own earlier start date does not block the sale
+            var sansDate = new MetierCPCarte(new MetierCPParam(new System.Collections.Generic.Dictionary<string, object>(), new long[0]));
+            sansDate.MetierCPParam.OptionCP.DemanderDateDeb = sansDate.MetierCPParam.OptionCP.DemanderLePW = sansDate.MetierCPParam.OptionCP.ForceBarre = false;
+            sansDate.SetCPCarteDateDepart(DateTime.Today.AddDays(-3));
+            vente = new Form();
+            vente.Show();
+            f = new AddInfoCarteNF525(sansDate, DateTime.Today);
+            f.ShowOwned(vente);
+            F<NumericUpDown>(f, "vValeur").Value = 20;
+            Clic(f, "vOk");
+            Attendre(() => f.IsDisposed);
+            vente.Close();
+            Assert.Equal(DialogResult.OK, f.DialogResult);
         }
 
         [Fact]

@@ -118,9 +118,9 @@ namespace GestionVteBis.Cartepaiement
         			erreur = true;
         		}
         	}
-        	// The start date is checked against the sale date even when DemanderDateDeb has
-        	// disabled the field.
-        	if (avDate1.Date < this._DateVte)
+        	// The start date is checked against the sale date only when DemanderDateDeb lets
+        	// the user edit it.
+        	if (this._OptionCP.DemanderDateDeb && avDate1.Date < this._DateVte)
         	{
         		new VCtrlHotSpot(avDate1,150994945);
         		erreur = true;

@@ -561,11 +561,13 @@ namespace evroBex
                     // has.
                     base.Sauvegarde(ContexteMetier, true);
                 }
-                finally
+                catch
                 {
-                    // Commit sits in a finally block, so it runs even when the base save throws.
-                    ContexteMetier.Commit();
+                    // A save that throws is rolled back, so no part of the ticket is kept.
+                    ContexteMetier.RollBack();
+                    throw;
                 }
+                ContexteMetier.Commit();
             }
             finally
             {

@@ -223,7 +223,7 @@ namespace RepClient.RepMessaging
 		/// Service n'est pas en fonctionnement mode école
 		/// </summary>
 		[System.ComponentModel.Description("Ce service n'est pas en fonctionnement Mode école (caisse) !")]
-		ServiceIsNonModeEcole = 516,
+		ServiceIsNonModeEcole = 518,
 
 		/// <summary>
 		/// Le service est fermé
